@@ -1,0 +1,5 @@
+public struct EdgeHit {
+	public float scalar;
+	public Edge splitA;
+	public Edge splitB;
+}

@@ -1,0 +1,29 @@
+/*
+ * Builds the challenge form of TmpModuleTest. The only thing a caller can add is the challenge
+ * instance id, and the reply is wrapped as LogChallengeEventResponse.
+ */
+using GameSparks.Core;
+using GameSparks.Api.Requests;
+using GameSparks.Api.Responses;
+
+namespace GameSparks.Api.Requests{
+	public class LogChallengeEventRequest_TmpModuleTest : GSTypedRequest<LogChallengeEventRequest_TmpModuleTest, LogChallengeEventResponse>
+	{
+		public LogChallengeEventRequest_TmpModuleTest() : base("LogChallengeEventRequest")
+		{
+			request.AddString("eventKey", "TmpModuleTest");
+		}
+
+		protected override GSTypedResponse BuildResponse(GSObject response)
+		{
+			return new LogChallengeEventResponse((GSData)response);
+		}
+		
+		public LogChallengeEventRequest_TmpModuleTest SetChallengeInstanceId(string challengeInstanceId)
+		{
+			// The sole setter; without it the request holds just the type and event key.
+			request.AddString("challengeInstanceId", challengeInstanceId);
+			return this;
+		}
+						}
+}

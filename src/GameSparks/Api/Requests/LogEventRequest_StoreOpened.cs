@@ -1,0 +1,32 @@
+/*
+ * Builds a plain log event for the store being opened, carrying a single reason string. Replies
+ * come back as LogEventResponse.
+ */
+using GameSparks.Core;
+using GameSparks.Api.Requests;
+using GameSparks.Api.Responses;
+
+namespace GameSparks.Api.Requests{
+	public class LogEventRequest_StoreOpened : GSTypedRequest<LogEventRequest_StoreOpened, LogEventResponse>
+	{
+		public LogEventRequest_StoreOpened() : base("LogEventRequest")
+		{
+			request.AddString("eventKey", "StoreOpened");
+		}
+
+		protected override GSTypedResponse BuildResponse(GSObject response)
+		{
+			return new LogEventResponse((GSData)response);
+		}
+		
+															/// <summary>
+		/// 	There are three options, USER WANTED, ENERGY, MOVES, or ROADBLOCKS
+		/// </summary>
+		
+		public LogEventRequest_StoreOpened Set_Reason( string value )
+		{
+			request.AddString("Reason", value);
+			return this;
+		}
+						}
+}

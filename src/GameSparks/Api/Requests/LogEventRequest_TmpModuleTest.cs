@@ -1,0 +1,23 @@
+/*
+ * Builds a plain log event for TmpModuleTest that has no attribute setters, so the request carries
+ * only its type and event key.
+ */
+using GameSparks.Core;
+using GameSparks.Api.Requests;
+using GameSparks.Api.Responses;
+
+namespace GameSparks.Api.Requests{
+	public class LogEventRequest_TmpModuleTest : GSTypedRequest<LogEventRequest_TmpModuleTest, LogEventResponse>
+	{
+		public LogEventRequest_TmpModuleTest() : base("LogEventRequest")
+		{
+			request.AddString("eventKey", "TmpModuleTest");
+		}
+
+		protected override GSTypedResponse BuildResponse(GSObject response)
+		{
+			return new LogEventResponse((GSData)response);
+		}
+		
+					}
+}

@@ -1,0 +1,3 @@
+public interface ITriangulator {
+	void Fill(out int[] newEdges, out int[] newTriangles, out int[] newTriangleEdges);
+}

@@ -1,0 +1,7 @@
+/*
+ * Empty component with no fields or behaviour of its own.
+ */
+using UnityEngine;
+
+public class SortingLayerExposed : MonoBehaviour {
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class SplashLoader : MonoBehaviour
+{	
+	void Start ()
+	{
+		DataManager.Instance.CheckAndUpdateGameData();
+		
+		SceneController.LoadScene(Config.sceneNameMenu);
+	}
+}

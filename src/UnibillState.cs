@@ -1,0 +1,6 @@
+public enum UnibillState : int {
+	PENDING,
+	SUCCESS,
+	SUCCESS_WITH_ERRORS,
+	FAIL,
+}
