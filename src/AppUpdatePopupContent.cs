@@ -19,7 +19,7 @@ public class AppUpdatePopupContent : PopupContent
     {
         popup.closeButtonVisible = false;
 
-        imageRenderer.sprite = DataManager.Instance.currentLevelMode == LevelMode.Master ? spriteMaster : spriteNinja;
+        imageRenderer.sprite = DataManager.Instance.currentLevelMode == LevelMode.Casual ? spriteMaster : spriteNinja;
 
         if (isMajorUpdate)
         {

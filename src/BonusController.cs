@@ -185,7 +185,7 @@ public class BonusController : MonoBehaviour {
         if (tmpQuickList.Count > 0) {
             int bombCount = 0, bambooCount = 0, iceCount = 0;
             foreach (var item in stars) {
-                if (item.coreStatus != StarCoreStatus.None) continue;
+                if (item.coreStatus != StarStatus.Normal) continue;
                 if (item.explodable) bombCount++;
                 if (item.changableToBamboo) bambooCount++;
                 if (item.freezable) iceCount++;

@@ -11,7 +11,7 @@ public class BoosterBuyPopupContent : PopupContent {
     private GSManager gsManager = null;
 
     // Booster Info
-    private BoosterType boosterType = BoosterType.Undefined;
+    private BoosterType boosterType = BoosterType.None;
     private InGameItem inGameItem = null;
     private InGameItemCost inGameItemCost = null;
     private bool isPreBooster = false;

@@ -209,7 +209,7 @@ public class BoosterController : MonoBehaviour {
     }
 
     private void ShowPurchasePopup(BoosterType type) {
-        Popup popup = PopupManager.CreateBoosterBuyPopup(type);
+        Popup popup = PopupManager.CreateBoosterBuyPopup(type, false, false);
         popup.Show();
     }
 

@@ -38,7 +38,7 @@ public class BoosterUnlockPopupContent : PopupContent {
 
     public virtual void On_ButtonUp(Button button) {
         if(button.buttonName == "Collect") {
-            if(newUnlockedBooster != BoosterType.Undefined) {
+            if(newUnlockedBooster != BoosterType.None) {
                 dataManager.BoosterUnlocked(newUnlockedBooster, true);
             }
             popup.Close();

@@ -23,7 +23,7 @@ public class BossBoosterData
                     
                 case "coinType":
                     int coinTypeId = int.Parse(childNode.InnerText);
-                    _coinType = (coinTypeId == 1 ? CoinType.Special : CoinType.Regular);
+                    _coinType = (coinTypeId == 1 ? CoinType.Hard : CoinType.Soft);
                     break;
                     
                 case "power":

@@ -93,7 +93,7 @@ public class CollectRewardContent : PopupContent {
         }
 
         BoosterType boosterType = Booster.GetType(inGameItemKey);
-        if (boosterType != BoosterType.Undefined) {
+        if (boosterType != BoosterType.None) {
             return Booster.GetLocalizedName(boosterType, true);
         }
 

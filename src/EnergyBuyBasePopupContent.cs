@@ -305,8 +305,8 @@ public class EnergyBuyBasePopupContent : PopupContent
 		if (refundAmount > 0)
 		{
 			AnalyticsManager.ResourceCurrency currency = energyCost.coinType == CoinType.Hard ? 
-											AnalyticsManager.ResourceCurrency.Hard : 
-											AnalyticsManager.ResourceCurrency.Soft;
+											AnalyticsManager.ResourceCurrency.HardCoin : 
+											AnalyticsManager.ResourceCurrency.SoftCoin;
 		
 			AnalyticsManager.LoseResource (
 				currency,
@@ -540,7 +540,7 @@ public class EnergyBuyBasePopupContent : PopupContent
 	{
 		if (item.settings.key == InGameItemKeys.GetEnergyKey())
 		{
-			if (_status == PopupContentStatus.Hidden || _status == PopupContentStatus.Visible || updateInBackground)
+			if (_status == PopupContentStatus.Invisible || _status == PopupContentStatus.Visible || updateInBackground)
 			{
 				UpdateAll();
 			}

@@ -154,7 +154,7 @@ public class EnergyBuyBigPopupContent : EnergyBuyBasePopupContent
 		StoreOfferManager	storeOfferManager	= dataManager.storeOfferManager;
 		
 		StoreOfferPack[]			offers			= storeOfferManager.offerPacks;
-		List<SpecialOfferData> 		tempOffers		= storeOfferManager.GetSpecialOffers();
+		List<SpecialOfferData> 		tempOffers		= storeOfferManager.GetSpecialOffers(false);
 		
 		bool isActive = false;
 		

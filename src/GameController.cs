@@ -183,7 +183,7 @@ public class GameController : MonoBehaviour
 	public float shapePercent { get { return _shapePercent; } }
 	public float targetPercent { get { return _targetPercent; } }
 	public float leftPercent { 
-		get { return gameMode == GameMode.BambooStack ? _shapePercent - _targetPercent : boss.hitPoint / boss.originalHitPoint; }
+		get { return gameMode == GameMode.Standard ? _shapePercent - _targetPercent : boss.hitPoint / boss.originalHitPoint; }
 	}
 	// Controllers
 	public PowerUpController powerUpContoller { get { return _powerUpCtrl; } }
@@ -391,10 +391,10 @@ public class GameController : MonoBehaviour
 		_slashType = SlashType.Normal;
 		// Variables
 		float barWidth = 0f;
-		targetSlashCount = levelMode == LevelMode.Numbered ? 0 : levelSettings.targetSlashCount;
+		targetSlashCount = levelMode == LevelMode.Casual ? 0 : levelSettings.targetSlashCount;
 		_gameMode = levelSettings.gameMode;
 		// Target Percentage
-		float basicTargetPercentage = gameMode == GameMode.BambooStack ? levelSettings.GetTargetPercent(_levelMode) 
+		float basicTargetPercentage = gameMode == GameMode.Standard ? levelSettings.GetTargetPercent(_levelMode) 
 			: 1f - _levelData.boss.GetBossHp(_levelMode) / 100f; // For Boss mode
 		// Minumum Star
 		int minStarScore = 1;
@@ -408,7 +408,7 @@ public class GameController : MonoBehaviour
 		_starBar.InitWithStarScores(starScore[0], starScore[1], starScore[2]);
 		
 		// Setting up UI
-		if(gameMode == GameMode.BambooStack) {
+		if(gameMode == GameMode.Standard) {
 			// Bambo Bar
 			bambooBar = (Instantiate(bambooBarPrefab) as GameObject).GetComponent<BambooBar>();
 			bambooBar.transform.parent = hudContainer;
@@ -691,7 +691,7 @@ public class GameController : MonoBehaviour
 		ChangeAllObjectsSpeedFactor(1f, 1f);
 		int extraBambooInventory = 0;
 		int extraSlashInventory = 0;
-		if(gameMode == GameMode.BambooStack) {
+		if(gameMode == GameMode.Standard) {
 			extraBambooInventory = dataManager.GetInGameItem(InGameItemKeys.GetBoosterKey(BoosterType.ExtraBamboo)).count;
 		}
 		if(targetSlashCount > 0) {
@@ -2070,7 +2070,7 @@ public class GameController : MonoBehaviour
 			if(slices > 0) {
 				float removedArea = originalArea - _boundaryShape.currentArea;
 				float slicePercentage = removedArea / _boundaryShape.originalArea;
-				if(gameMode == GameMode.BambooStack) {
+				if(gameMode == GameMode.Standard) {
 					bambooBar.SetPercentage(_shapePercent, slicePower);					
 				}
 				else if(gameMode == GameMode.Boss) {
@@ -2494,7 +2494,7 @@ public class GameController : MonoBehaviour
 			SetRemainingSlashCount(_remainingSlashCount - 1, false);
 		}
 		
-		if((gameMode == GameMode.BambooStack && _shapePercent <= _targetPercent) ||
+		if((gameMode == GameMode.Standard && _shapePercent <= _targetPercent) ||
 			(gameMode == GameMode.Boss && boss.hitPoint <= 0f)
 		) {
 			LevelCompleted();
@@ -2740,7 +2740,7 @@ public class GameController : MonoBehaviour
 	
 	private void OnPowerComboEnd()
 	{
-		if(_powerUpCtrl.activeBooster == BoosterType.ThunderSlash) {
+		if(_powerUpCtrl.activeBooster == BoosterType.PowerSlash) {
 			return;
 		}
 		SetSlashType(defaultSlashType);
@@ -2921,7 +2921,7 @@ public class GameController : MonoBehaviour
 	}
 	
 	public void GoBackToMap(int levelToShow, bool openNewLevel, bool levelCompleted) {
-		SceneController.LoadMap(levelToShow, openNewLevel, levelCompleted ? MapMenu.ShowReason.LevelSucceful : MapMenu.ShowReason.LevelFail);
+		SceneController.LoadMap(levelToShow, openNewLevel, levelCompleted ? MapMenu.ShowReason.PlayerCompleteLevel : MapMenu.ShowReason.PlayerQuitLevel);
 	}
 	
 	#endregion
@@ -2989,12 +2989,12 @@ public class GameController : MonoBehaviour
 	}
 	
 	private void PlayGameMusic() {
-		_musicManager.Play(_levelData.settings.gameMode == GameMode.BambooStack ? "Gameplay" : "Gameplay Boss", -1f, 0f);
+		_musicManager.Play(_levelData.settings.gameMode == GameMode.Standard ? "Gameplay" : "Gameplay Boss", -1f, 0f);
 	}
 	
 	private Vector3 GetSlashCounterCenter() {
 		Vector3 counterOffset = Vector3.zero;
-		if(gameMode == GameMode.BambooStack) {
+		if(gameMode == GameMode.Standard) {
 			counterOffset.x = 0f;
 			counterOffset.y = -0.321f;
 		}

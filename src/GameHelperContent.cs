@@ -86,7 +86,7 @@ public class GameHelperContent : PopupContent
 
 		titleLabel.text = title;
 
-		if (gameCtrl.gameMode == LevelMode.Bamboo)
+		if (gameCtrl.gameMode == GameMode.Standard)
 			percentShowcase.InitBambooBar(gameCtrl.shapePercent, gameCtrl.targetPercent);
 		else
 			percentShowcase.InitHitPointBar(gameCtrl.leftPercent);

@@ -134,7 +134,7 @@ public class LevelCompletePopupContent : PopupContent
 		totalEnergyRewards = dataManager.energySettings.LevelCompleteEnergyReward(levelSetName, level, totalStarCount);
 		SetRewards(rewardAnimCoinCount, rewardAnimEnergyCount);
 
-		string levelType = (levelMode == LevelMode.Master ? "Master Success " : "Ninja Success ") + totalStarCount;
+		string levelType = (levelMode == LevelMode.Casual ? "Master Success " : "Ninja Success ") + totalStarCount;
 		masterSpriteRenderer.sprite = assetManager.GetSprite(levelType);
 
 		gameController.musicManager.Play("Level Complete", -1f, 0f);

@@ -41,7 +41,7 @@ public class LevelEditor : MonoBehaviour {
 			int edgeIndex = 0;
 			for (int i = 0; i < p2; ++i) {
 				p1 = (i + 1) % p2;
-				if (points[i].type == LevelShapeData.ShapePointType.Block) {
+				if (points[i].type == ShapePointType.Normal) {
 					Gizmos.color = Color.green;
 				}
 				else {

@@ -30,7 +30,7 @@ public class LevelModeButton : MonoBehaviour {
 	private VisibleStatus visibleStatus;
 	
 	private string _levelSetName = Level.mainLevelSetName;
-	private LevelMode _levelMode = LevelMode.Normal;
+	private LevelMode _levelMode = LevelMode.Casual;
 	
 	private bool _isUnlocked = true;
 	private bool _isSelected = false;

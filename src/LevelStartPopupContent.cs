@@ -137,7 +137,7 @@ public class LevelStartPopupContent : PopupContent
 		List<LevelStartReqItem> items = new List<LevelStartReqItem> ();
 		
 		// Bambo Percent
-		if (settings.gameMode == GameMode.Normal) {
+		if (settings.gameMode == GameMode.Standard) {
 			float percent = (1f - settings.GetTargetPercent (dataManager.currentLevelMode)) * 100f;
 			LevelStartReqItem item = AddRequirementItem (reqSpriteBamboo, string.Format (LocalizationManager.GetTermTranslation ("LEVEL_START/X_PERCENT_BAMBOO"), ((int) percent).ToString ()));
 			items.Add (item);

@@ -29,7 +29,7 @@ public class LevelStartShowcase : MonoBehaviour
 	/// <param name="assetManager">Asset manager.</param>
 	public void Init (LevelData levelData, AssetManager assetManager)
 	{
-		if (levelData.settings.gameMode == GameMode.Normal) {
+		if (levelData.settings.gameMode == GameMode.Standard) {
 			this.avatar.gameObject.SetActive (false);
 			this.shape.gameObject.SetActive (true);
 

@@ -30,7 +30,7 @@ public class MeshCreator : MonoBehaviour {
     protected float supperHeight;
 
     public MeshCreatorSettings settings = new MeshCreatorSettings(
-        cornerBevel: 0.1f, baseHeight: 0.0f, upperHeight: 0.05f, upperInset: 0.05f, bevelHeight: 0.1f, bevelInset: 0.04f
+        aCornerBevel: 0.1f, aBaseHeight: 0.0f, anUpperHeight: 0.05f, anUpperInset: 0.05f, aBevelHeight: 0.1f, aBevelInset: 0.04f
     );
 
     public List<MCVertex> subVertices;

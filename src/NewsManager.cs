@@ -43,7 +43,7 @@ public class NewsManager : MonoBehaviour {
 		SessionDataManager.NewsItem newsItem = newsItems[0];
 		if (newsItem != null) {
 			Popup popup = PopupManager.CreateNews(newsItem);
-			popup.Show(fade: true, pushPrevious: true);
+			popup.Show(true, true);
 			DidShowNews(newsItem.newsId);
 			return true;
 		}

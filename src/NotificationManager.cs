@@ -258,7 +258,7 @@ using Ixtefen;
 
 		static string RoadblockUnlockedText(LevelMode levelMode)
 		{
-			string term = levelMode == LevelMode.Normal ? "NOTIFICATION/ROADBLOCK_UNLOCKED" : "NOTIFICATION/NINJA_ROADBLOCK_UNLOCKED";
+			string term = levelMode == LevelMode.Casual ? "NOTIFICATION/ROADBLOCK_UNLOCKED" : "NOTIFICATION/NINJA_ROADBLOCK_UNLOCKED";
 			return LocalizationManager.GetTermTranslation(term);
 		}
 		

@@ -244,7 +244,7 @@ public class RewardManager
 			string rewardId = rewardNode.Attributes.GetNamedItem ("id").Value;
 			int level = int.Parse (rewardNode.Attributes.GetNamedItem ("level").Value);
 			int triggerLevel = int.Parse (rewardNode.Attributes.GetNamedItem ("triggerLevel").Value);
-			LevelMode levelMode = rewardNode.Attributes.GetNamedItem ("levelMode").Value == "Casual" ? LevelMode.Casual : LevelMode.Arcade;
+			LevelMode levelMode = rewardNode.Attributes.GetNamedItem ("levelMode").Value == "Casual" ? LevelMode.Casual : LevelMode.Ninja;
 			long duration = long.Parse (rewardNode.Attributes.GetNamedItem ("dur").Value);
 			rewardsList.Add (new TimedRewardData (rewardId, level, levelMode, triggerLevel, duration, rewardNode.ChildNodes));
 		}

@@ -238,7 +238,7 @@ public class RoadblockContent : PopupContent {
                 ((ItemBuyInfoPopupContent) coinBuyInfoPopup.content).AddItem(
                     I2.Loc.LocalizationManager.GetTermTranslation("ROADBLOCK/NAME"),
                     roadblockIconSprite,
-                    iconBadgeSettings);
+                    iconBadgeSettings, true);
 
                 coinBuyPopup.ItemPurchaseSuccessfuly();
             }
@@ -248,7 +248,7 @@ public class RoadblockContent : PopupContent {
 
         ClearPurchaseStatus();
         LogEvent("PurchaseComplete");
-        AnalyticsManager.ResourceCurrency currency = itemCost.coinType == CoinType.Hard ? AnalyticsManager.ResourceCurrency.HardCurrency : AnalyticsManager.ResourceCurrency.SoftCurrency;
+        AnalyticsManager.ResourceCurrency currency = itemCost.coinType == CoinType.Hard ? AnalyticsManager.ResourceCurrency.HardCoin : AnalyticsManager.ResourceCurrency.SoftCoin;
         AnalyticsManager.LoseResource(currency, itemCost.cost, AnalyticsManager.ResourceItemType.RoadblockUnlock, roadblockId);
     }
     
@@ -340,7 +340,7 @@ public class RoadblockContent : PopupContent {
         }
         popup.SetNextPopup(this.popup);
         this.popup.SetNextPopup(popup);
-        this.popup.Close(animate: false, destroy: true);
+        this.popup.Close(withAnimation: false, destroy: true);
     }
 
     void SetFriendButtonEnabled(bool enabled, string offString = null) {
@@ -353,7 +353,7 @@ public class RoadblockContent : PopupContent {
 
     void ShowErrorPopup() {
         Popup errorPopup = PopupManager.CreateError();
-        errorPopup.Show(animate: true);
+        errorPopup.Show(withShowAnimation: true);
     }
     
     void ShowReachLevelPopup() {
@@ -365,7 +365,7 @@ public class RoadblockContent : PopupContent {
         string button = I2.Loc.LocalizationManager.GetTermTranslation("BUTTON/OK");
         
         Popup reachLevelPopup = PopupManager.CreateTextInfo(title, null, desc, button);
-        reachLevelPopup.Show(animate: true);
+        reachLevelPopup.Show(withShowAnimation: true);
     }
 
     void On_ButtonUp(Button button) {

@@ -299,7 +299,7 @@ public class SocialManager {
 						newMessage.displayName = displayName;
 						newMessage.fromPlayerId = currentMessageData.GetString("playerId");
 						newMessage.messageId = messageId;
-						if (newMessage.fromFacebookId != null && newMessage.type != ISMessages.IDMessageType.Unknown) {
+						if (newMessage.fromFacebookId != null && newMessage.type != ISMessages.MessageType.Unknown) {
 							messages.Add(newMessage); 
 							messagesByMessageId[messageId] = newMessage;
 						}

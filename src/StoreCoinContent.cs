@@ -187,7 +187,7 @@ public class StoreCoinContent : StoreSubContent
 
         infoPopup = PopupManager.CreateItemBuyInfoPopup();
         ItemBuyInfoPopupContent content = (ItemBuyInfoPopupContent)infoPopup.content;
-        content.AddItem(coinPopupTitle, coinPurchaseSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Purchased : IconBadgeType.PurchaseFailed), succesfully);
+        content.AddItem(coinPopupTitle, coinPurchaseSprite, new IconBadgeSettings(succesfully ? IconBadgeType.Ok : IconBadgeType.Failed), succesfully);
 
         // Check if the purchase is succesfull or not
         if (succesfully) {

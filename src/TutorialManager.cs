@@ -237,7 +237,7 @@ public class TutorialManager : MonoBehaviour
         // than Normal and Ninja never fit.
         return (data.level <= 0 || data.level == level) &&
                 (string.IsNullOrEmpty(data.levelSetName) || data.levelSetName == levelSetName) &&
-                    ((levelMode == LevelMode.Normal && data.forCasualMode) ||
+                    ((levelMode == LevelMode.Casual && data.forCasualMode) ||
                         (levelMode == LevelMode.Ninja && data.forNinjaMode));
     }
 
@@ -252,11 +252,11 @@ public class TutorialManager : MonoBehaviour
             if (name != null)
             {
                 // True only when the data is meant for the current mode alone.
-                bool correctLevelMode = (levelMode == LevelMode.Normal && data.forCasualMode && !data.forNinjaMode) ||
+                bool correctLevelMode = (levelMode == LevelMode.Casual && data.forCasualMode && !data.forNinjaMode) ||
                                             (levelMode == LevelMode.Ninja && !data.forCasualMode && data.forNinjaMode);
 
                 // Already seen this tutorial, return null
-                if (data.alwaysShow == false || (correctLevelMode == false && levelMode != LevelMode.Normal))
+                if (data.alwaysShow == false || (correctLevelMode == false && levelMode != LevelMode.Casual))
                     if (IsTutorialCompleted(name)) name = null;
             }
 
@@ -292,7 +292,7 @@ public class TutorialManager : MonoBehaviour
         {
             if (d.level == level && d.levelSetName == levelSetName)
             {
-                if ((levelMode == LevelMode.Normal && d.forCasualMode) ||
+                if ((levelMode == LevelMode.Casual && d.forCasualMode) ||
                     (levelMode == LevelMode.Ninja && d.forNinjaMode)) return d;
             }
         }
@@ -711,7 +711,7 @@ public class TutorialManager : MonoBehaviour
             BonusType type = ((TutorialBonusAction)_currentAction).bonusType;
 
             // NonSelected means any thrown bonus counts.
-            if (type == BonusType.NonSelected || type == bonus.type)
+            if (type == BonusType.None || type == bonus.type)
             {
                 lastGameSpeed = gameController.gameSpeed;
                 // The game is frozen while the tap hint waits 1.25 s and is then shown on the

@@ -540,7 +540,7 @@ public class UserData {
 		List<string> boostersUnlocked = serverData.boostersUnlocked;
 		if (boostersUnlocked != null) {
 			// Length of the prefix, used to cut it off. Example: "Pre_X" gives isPrebooster true
-			// and looks up "X". Names that Booster.GetType maps to NONE are skipped.
+			// and looks up "X". Names that Booster.GetType maps to None are skipped.
 			int preChecker = preBossterPrefix.Length;
 
 			foreach (string item in boostersUnlocked) {
@@ -548,7 +548,7 @@ public class UserData {
 
 				BoosterType type = Booster.GetType(isPrebooster ? item.Substring(preChecker) : item);
 
-				if (type == BoosterType.NONE) {
+				if (type == BoosterType.None) {
 					continue;
 				}
 
@@ -567,7 +567,7 @@ public class UserData {
 			foreach (string item in bonusesUnlocked) {
 				BonusType type = Bonus.GetType(item);
 
-				if (type != BonusType.NONE) {
+				if (type != BonusType.None) {
 					BonusUnlocked(type, false);
 				}
 			}
@@ -2209,7 +2209,7 @@ public class UserData {
 	}
 
 	/// <summary>
-	/// Element names go through Booster.GetType; names that map to NONE are dropped.
+	/// Element names go through Booster.GetType; names that map to None are dropped.
 	/// </summary>
 	private void SetBoosterStatus (XmlNode node) {
 		unlockedBoosterNode = node;
@@ -2217,7 +2217,7 @@ public class UserData {
 		foreach (XmlNode item in node.ChildNodes) {
 			BoosterType type = Booster.GetType(item.Name);
 			
-			if (type != BoosterType.NONE) {
+			if (type != BoosterType.None) {
 				_unlockedBoosters.Add(type);
 			}
 		}
@@ -2228,7 +2228,7 @@ public class UserData {
 	/// which SetBoosterStatus parses back with Booster.GetType.
 	/// </summary>
 	public bool BoosterUnlocked (BoosterType type, bool save = true) {
-		if (type == BoosterType.NONE) {
+		if (type == BoosterType.None) {
 			return false;
 		}
 		
@@ -2264,14 +2264,14 @@ public class UserData {
 		foreach (XmlNode item in node.ChildNodes) {
 			BoosterType type = Booster.GetType(item.Name);
 			
-			if (type != BoosterType.NONE) {
+			if (type != BoosterType.None) {
 				_unlockedPreBoosters.Add(type);
 			}
 		}
 	}
 	
 	public bool PreBoosterUnlocked (BoosterType type, bool save = true) {
-		if (type == BoosterType.NONE) {
+		if (type == BoosterType.None) {
 			return false;
 		}
 		
@@ -2306,14 +2306,14 @@ public class UserData {
 		
 		foreach (XmlNode item in node.ChildNodes) {
 			BonusType type = Bonus.GetType(item.Name);
-			if (type != BonusType.NONE) {
+			if (type != BonusType.None) {
 				_unlockedBonuses.Add(type);
 			}
 		}
 	}
 
 	public bool BonusUnlocked (BonusType type, bool save = true) {
-		if (type == BonusType.NONE) {
+		if (type == BonusType.None) {
 			return false;
 		}
 		
@@ -3661,7 +3661,7 @@ public class UserData {
 					foreach (XmlNode itemNode in item.ChildNodes) {
 						BonusType type = Bonus.GetType(itemNode.Name);
 
-						if (type != BonusType.NONE) {
+						if (type != BonusType.None) {
 							_bonusUseCounts.Add(type, int.Parse(itemNode.InnerText));
 						}
 					}
@@ -3673,7 +3673,7 @@ public class UserData {
 					foreach (XmlNode itemNode in item.ChildNodes) {
 						BoosterType type = Booster.GetType(itemNode.Name);
 						
-						if (type != BoosterType.NONE) {
+						if (type != BoosterType.None) {
 							_boosterUseCounts.Add(type, int.Parse(itemNode.InnerText));
 						}
 					}

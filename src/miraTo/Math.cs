@@ -670,7 +670,7 @@ namespace miraTo
 		public static void CalculateScore(int slashes, float time, float percent, int maxCombo, string levelSetName, LevelMode levelMode, int level, out int slashScore, out int timeScore, out int percentScore, out int comboScore)
 		{
 			LevelSettings settings = DataManager.Instance.GetLevelData(levelSetName, level).settings;
-			int targetSlashCount = levelMode == LevelMode.Free ? 0 : settings.targetSlashCount;
+			int targetSlashCount = levelMode == LevelMode.Casual ? 0 : settings.targetSlashCount;
 			slashScore = CalculateSlashScore(slashes, targetSlashCount);
 			comboScore = CalculateComboScore(maxCombo, targetSlashCount);
 			timeScore = CalculateTimeScore(time);

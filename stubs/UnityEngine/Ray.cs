@@ -1,0 +1,20 @@
+// Stand-in for UnityEngine.Ray: an origin and a unit direction.
+namespace UnityEngine
+{
+	public struct Ray
+	{
+		Vector3 dir;
+
+		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
+
+		public Vector3 origin;
+
+		public Vector3 direction
+		{
+			get { return dir; }
+			set { dir = value.normalized; }
+		}
+
+		public Vector3 GetPoint(float distance) => origin + dir * distance;
+	}
+}

@@ -1,0 +1,50 @@
+using Xunit;
+
+// The level data and game settings that ship in src/Resources/Data, loaded the way the game loads them.
+public class DataTests
+{
+	static DataManager LoadedDataManager()
+	{
+		if (MainTimer.Instance == null)
+		{
+			new UnityEngine.GameObject("Main Timer").AddComponent<MainTimer>();
+		}
+		return DataManager.Instance;
+	}
+
+	[Fact]
+	public void LevelDataLoadsEveryLevelWithItsParts()
+	{
+		DataManager dataManager = LoadedDataManager();
+
+		Assert.Equal(miraTo.Config.totalLevel, dataManager.GetTotalLevelCount(Level.mainLevelSetName));
+		LevelData first = dataManager.GetLevelData(Level.mainLevelSetName, 1);
+		Assert.Equal(4, first.shape.points.Count);
+		Assert.Single(first.GetStars(LevelMode.Casual));
+		Assert.Equal(0.5f, first.settings.GetTargetPercent(LevelMode.Casual));
+		Assert.Equal(BossType.Time, dataManager.GetLevelData(Level.mainLevelSetName, 6).boss.type);
+		Assert.Equal(BossType.Smoke, dataManager.GetLevelData(Level.mainLevelSetName, 12).boss.type);
+		Assert.NotNull(dataManager.GetRoadblockData(Level.mainLevelSetName, "Roadblock1"));
+		Assert.Contains(dataManager.tutorialsData, t => t.name == Tutorial.TUTORIAL_SLASH && t.level == 1);
+	}
+
+	[Fact]
+	public void GameSettingsLoadWithAnItemForEveryKey()
+	{
+		DataManager dataManager = LoadedDataManager();
+
+		Assert.Equal(1, dataManager.settingsVersion);
+		Assert.Equal(5, dataManager.basicSettings.ninjaModeMinLevel);
+		Assert.Equal(5, dataManager.defaultEnergySlotCount);
+		Assert.NotNull(dataManager.GetInGameItem(InGameItemKeys.GetSaveMeKey()));
+		Assert.NotNull(dataManager.GetRoadblockItem(LevelMode.Ninja));
+		foreach (BoosterType type in System.Enum.GetValues(typeof(BoosterType)))
+		{
+			if (type != BoosterType.None)
+				Assert.NotNull(dataManager.GetInGameItem(InGameItemKeys.GetBoosterKey(type)));
+		}
+		Assert.NotNull(dataManager.GetCoinPack("com.duellogames.miraTo2.m_coin"));
+		Assert.Equal(1, dataManager.energySettings.LevelStartEnergyCost(Level.mainLevelSetName, 4));
+		Assert.NotNull(dataManager.GetBoss(BossType.Time));
+	}
+}
