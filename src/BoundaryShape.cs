@@ -200,8 +200,8 @@ public class BoundaryShape : MonoBehaviour
 	/// <summary>
 	/// Keeps remainingShapePoints as the polygon, cuts the mesh the same way (usingFirstShape: the
 	/// default piece of GetSlices stays) and throws the removed piece with the force and torque.
-	/// The slice planes and the last flag are what GameController gives every sliced object; the
-	/// polygon and the mesh need neither.
+	/// GameController also hands over the slice planes and keepDefault (the same as usingFirstShape);
+	/// the polygon and the mesh need neither.
 	/// </summary>
 	public RemovedShape CreateSlice(Vector2 point1, Vector2 point2, ref ShapePoint[] remainingShapePoints, ref ShapePoint[] removedShapePoints,
 		bool usingFirstShape, Vector3 force, Vector3 torque, Vector3 positionOffset, Plane[] slicePlanes, bool keepDefault, bool firstShapeIsToTheRightOfCut)

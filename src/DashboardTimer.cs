@@ -23,14 +23,14 @@ public class DashboardTimer : MonoBehaviour {
     private Color bgColor {
         get {
             float v = 1f - _darkness;
-            return new Color(oBgColor.r * v, oBgColor.g * v, oBgColor.b * v, oBgColor.a / _alpha);
+            return new Color(oBgColor.r * v, oBgColor.g * v, oBgColor.b * v, oBgColor.a * _alpha);
         }
     }
 
     private Color textColor {
         get {
             float v = 1f - _darkness;
-            return new Color(oTextColor.r * v, oTextColor.g * v, oTextColor.b * v, oTextColor.a / _alpha);
+            return new Color(oTextColor.r * v, oTextColor.g * v, oTextColor.b * v, oTextColor.a * _alpha);
         }
     }
 

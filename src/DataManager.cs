@@ -338,6 +338,10 @@ public class DataManager
 				
 				Debug.Log("User Already Exists:" + alreadyExists);
 			}
+			else
+			{
+				PlayerPrefs.SetString(DataManager.playerIdsUsedOnDeviceKey, playerId);
+			}
 			PlayerPrefs.Save();
 		}
 		

@@ -117,7 +117,7 @@ public class SaveMeContent : GameHelperContent {
 	}
 
 	void OnRewardedVideoDidFinish(AdManager.RewardedVideoStatus status, AdManager.RewardedVideoWatchStatus watchStatus) {
-		if (status == AdManager.RewardedVideoStatus.Success && watchStatus == AdManager.RewardedVideoWatchStatus.Completed) {
+		if (status == AdManager.RewardedVideoStatus.Finished && watchStatus == AdManager.RewardedVideoWatchStatus.Complete) {
 			dataManager.userData.IncreaseSaveMeRewardVideoShowCount(true);
 			gameController.OnSaveMeUsedOnHelperPopup(popup);
 			ClosePopup();

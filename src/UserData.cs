@@ -2697,8 +2697,8 @@ public class UserData {
 				
 				XmlNode node = levelProgressNode.ChildNodes[level - 1];
 				
-				ChangeNodeValue(node, "score", score);
-				ChangeNodeValue(node, "stars", stars);
+				ChangeNodeValue(node, "score", p.score);
+				ChangeNodeValue(node, "stars", p.stars);
 			}
 		} else {
 			int count = levelProgress.Count;

@@ -111,7 +111,7 @@ namespace Ixtefen {
         }
 
         //TEXT FIT SCREEN
-        public static float GetTextWidth(TextMeshPro text, bool hasBorder = true) {
+        public static float GetTextWidth(this TextMeshPro text, bool hasBorder = true) {
             float maxX = 0f;
             // Forcing the mesh update makes textInfo match the current text before its lines are
             // measured. The widest line's length is returned, plus a fixed 0.07 when hasBorder is

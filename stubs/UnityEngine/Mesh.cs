@@ -36,8 +36,6 @@ namespace UnityEngine
 			set { verts = value != null ? (Vector3[])value.Clone() : new Vector3[0]; RecalculateBounds(); }
 		}
 
-		public int vertexCount => verts.Length;
-
 		public Vector3[] normals
 		{
 			get { return (Vector3[])norms.Clone(); }

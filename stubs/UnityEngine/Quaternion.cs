@@ -88,14 +88,14 @@ namespace UnityEngine
 		{
 			get
 			{
-				float m12 = 2f * (y * z - w * x);
-				float sa = Mathf.Clamp(-m12, -1f, 1f);
-				float ex = (float)Math.Asin(sa);
+				float m12 = 2f * (y * z - w * x), m10 = 2f * (x * y + w * z), m11 = 1f - 2f * (x * x + z * z);
+				double ca = Math.Sqrt(m10 * m10 + m11 * m11);
+				float ex = (float)Math.Atan2(-m12, ca);
 				float ey, ez;
-				if (Math.Abs(sa) < 0.9999f)
+				if (ca > 1e-4)
 				{
 					ey = (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
-					ez = (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
+					ez = (float)Math.Atan2(m10, m11);
 				}
 				else
 				{
@@ -111,7 +111,7 @@ namespace UnityEngine
 		{
 			deg %= 360f;
 			if (deg < 0f) deg += 360f;
-			return deg >= 360f ? 0f : deg;
+			return deg >= 360f ? 0f : deg + 0f;
 		}
 
 		public static Quaternion operator *(Quaternion a, Quaternion b)
@@ -131,7 +131,7 @@ namespace UnityEngine
 			return v + q.w * t + Vector3.Cross(u, t);
 		}
 
-		public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
+		static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
 		public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 0.999999f;
 		public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);

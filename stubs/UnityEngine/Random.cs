@@ -8,7 +8,7 @@ namespace UnityEngine
 		public static void InitState(int seed) { rng = new System.Random(seed); }
 
 		// A float in [0, 1], both ends included.
-		public static float value => (float)(rng.Next(0, 16777217) / 16777216.0);
+		static float value => (float)(rng.Next(0, 16777217) / 16777216.0);
 
 		// Floats: min and max both included.
 		public static float Range(float min, float max) => min + (max - min) * value;

@@ -11,7 +11,7 @@ namespace UnityEngine
 	internal static class SceneFill
 	{
 		const int MaxDepth = 3;
-		static readonly string[] placeholders = { "UnityEngine.Sprite", "UnityEngine.AudioClip", "UnityEngine.Material", "UnityEngine.Texture", "UnityEngine.Mesh" };
+		static readonly string[] placeholders = { "UnityEngine.Sprite", "UnityEngine.AudioClip", "UnityEngine.Material", "UnityEngine.Texture", "UnityEngine.Mesh", "UnityEngine.AnimationClip" };
 		static readonly Dictionary<string, string> concrete = new Dictionary<string, string>
 		{
 			{ "UnityEngine.Renderer", "UnityEngine.SpriteRenderer" }, { "UnityEngine.Texture", "UnityEngine.Texture2D" },

@@ -16,11 +16,8 @@ namespace UnityEngine
 		public static Vector3 zero => new Vector3(0f, 0f, 0f);
 		public static Vector3 one => new Vector3(1f, 1f, 1f);
 		public static Vector3 up => new Vector3(0f, 1f, 0f);
-		public static Vector3 down => new Vector3(0f, -1f, 0f);
-		public static Vector3 left => new Vector3(-1f, 0f, 0f);
 		public static Vector3 right => new Vector3(1f, 0f, 0f);
 		public static Vector3 forward => new Vector3(0f, 0f, 1f);
-		public static Vector3 back => new Vector3(0f, 0f, -1f);
 
 		public float this[int index]
 		{
@@ -35,13 +32,11 @@ namespace UnityEngine
 
 		public void Normalize() { this = Normalize(this); }
 
-		public static Vector3 Normalize(Vector3 v)
+		static Vector3 Normalize(Vector3 v)
 		{
 			float m = v.magnitude;
 			return m > 1e-5f ? v / m : zero;
 		}
-
-		public void Set(float newX, float newY, float newZ) { x = newX; y = newY; z = newZ; }
 
 		public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
 
