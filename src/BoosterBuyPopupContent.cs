@@ -148,7 +148,7 @@ public class BoosterBuyPopupContent : PopupContent {
                 dataManager.softCoin -= inGameItemCost.cost;
 
                 // Give Booster
-                dataManager.ChangeInGameItemCount(inGameItem, inGameItemCost.itemCount, true);
+                dataManager.ChangeInGameItemCount(inGameItem, inGameItem.count + inGameItemCost.itemCount, true);
 
                 OnPurchaseSucceed();
                 return PurchaseStatus.Purchased;
@@ -247,10 +247,8 @@ public class BoosterBuyPopupContent : PopupContent {
     // COIN POPUP EVENT METHODS
 
     public void OnCoinPurchaseCompleted(Popup coinPopup, Popup infoPopup) {
-        var status = PurchaseItem();
-        if (status == PurchaseStatus.Purchased || status == PurchaseStatus.WaitingForServer) {
-            coinBuyInfoPopup = infoPopup;
-        }
+        coinBuyInfoPopup = infoPopup;
+        PurchaseItem();
     }
 
     public void OnCoinPurchaseFailed(Popup coinPopup, Popup infoPopup) {

@@ -391,13 +391,8 @@ public class EnergyBuyBasePopupContent : PopupContent
 	//Callbacks from Coin Popup
 	protected virtual void OnCoinPurchaseCompleted(Popup coinPopup, Popup infoPopup)
 	{
-		PurchaseStatus purchaseStatus = PurchaseEnergy();
-		
-		//Success or Waiting Server Response
-		if (purchaseStatus == PurchaseStatus.Purchased || purchaseStatus == PurchaseStatus.WaitingForServer)
-		{
-			coinBuyInfoPopup = infoPopup;
-		}
+		coinBuyInfoPopup = infoPopup;
+		PurchaseEnergy();
 	}
 	protected virtual void OnCoinPurchaseFailed(Popup coinPopup, Popup infoPopup)
 	{}

@@ -282,6 +282,15 @@ public class GSManager : MonoBehaviour, IStoreListener {
     void OnApplicationPause(bool status) {
         if (!status) {
             FBMessenger.AppEventActivateApp();
+            NotificationManager.Instance.ClearLocalNotifications();
+        } else {
+            NotificationManager.Instance.AddLocalNofifications();
+        }
+    }
+
+    void Update() {
+        if (Input.GetKeyDown(KeyCode.Escape)) {
+            EventManager.PhysicalBackButtonPressed();
         }
     }
 
@@ -320,6 +329,7 @@ public class GSManager : MonoBehaviour, IStoreListener {
             Subscribe();
             
             FB.Init(OnFacebookInitResult, OnFacebookHideUnity);            
+            NotificationManager.Instance.RegisterRemoteNotification();
             Unibiller.Init();
             UnityPurchasing.Initialize(this, ProductListBuilder.GetConfigurationBuilder());
         }

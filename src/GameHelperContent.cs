@@ -282,12 +282,8 @@ public class GameHelperContent : PopupContent
 
 	void OnCoinPurchaseCompleted(Popup coinPopup, Popup infoPopup)
 	{
-		PurchaseStatus status = PurchaseItem();
-
-		if (status == PurchaseStatus.Purchased || status == PurchaseStatus.WaitingForServer)
-		{
-			coinBuyInfoPopup = infoPopup;
-		}
+		coinBuyInfoPopup = infoPopup;
+		PurchaseItem();
 	}
 
 	void OnCoinPurchaseFailed(Popup coinPopup, Popup infoPopup)

@@ -3,6 +3,7 @@
  * the call, so the delay runs on the same time as the tweens around it.
  */
 using Holoville.HOTween;
+using Holoville.HOTween.Core;
 
 public static class HOTweenTools
 {

@@ -308,10 +308,8 @@ public class RoadblockContent : PopupContent {
     }
 
     public void OnCoinPurchaseCompleted(Popup coinPopup, Popup infoPopup) {
-        PurchaseStatus status = PurchaseItem();
-        if (status == PurchaseStatus.Purchased || status == PurchaseStatus.WaitingForServer) {
-            coinBuyInfoPopup = infoPopup;
-        }
+        coinBuyInfoPopup = infoPopup;
+        PurchaseItem();
     }
 
     public void OnCoinPurchaseFailed(Popup coinPopup, Popup infoPopup) {

@@ -27,7 +27,7 @@ public class SaveMeContent : GameHelperContent {
 			title = I2.Loc.LocalizationManager.GetTermTranslation("GAME_HELPER/SAVE_ME/SO_CLOSE");
 		} else if (offerReason == SaveMe.SaveMeOfferReason.BoosterUsed) {
 			title = I2.Loc.LocalizationManager.GetTermTranslation("GAME_HELPER/SAVE_ME/TITLE_BOOSTER_USED");
-		} else if (offerReason == SaveMe.SaveMeOfferReason.BoosterUsed) {
+		} else if (offerReason == SaveMe.SaveMeOfferReason.LevelTime) {
 			title = I2.Loc.LocalizationManager.GetTermTranslation("GAME_HELPER/SAVE_ME/TITLE_LEVEL_TIME");
 		}
 

@@ -330,7 +330,6 @@ public class StoreCoinContent : StoreSubContent
 
     private void OnSoftCoinPurchaseError()
     {
-        ShowErrorPopup();
         LogEvent("Error", packToPurchase.id);
         packToPurchase = null;
     }

@@ -5,10 +5,7 @@ public class DataTests
 {
 	static DataManager LoadedDataManager()
 	{
-		if (MainTimer.Instance == null)
-		{
-			new UnityEngine.GameObject("Main Timer").AddComponent<MainTimer>();
-		}
+		TestWorld.Start();
 		return DataManager.Instance;
 	}
 

@@ -7,19 +7,10 @@ using Xunit;
 // Slicing the playfield, through BoundaryShape the way GameController calls it.
 public class SlicingTests
 {
-	// A 4x4 square around the origin, as a level's <shape> gives it. Init reads the shape settings
-	// from DataManager, whose loading needs the main timer.
+	// A 4x4 square around the origin, anticlockwise.
 	static BoundaryShape SquareShape()
 	{
-		if (MainTimer.Instance == null)
-		{
-			new GameObject("Main Timer").AddComponent<MainTimer>();
-		}
-		XmlDocument doc = new XmlDocument();
-		doc.LoadXml("<level><shape><p><v>-2,-2</v></p><p><v>2,-2</v></p><p><v>2,2</v></p><p><v>-2,2</v></p></shape></level>");
-		BoundaryShape shape = new GameObject("Shape").AddComponent<BoundaryShape>();
-		shape.Init(null, new GameObject("Assets").AddComponent<AssetManager>(), new LevelData(doc.DocumentElement.ChildNodes), false);
-		return shape;
+		return TestWorld.Shape(new Vector2(-2, -2), new Vector2(2, -2), new Vector2(2, 2), new Vector2(-2, 2));
 	}
 
 	static float[] Coordinates(ShapePoint[] points)

@@ -9,6 +9,7 @@
 //                                  destroys, a requested scene load.
 //   RunSeconds(s)                  frames for s seconds (stops early once Application.Quit was called).
 //   TouchBegin/TouchMove/TouchEnd(x, y)  one finger in screen pixels; a begin and an end never land on the same frame.
+//   PressKey(key)                  the key is down for the next frame (Input.GetKeyDown).
 //   SetAcceleration(v), SetScreenSize(w, h) (default 720x1280), Pause(bool) (OnApplicationPause to every awake script).
 //   MakePrefab(go)                 marks a tree as a prefab: never active, never found, never woken; fills its null references.
 //                                  Call it inside a builder (or before Start) so the tree's scripts are not woken first.
@@ -39,6 +40,7 @@ namespace UnityEngine
 		public static void TouchBegin(float x, float y) { Input.Queue(0, x, y); }
 		public static void TouchMove(float x, float y) { Input.Queue(1, x, y); }
 		public static void TouchEnd(float x, float y) { Input.Queue(2, x, y); }
+		public static void PressKey(KeyCode key) { Input.PressKey(key); }
 		public static void SetAcceleration(Vector3 acceleration) { Input.acceleration = acceleration; }
 
 		public static void SetScreenSize(int width, int height)

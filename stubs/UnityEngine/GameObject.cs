@@ -24,6 +24,8 @@ namespace UnityEngine
 
 		public Transform transform { get { return ownTransform; } }
 
+		public GameObject gameObject { get { return this; } }
+
 		public int layer { get; set; }
 
 		public string tag
@@ -120,7 +122,7 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
-		void SendMessage(string methodName, object value, SendMessageOptions options)
+		public void SendMessage(string methodName, object value, SendMessageOptions options)
 		{
 			if (!Messages.SendToObject(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");

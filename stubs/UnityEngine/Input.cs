@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.Input (with Touch): one finger and the acceleration, fed by the host.
+// Stands in for UnityEngine.Input (with Touch): one finger, the acceleration and a key press, fed by the host.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -16,6 +16,7 @@ namespace UnityEngine
 
 		static readonly Queue<(Kind kind, Vector2 pos)> events = new Queue<(Kind, Vector2)>();
 		static Touch? touch;
+		static KeyCode? pressedKey, keyDown;
 
 		public static Vector3 acceleration { get; internal set; } = new Vector3(0f, 0f, -1f);
 
@@ -27,11 +28,18 @@ namespace UnityEngine
 			return touch.Value;
 		}
 
+		// True during the one frame after the host pressed the key.
+		public static bool GetKeyDown(KeyCode key) { return keyDown == key; }
+
 		internal static void Queue(int kind, float x, float y) { events.Enqueue(((Kind)kind, new Vector2(x, y))); }
+
+		internal static void PressKey(KeyCode key) { pressedKey = key; }
 
 		// Applies the host's touches for this frame: a touch begins, moves and ends on separate frames.
 		internal static void BeginFrame()
 		{
+			keyDown = pressedKey;
+			pressedKey = null;
 			if (touch.HasValue && touch.Value.phase == TouchPhase.Ended) touch = null;
 			Vector2 start = touch.HasValue ? touch.Value.position : Vector2.zero;
 			Vector2 pos = start;

@@ -25,5 +25,7 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(string methodName) { Coroutines.Stop(this, methodName); }
+
+		public void StopAllCoroutines() { Coroutines.Stop(this, null); }
 	}
 }

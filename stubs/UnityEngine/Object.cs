@@ -39,6 +39,19 @@ namespace UnityEngine
 		public static Object Instantiate(Object original) { return Cloner.Clone(original); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Cloner.Clone(original); }
 
+		// The copy placed at position, turned by rotation.
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
+		{
+			Object copy = Cloner.Clone(original);
+			Transform t = copy is GameObject ? ((GameObject)copy).transform : (copy as Component)?.transform;
+			if (t != null)
+			{
+				t.position = position;
+				t.rotation = rotation;
+			}
+			return copy;
+		}
+
 		public static void Destroy(Object obj) { if (!IsNull(obj)) Engine.ScheduleDestroy(obj); }
 		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) Engine.DestroyNow(obj); }
 
