@@ -1,6 +1,7 @@
 using Xunit;
 
 // The level data and game settings that ship in src/Resources/Data, loaded the way the game loads them.
+[Collection("Engine")]
 public class DataTests
 {
 	static DataManager LoadedDataManager()

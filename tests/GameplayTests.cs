@@ -6,6 +6,7 @@ using miraTo;
 using Xunit;
 
 // Moving things and hazards on the shape, through the game's own classes.
+[Collection("Engine")]
 public class GameplayTests
 {
 	// A 4x4 square around the origin, clockwise as the level data gives shapes.

@@ -7,6 +7,7 @@ using UnityEngine;
 using Xunit;
 
 // The server side of the game (GSManager, the durable queue, server data, the inbox) with the GameSparks stand-in.
+[Collection("Engine")]
 public class ServicesTests
 {
 	static DataManager LoadedDataManager()

@@ -5,6 +5,7 @@ using miraTo;
 using Xunit;
 
 // Slicing the playfield, through BoundaryShape the way GameController calls it.
+[Collection("Engine")]
 public class SlicingTests
 {
 	// A 4x4 square around the origin, anticlockwise.

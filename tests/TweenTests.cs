@@ -2,6 +2,7 @@ using Holoville.HOTween;
 using UnityEngine;
 using Xunit;
 
+[Collection("Engine")]
 public class TweenTests
 {
 	class Target
