@@ -18,12 +18,14 @@ static class Assets
 		// Menu
 		TutorialMapNinjaMode ninjaTutorial = Make.Add<TutorialMapNinjaMode>("Tutorial Ninja Mode");
 		ninjaTutorial.handPrefab = Make.Prefab(Make.Add<TutorialHand>("Tutorial Hand"));
+		ninjaTutorial.handPrefab.AddComponent<Animator>();
 		ninjaTutorial.maskPrefab = Make.Prefab(Make.Add<TutorialMask>("Tutorial Mask"));
 		Add("Tutorial Ninja Mode", Make.Prefab(ninjaTutorial));
 		CollectedEnergyUse energyUse = Make.Add<CollectedEnergyUse>("Collected Energy Use");
 		energyUse.energyIconPrefab = Make.Prefab(Make.Sprite("Energy Icon"));
 		Add("Collected Energy Use", Make.Prefab(energyUse));
-		Plain("Map Point Unlock", "Map Point Current", "Level Mode Unlock Anim");
+		foreach (string name in new[] { "Map Point Unlock", "Map Point Current", "Level Mode Unlock Anim" })
+			Add(name, Make.Prefab(Make.Sprite(name)));
 
 		// Game
 		Add("Electric Pod", Make.Prefab(Make.Add<ElectricPod>("Electric Pod")));
@@ -101,7 +103,15 @@ static class Assets
 		{
 			Boss boss = type == BossType.Time ? Make.Add<BossTime>("Boss " + type) : type == BossType.Smoke ? Make.Add<BossSmoke>("Boss " + type) : Make.Add<Boss>("Boss " + type);
 			boss.gameObject.AddComponent<Animator>();
-			boss.gameObject.AddComponent<BossAnimator>().soundManager = gameSound;
+			BossAnimator animator = boss.gameObject.AddComponent<BossAnimator>();
+			animator.soundManager = gameSound;
+			// a head and an attack face per boss state (0-3), one body, hit face and sound each
+			animator.heads = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+			animator.attacks = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
+			animator.body = new[] { new Sprite() };
+			animator.hits = new[] { new Sprite() };
+			animator.soundHits = new[] { new AudioClip() };
+			animator.soundDefeats = new[] { new AudioClip() };
 			if (boss is BossTime)
 				boss.gameObject.AddComponent<GameSoundPlayer>();
 			if (boss is BossSmoke smoke)

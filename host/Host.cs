@@ -65,7 +65,8 @@ public static class Host
 		return index < words.Length ? float.Parse(words[index], CultureInfo.InvariantCulture) : fallback;
 	}
 
-	// A touch down and up on the last active object of that name: EasyTouch picks it for the tap.
+	// A touch down and up on the last active object of that name ("Parent/Name" for the one under that parent):
+	// EasyTouch picks it for the tap.
 	static void Tap(string name, TextWriter output)
 	{
 		GameObject target = null;
@@ -89,7 +90,9 @@ public static class Host
 	{
 		if (!go.activeInHierarchy)
 			return null;
-		GameObject found = go.name == name ? go : null;
+		int slash = name.LastIndexOf('/');
+		bool match = slash < 0 ? go.name == name : go.name == name.Substring(slash + 1) && go.transform.parent != null && go.transform.parent.name == name.Substring(0, slash);
+		GameObject found = match ? go : null;
 		foreach (Transform child in go.transform)
 			found = FindLast(child.gameObject, name) ?? found;
 		return found;

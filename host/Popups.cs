@@ -18,8 +18,8 @@ static class Popups
 		controller.leaderboardPopupPrefab = Leaderboard();
 		controller.popups = new List<PopupControllerItem>
 		{
-			Item("Booster Buy", PopupType.Medium, Content<BoosterBuyPopupContent>("purchaseButton=Purchase", "standardButton=Purchase_Complete")),
-			Item("Booster Unlock", PopupType.Medium, Content<BoosterUnlockPopupContent>("buttonCollect=Collect")),
+			Item("Booster Buy", PopupType.Medium, BuyIcon(New<BoosterBuyPopupContent>("purchaseButton=Purchase", "standardButton=Purchase_Complete"), "icon")),
+			Item("Booster Unlock", PopupType.Medium, BuyIcon(New<BoosterUnlockPopupContent>("buttonCollect=Collect"), "icon")),
 			Item("Energy Buy", PopupType.Medium, EnergyBuy(New<EnergyBuyPopupContent>("refillButton=EnergyPurchase"))),
 			Item("Energy Buy Big", PopupType.Big, EnergyBuyBig()),
 			Item("Item Buy Info", PopupType.Small, ItemBuyInfo()),
@@ -29,20 +29,20 @@ static class Popups
 			Item("Level Mode Req", PopupType.Medium, Content<LevelModeReqContent>("buttonOk=Ok")),
 			Item("Level Mode Unlocked", PopupType.Medium, Content<LevelModeUnlockedContent>("buttonOk=Ok")),
 			Item("Error", PopupType.Small, Content<ErrorPopupContent>()),
-			Item("Messages", PopupType.Big, Content<MessagesContent>("btnAcceptAll=AcceptAll")),
-			Item("Friend List", PopupType.Big, Content<FriendListContent>("btnSend=Send", "btnSelect=SelectAll")),
+			Item("Messages", PopupType.Big, Messages()),
+			Item("Friend List", PopupType.Big, FriendList()),
 			Item("Roadblock", PopupType.Big, Roadblock()),
 			Item("Settings", PopupType.Big, Settings()),
-			Item("App Update", PopupType.Medium, Content<AppUpdatePopupContent>("updateButton=Update", "cancelButton=Cancel")),
+			Item("App Update", PopupType.Medium, AppUpdate()),
 			Item("Facebook Connect", PopupType.Medium, Content<FacebookConnectContent>()),
 			Item("Text Info", PopupType.Small, Content<TextInfoPopupContent>("button=Ok")),
 			Item("User Data Save Failed", PopupType.Small, Content<UserDataSaveFailedPopupContent>("button=Ok")),
-			Item("Friend Invite", PopupType.Medium, Content<FriendInviteContent>()),
-			Item("Reward Collect", PopupType.Medium, Content<FriendInviteRewardContent>()),
-			Item("About", PopupType.Big, Content<AboutContent>()),
+			Item("Friend Invite", PopupType.Medium, Content<FriendInviteContent>("inviteButton=Invite", "collectButton=Collect")),
+			Item("Reward Collect", PopupType.Medium, BuyIcon(New<FriendInviteRewardContent>("buttonCollect=Collect"), "rewardIcon")),
+			Item("About", PopupType.Big, About()),
 			Item("News", PopupType.Big, Content<NewsContent>()),
-			Item("Collect Reward", PopupType.Medium, Content<CollectRewardContent>("buttonCollect=Collect")),
-			Item("Store", PopupType.FullScreen, Content<StoreContent>()),
+			Item("Collect Reward", PopupType.Medium, BuyIcon(New<CollectRewardContent>("buttonCollect=Collect"), "rewardIcon")),
+			Item("Store", PopupType.FullScreen, Store()),
 		};
 		if (gameController != null)
 		{
@@ -83,7 +83,57 @@ static class Popups
 		LeaderboardPopup leaderboard = Make.Add<LeaderboardPopup>("Leaderboard");
 		Make.Buttons(leaderboard, "btnFacebook=Facebook");
 		leaderboard.leaderboardItemPrefab = Make.Prefab(Make.Add<LeaderboardItem>("Leaderboard Item"));
+		leaderboard.scroller = Scroller(leaderboard);
 		return Make.Prefab(leaderboard);
+	}
+
+	// A scroller with its mask (a sprite, whose bounds it reads) and the content it moves.
+	static Scroller Scroller(Component owner)
+	{
+		Scroller scroller = Make.Add<Scroller>("Scroller", owner);
+		scroller.mask = Make.Sprite("Mask", scroller).transform;
+		scroller.content = Make.Obj("Scroll Content", scroller).transform;
+		return scroller;
+	}
+
+	// The store: its coins tab (a hard coin pack is bought with "BuyCoins", a soft one with "Purchase") and offers tab.
+	static GameObject Store()
+	{
+		StoreContent store = New<StoreContent>("coinsTabButton=Coins", "offersTabButton=Offers");
+		store.coinContent = Make.Add<StoreCoinContent>("Coins Tab", store);
+		StoreCoinItem coinItem = Make.Add<StoreCoinItem>("Coin Item");
+		Make.Buttons(coinItem, "purchaseButton=Purchase", "standardButton=BuyCoins");
+		store.coinContent.itemPrefab = Make.Prefab(coinItem);
+		store.offerContent = Make.Add<StoreOfferContent>("Offers Tab", store);
+		StoreOfferItem offerItem = Make.Add<StoreOfferItem>("Offer Item");
+		Make.Buttons(offerItem, "buyButton=Buy");
+		store.offerContent.itemPrefab = Make.Prefab(offerItem);
+		return Make.Prefab(store);
+	}
+
+	static GameObject About()
+	{
+		AboutContent content = New<AboutContent>();
+		content.scroller = Scroller(content);
+		return Make.Prefab(content);
+	}
+
+	static GameObject Messages()
+	{
+		MessagesContent content = New<MessagesContent>("btnAcceptAll=AcceptAll");
+		content.scroller = Scroller(content);
+		content.scrollContent = content.scroller.content;
+		content.messageItemPrefab = Make.PrefabOf<MessagesContentItem>("Message Item");
+		return Make.Prefab(content);
+	}
+
+	static GameObject FriendList()
+	{
+		FriendListContent content = New<FriendListContent>("btnSend=Send", "btnSelect=SelectAll");
+		content.scroller = Scroller(content);
+		content.scrollContent = content.scroller.content;
+		content.friendItemPrefab = Make.PrefabOf<FriendListContentItem>("Friend Item");
+		return Make.Prefab(content);
 	}
 
 	// A content prefab: T at the root and its buttons, "field=Name".
@@ -106,26 +156,52 @@ static class Popups
 		content.gameController = gameController;
 		content.percentShowcase = Make.Add<TargetPercentShowcase>("Percent Showcase", content);
 		content.percentShowcase.ribbon = Make.Sprite("Ribbon", content.percentShowcase).transform;
-		content.percentShowcase.glowBar = Make.Sprite("Glow Bar", content.percentShowcase).gameObject;
+		// the target and glow bars are meshes the showcase builds
+		content.percentShowcase.targetBar = Make.Add<MeshFilter>("Target Bar", content.percentShowcase).gameObject;
+		content.percentShowcase.glowBar = Make.Add<MeshFilter>("Glow Bar", content.percentShowcase).gameObject;
+		content.percentShowcase.glowBar.AddComponent<MeshRenderer>();
 		return Make.Prefab(content);
 	}
 
 	static GameObject EnergyBuyBig()
 	{
-		return EnergyBuy(New<EnergyBuyBigPopupContent>("refillButton=EnergyPurchase", "refillOffButton=EnergyPurchaseOff",
-			"friendButton=RequestEnergy", "friendOffButton=RequestEnergyOff", "watchButton=Watch", "watchOffButton=WatchOff", "infiniteButton=InfiniteEnergy"));
+		EnergyBuyBigPopupContent content = New<EnergyBuyBigPopupContent>("refillButton=EnergyPurchase", "refillOffButton=EnergyPurchaseOff",
+			"friendButton=RequestEnergy", "friendOffButton=RequestEnergyOff", "watchButton=Watch", "watchOffButton=WatchOff", "infiniteButton=InfiniteEnergy");
+		// the infinite energy offer's row, shown only while such an offer runs
+		content.infiniteEnergyContainer = Make.Obj("Infinite Energy", content).transform;
+		content.infiniteLabel = Make.Add<TMPro.TextMeshPro>("infiniteLabel", content.infiniteEnergyContainer);
+		content.infiniteButton.transform.SetParent(content.infiniteEnergyContainer, false);
+		return EnergyBuy(content);
 	}
 
 	static GameObject EnergyBuy(EnergyBuyBasePopupContent content)
 	{
 		content.energyIcon = Make.Sprite("Energy Icon", content).gameObject;
 		content.purchaseAnimPrefab = Make.Prefab(Make.Sprite("Energy Purchase Anim"));
+		content.gameObject.AddComponent<Animator>();
+		return Make.Prefab(content);
+	}
+
+	// The Cancel button is hidden: the content shows it for a recommended update only.
+	static GameObject AppUpdate()
+	{
+		AppUpdatePopupContent content = New<AppUpdatePopupContent>("updateButton=Update", "cancelButton=Cancel");
+		content.cancelButton.gameObject.SetActive(false);
 		return Make.Prefab(content);
 	}
 
 	static GameObject ItemBuyInfo()
 	{
 		ItemBuyInfoPopupContent content = New<ItemBuyInfoPopupContent>("continueButton=Continue");
+		return BuyIcon(content, "icon");
+	}
+
+	// The content's item icon, whose badge is a sprite.
+	static GameObject BuyIcon(PopupContent content, string field)
+	{
+		ItemBuyPopupIcon icon = Make.Add<ItemBuyPopupIcon>(field, content);
+		icon.badge = Make.Sprite("badge", icon).gameObject;
+		Make.Set(content, field, icon);
 		return Make.Prefab(content);
 	}
 
@@ -158,6 +234,7 @@ static class Popups
 	{
 		RoadblockContent content = New<RoadblockContent>("purchaseButton=Purchase", "purchaseOffButton=PurchaseOff", "purchaseUnlockedButton=Unlock",
 			"friendsAskButton=AskFriends", "friendsAskOffButton=AskFriendsOff", "friendsUnlockedButton=Unlocked");
+		content.purchaseOffButton.gameObject.SetActive(false);
 		Make.Children(content, "avatars", 3);
 		content.starIcon = Make.Sprite("Star Icon", content).transform;
 		return Make.Prefab(content);
@@ -168,6 +245,22 @@ static class Popups
 		SettingsPopupContent content = New<SettingsPopupContent>("buttonSound=Sound", "buttonMusic=Music", "buttonQuality=Quality",
 			"buttonBatterySaveMode=BatterySave", "buttonLangugage=Language", "buttonAchievements=Achievements", "buttonRestore=Restore",
 			"buttonInfo=Info", "buttonContact=Contact", "buttonNotification=Notifications", "buttonAbout=About", "buttonFacebook=Facebook", "buttonBack=Back");
+		// the main page and the info page (Back returns), each button in the container the code hides or moves
+		content.mainSettigns = Make.Obj("Main Settings", content);
+		content.infoSettings = Make.Obj("Info Settings", content);
+		foreach (string pair in new[] { "sound=buttonSound", "music=buttonMusic", "quality=buttonQuality", "batterySave=buttonBatterySaveMode",
+			"language=buttonLangugage", "achievement=buttonAchievements", "restore=buttonRestore", "info=buttonInfo",
+			"contact=buttonContact", "notification=buttonNotification", "about=buttonAbout" })
+		{
+			string[] names = pair.Split('=');
+			bool info = names[0] == "contact" || names[0] == "notification" || names[0] == "about";
+			Transform container = Make.Obj(names[0] + "ButtonContainer", (info ? content.infoSettings : content.mainSettigns).transform).transform;
+			Make.Set(content, names[0] + "ButtonContainer", container);
+			((Component)typeof(SettingsPopupContent).GetField(names[1]).GetValue(content)).transform.SetParent(container, false);
+		}
+		content.buttonBack.transform.SetParent(content.infoSettings.transform, false);
+		content.buttonQuality.items = new List<string> { "Low", "Medium", "High" };
+		content.buttonLangugage.items = new List<string> { "en", "ar" };
 		return Make.Prefab(content);
 	}
 }

@@ -60,6 +60,8 @@ static class ScenesGame
 		combo.gameObject.AddComponent<Animator>();
 		StarBar starBar = Make.Add<StarBar>("Star Bar", game.hudContainer);
 		Make.Children(starBar, "stars", 3);
+		// An event level's background: a mesh that shows the level_bg texture of the event's asset bundle.
+		Resources.RegisterPrefab("Bg/Game_Bg_Event", Make.Add<MeshRenderer>("Game_Bg_Event").gameObject);
 		Popups.Build(null, game);
 		Make.Done();
 	}
@@ -84,9 +86,12 @@ static class ScenesGame
 			BoosterButton button = Make.Button<BoosterButton>("Booster " + i, board);
 			button.transform.localPosition = new Vector3(0f, BoardY, 0f);
 			button.gameBoard = board;
+			button.useSpecificalMethod = true;
+			button.downMethodName = "OnBoosterButtonDown";
+			button.upMethodName = "OnBoosterButtonUp";
 			button.icon = Make.Sprite("Icon", button).transform;
 			button.progress = Make.CircleMesh("Progress", button);
-			button.unlockAnimPrefab = Make.Prefab(Make.Obj("Booster Unlock Anim").transform);
+			button.unlockAnimPrefab = Make.Prefab(Make.Sprite("Booster Unlock Anim"));
 			foreach (BoosterType type in Enum.GetValues(typeof(BoosterType)))
 				button.sprites.Add(new miraTo.BoosterButtonSprite { boosterType = type, activeSprite = new Sprite { name = type + " On" }, passiveSprite = new Sprite { name = type + " Off" } });
 			board.boosterButtons.Add(button);

@@ -16,7 +16,9 @@ static class ScenesMenu
 		Make.Add<NewsManager>("NewsManager");
 
 		MenuController menu = Make.Add<MenuController>("MenuController");
-		menu.waitIndicatorPrefab = Make.Prefab(Make.Add<WaitIndicator>("Wait Indicator"));
+		WaitIndicator wait = Make.Add<WaitIndicator>("Wait Indicator");
+		wait.background = Make.Sprite("Background", wait).transform;
+		menu.waitIndicatorPrefab = Make.Prefab(wait);
 		menu.dashboard = Dashboard(menu);
 		menu.mainMenu = MainMenu(menu);
 		menu.mapMenu = MapMenu(menu, assets);
@@ -73,7 +75,9 @@ static class ScenesMenu
 		{
 			MapRoadblock block = Make.Button<MapRoadblock>(roadblock.Key, map);
 			block.roadblockId = roadblock.Key;
-			block.levelStarIcon = Make.Sprite("Star Icon", block).transform;
+			block.levelStarContainer = Make.Obj("Stars", block).transform;
+			block.levelStarIcon = Make.Sprite("Star Icon", block.levelStarContainer).transform;
+			block.levelStarLabel = Make.Add<TMPro.TextMeshPro>("levelStarLabel", block.levelStarContainer);
 			block.transform.localPosition = new Vector3(0f, PointY(roadblock.Value) + 0.8f, 0f);
 		}
 		return map;
@@ -85,6 +89,9 @@ static class ScenesMenu
 		MapPoint point = Make.Button<MapPoint>("Level " + level, container);
 		Make.Set(point, "_level", level);
 		Make.Children(point, "stars", 3);
+		foreach (GameObject star in point.stars)
+			star.SetActive(false);
+		point.bossHeadRenderer.gameObject.SetActive(false);
 		point.transform.localPosition = new Vector3(level % 2 == 0 ? 1f : -1f, PointY(level), 0f);
 		return container == null ? Make.Prefab(point) : point.gameObject;
 	}

@@ -1141,16 +1141,16 @@ public class UserData {
 
 	/// <summary>
 	/// The maximum is dataManager.defaultEnergySlotCount plus count, and that one value is passed
-	/// as maxAmount, maxAutoFillCount and both cost counts. The energy count is then set to the new
-	/// maximum with fill start 0. Example: a default of 5 with 2 extra slots gives 7 for all four
-	/// settings and an energy count of 7.
+	/// as maxAmount, maxAutoFillCount and both cost counts. An energy count above the new maximum is
+	/// then lowered to it with fill start 0. Example: a default of 5 with 2 extra slots gives 7 for
+	/// all four settings, and an energy count of 9 becomes 7.
 	/// </summary>
 	private void UpdateEnergyExtraSlotCount(int count, bool silence, bool save = true) {
 		int newMaxAmount = dataManager.defaultEnergySlotCount + count;
 		
 		SetInGameItemSettings(_energyItem, newMaxAmount, newMaxAmount, newMaxAmount, newMaxAmount, silence, save);
 		
-		if (_energyItem.count != newMaxAmount) {
+		if (_energyItem.count > newMaxAmount) {
 			_energyItem._Change(newMaxAmount, 0, false);
 		}
 	}

@@ -1,0 +1,157 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
+using Xunit;
+
+// Jobs 7-13 (main menu, map, level modes, roadblocks, rewards, dashboard, map-start popups), run from the start with the host.
+public class JobsMapTests
+{
+	const string Friends = "\"ListGameFriendsRequest\":{\"friends\":[{\"id\":\"p201\",\"displayName\":\"Bob\",\"externalIds\":{\"FB\":\"fb201\"}},"
+		+ "{\"id\":\"p202\",\"displayName\":\"Cid\",\"externalIds\":{\"FB\":\"fb202\"}},{\"id\":\"p203\",\"displayName\":\"Dee\",\"externalIds\":{\"FB\":\"fb203\"}}]}";
+
+	// A save folder of player1 with Casual levels 1..stars.Length finished at those stars, as a run would leave it (with its checksum).
+	static string Save(int[] stars, int hardCoins = 0, string playerStatus = "", int justUnlocked = 0, int launches = 1)
+	{
+		string data = HostRun.NewDataPath();
+		Directory.CreateDirectory(data);
+		string items = string.Concat(new[] { "Energy,5", "ExtraEnergySlot,0", "SaveMe,0", "RoadblockPassCasual,0", "RoadblockPassNinja,0", "Bomb,2", "Shield,2", "ExtraBamboo,1" }
+			.Select(i => "<Item key=\"" + i.Split(',')[0] + "\"><count>" + i.Split(',')[1] + "</count><fillStartTime>0</fillStartTime></Item>"));
+		string xml = "<UserData><Player><PlayerId>player1</PlayerId><DisplayName>guest</DisplayName><UserName>u1</UserName><Password>p1</Password>"
+			+ "<LastPlayedVersion>1.2.0</LastPlayedVersion><DidRegisterUserName>1</DidRegisterUserName></Player><PlayerStatus>" + playerStatus + "</PlayerStatus>"
+			+ "<Resources><SoftCoin>100</SoftCoin><HardCoin>" + hardCoins + "</HardCoin></Resources><InGameItems>" + items + "</InGameItems>"
+			+ "<Roadblocks><Unlocked><Casual /><Ninja /></Unlocked><FriendPass><Casual /><Ninja /></FriendPass></Roadblocks><CompletedTutorials><Slash /></CompletedTutorials>"
+			+ "<LevelsStatus><LastFinishedLevels><Casual>" + stars.Length + "</Casual></LastFinishedLevels><IsCurrentLevelJustUnlocked><Casual>" + justUnlocked
+			+ "</Casual></IsCurrentLevelJustUnlocked></LevelsStatus><LevelsProgress><Casual>"
+			+ string.Concat(stars.Select(s => "<Level><stars>" + s + "</stars><score>10000</score></Level>")) + "</Casual></LevelsProgress></UserData>";
+		File.WriteAllText(Path.Combine(data, "UserData_player1"), xml);
+		string checksum = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(xml))).ToLowerInvariant();
+		File.WriteAllText(Path.Combine(data, "PlayerPrefs.json"), "{\"GameLaunchCount\":\"" + launches + "\",\"CurrentPlayerId\":\"player1\",\"UserData_player1_CheckSum\":\"" + checksum + "\"}");
+		return data;
+	}
+
+	// A server answers file with the registration, the handshake's script data and more entries.
+	static string Answers(string handshake = "", string more = "")
+	{
+		string path = HostRun.NewDataPath() + ".json";
+		File.WriteAllText(path, "{\"RegistrationRequest\":{\"userId\":\"player1\"},\"AuthenticationRequest\":{\"userId\":\"player1\"},"
+			+ "\"HandShake\":{\"scriptData\":{\"playerId\":\"player1\"" + handshake + "}}" + more + "}");
+		return path;
+	}
+
+	static string FacebookUser()
+	{
+		string path = HostRun.NewDataPath() + "-fb.json";
+		File.WriteAllText(path, "{\"id\":\"fb100\",\"token\":\"tok\",\"name\":\"Ann\",\"email\":\"ann@example.com\"}");
+		return path;
+	}
+
+	static string Saved(string data)
+	{
+		return File.ReadAllText(Path.Combine(data, "UserData_player1"));
+	}
+
+	[Fact]
+	public void MainMenuConnectsFacebookHidesItsButtonAndBackQuits()
+	{
+		string output = HostRun.Run("wait 3\ntap Facebook\nwait 2\nscreen\nback\nscreen\n", null, "FACEBOOK_USER", FacebookUser());
+
+		Assert.Contains("GameAnalytics Design: Social:Facebook:Connect:Home", output);
+		Assert.Contains("[server] FacebookConnectRequest {\"accessToken\":\"tok\"", output);
+		Assert.Contains("\n  MainMenu\n    Play\n", output);
+		Assert.DoesNotContain("\n    Facebook\n", output.Substring(output.IndexOf("> screen", StringComparison.Ordinal)));
+		Assert.EndsWith("> back\n", output.Replace("\r", ""));
+	}
+
+	[Fact]
+	public void MapShowsStarsCurrentLevelAndUnlockThenLevelPointOpensLevelStartAndHomeGoesBack()
+	{
+		string output = HostRun.Run("wait 3\ntap Play\nwait 3\nscreen\ntap Level 3\nwait 1\nscreen\ntap Close\nwait 1\ntap Home\nwait 1\nscreen\n",
+			Save(new[] { 3, 1 }, justUnlocked: 1));
+
+		string map = output.Substring(output.IndexOf("> screen", StringComparison.Ordinal));
+		Assert.Contains("Level 1\n          stars 1\n          stars 2\n          stars 3\n          label: 1\n        Level 2\n          stars 3\n          label: 2\n"
+			+ "        Level 3\n          label: 3\n          Map Point Current(Clone)\n", map);
+		Assert.Contains("\nMap Point Unlock(Clone)\n", map);
+		Assert.Contains("UI:LevelStart:Casual_Level0003:Open:ByUser", output);
+		Assert.Contains("GameAnalytics Design: UI:Map:Home", output);
+		Assert.Contains("\n  MainMenu\n    Play\n", HostRun.LastScreen(output));
+	}
+
+	[Fact]
+	public void NinjaTabOpensItsRequirementPopupUntilLevelFiveThenItsTutorialAndMap()
+	{
+		string locked = HostRun.LastScreen(HostRun.Run("wait 3\ntap Play\nwait 3\ntap LevelMode\nwait 1\nscreen\n"));
+		Assert.Contains("Reach level 5 to unlock Ninja Mode.", locked);
+
+		string data = Save(new[] { 2, 2, 2, 2, 2 });
+		string output = HostRun.Run("wait 3\ntap Play\nwait 3\ntap Ok\nwait 2\nscreen\ntap LevelMode\nwait 2\n", data);
+		Assert.Contains("\nTutorial Ninja Mode(Clone)\n  Tutorial Hand(Clone)\n", output);
+		Assert.Contains("Tutorial:NinjaMode:Start", output);
+		Assert.Contains("Tutorial:NinjaMode:Complete", output);
+		Assert.Contains("UI:Map:Main:LevelMode:Ninja", output);
+		Assert.Contains("<IsNinjaLevelsTutorialShowed>1</IsNinjaLevelsTutorialShowed>", Saved(data));
+	}
+
+	[Fact]
+	public void RoadblockPassIsBoughtWithHardCoinsElseTheStoreOpens()
+	{
+		const string tutorialShown = "<IsNinjaLevelsTutorialShowed>1</IsNinjaLevelsTutorialShowed>";
+		const string input = "wait 3\ntap Play\nwait 3\ntap Roadblock1\nwait 1\nscreen\ntap Purchase\nwait 3\n";
+		string answers = Answers("", ",\"BuyRoadBlockPassH\":{\"scriptData\":{\"playerId\":\"player1\",\"hardCoins\":30,\"RoadBlocksUnlocked\":{\"C_Roadblock1\":true}}}");
+		string data = Save(Enumerable.Repeat(1, 10).ToArray(), 50, tutorialShown);
+		string output = HostRun.Run(input, data, "GAMESPARKS_ANSWERS", answers);
+
+		Assert.Contains("starDescLabel: Collect 10 more stars to pass.", output);
+		Assert.Contains("[server] LogEventRequest BuyRoadBlockPassH {\"DataVersion\":\"V1\",\"RoadBlockID\":\"C_Roadblock1\",\"HCost\":20}", output);
+		Assert.Contains("<Unlocked><Casual><Roadblock1 /></Casual>", Saved(data));
+		Assert.Contains("<HardCoin>30</HardCoin>", Saved(data));
+
+		string poor = HostRun.Run(input, Save(Enumerable.Repeat(1, 10).ToArray(), 5, tutorialShown));
+		Assert.Contains("Purchase:CoinStore:Open:RoadblockPopup", poor);
+		Assert.DoesNotContain("BuyRoadBlockPassH", poor);
+	}
+
+	[Fact]
+	public void FacebookConnectAndThreeFriendsPlayingGiveTheirRewards()
+	{
+		string data = HostRun.NewDataPath();
+		string output = HostRun.Run("wait 3\ntap Facebook\nwait 2\ntap Play\nwait 3\ntap FriendInvite\nwait 1\ntap Collect\nwait 1\ntap Collect\nwait 2\n", data,
+			"FACEBOOK_USER", FacebookUser(), "GAMESPARKS_ANSWERS", Answers("", "," + Friends));
+
+		Assert.Contains("[server] LogEventRequest ProcessGift {\"GiftCodePrefix\":\"facebook_connect\",\"GiftCodeParameter\":0,\"HGain\":10", output);
+		Assert.Contains("[server] LogEventRequest ProcessGift {\"GiftCodePrefix\":\"facebook_friends\",\"GiftCodeParameter\":0,\"HGain\":0,\"SGain\":500", output);
+		Assert.Contains("<HardCoin>10</HardCoin><SoftCoin>500</SoftCoin>", Saved(data));
+		Assert.Contains("<Collected><facebook_connect /><facebook_friends /></Collected>", Saved(data));
+	}
+
+	[Fact]
+	public void DashboardShowsEnergyAndCoinsAndItsButtonsOpenEnergyAndStorePopups()
+	{
+		string output = HostRun.Run("wait 3\ntap Play\nwait 3\nscreen\ntap Energy/Plus\nwait 1\nscreen\ntap Close\nwait 1\ntap Soft Coin/Plus\nwait 1\ntap Close\nwait 1\ntap Store\nwait 1\n",
+			Save(new[] { 3 }, 7));
+
+		Assert.Contains("Energy\n        Plus\n        icon\n        contenLabel: 5/5\n", output);
+		Assert.Contains("Soft Coin\n        Plus\n        icon\n        contenLabel: 100\n", output);
+		Assert.Contains("Hard Coin\n        Plus\n        icon\n        contenLabel: 7\n", output);
+		Assert.Contains("\nPopup - Energy Buy Big\n", output);
+		Assert.Equal(2, output.Split("[server] LogEventRequest StoreOpened {\"Reason\":\"Dashboard\"}").Length - 1);
+	}
+
+	[Fact]
+	public void MapStartShowsNewsAndSpecialOfferButtonOrWelcomeSocialPopup()
+	{
+		string news = ",\"SessionData\":{\"news\":[{\"newsId\":3,\"title\":\"Spring event\",\"text\":\"New levels are here!\",\"buttonText\":\"OK\"}]}"
+			+ ",\"specialOffers\":{\"InfiniteEnergyPack\":{\"name\":\"InfiniteEnergyPack\",\"offerId\":1,\"duration\":3600}}";
+		string screen = HostRun.LastScreen(HostRun.Run("wait 3\ntap Play\nwait 3\nscreen\n", null, "GAMESPARKS_ANSWERS", Answers(news)));
+		Assert.Contains("descLabel: New levels are here!", screen);
+		Assert.Contains("label: Spring event", screen);
+		Assert.Contains("StoreOfferPack\n      timerLabel: 00:59:5", screen);
+
+		string social = HostRun.Run("wait 3\ntap Facebook\nwait 2\ntap Play\nwait 2\nscreen\n", Save(new[] { 3 }, launches: 3),
+			"FACEBOOK_USER", FacebookUser(), "GAMESPARKS_ANSWERS", Answers("", "," + Friends));
+		Assert.Contains("Social:SendEnergy:Open:Game", social);
+		Assert.Contains("labelTitle: Send energy to your friends.", HostRun.LastScreen(social));
+	}
+}
