@@ -39,6 +39,8 @@ static class Assets
 		Add("Ice Block", Make.Prefab(Make.Add<PowerUpIceBlock>("Ice Block")));
 		Clouds clouds = Make.Add<Clouds>("Clouds");
 		clouds.clouds = new List<Cloud> { Make.Sprite("Cloud 1", clouds).gameObject.AddComponent<Cloud>(), Make.Sprite("Cloud 2", clouds).gameObject.AddComponent<Cloud>() };
+		foreach (Cloud cloud in clouds.clouds)
+			cloud.enabled = false; // a cloud moves once Move enables it
 		Add("Clouds", Make.Prefab(clouds));
 		Add("Dragon Breath Wind", Make.Prefab(Make.Add<DragonBreathWind>("Dragon Breath Wind")));
 		Add("Level Complete Anim", Make.Prefab(Make.Add<LevelCompleteAnimation>("Level Complete Anim")));

@@ -45,7 +45,9 @@ static class ScenesMenu
 
 		EventMap eventMap = Make.Add<EventMap>("Event Map");
 		Make.Set(eventMap, "mapPointPrefab", Point(null, 0));
-		Make.Set(eventMap, "mapChestPrefab", Make.Prefab(Make.Button<MapChest>("Chest", null)));
+		GameObject chest = Make.Prefab(Make.Button<MapChest>("Chest", null));
+		Make.Set(eventMap, "mapChestPrefab", chest);
+		eventMap.timedChestPrefab = mapMenu.mainMap.timedChestPrefab = chest;
 		mapMenu.eventMapPrefab = Make.Prefab(eventMap);
 
 		LevelModeButtonController modes = Make.Add<LevelModeButtonController>("Level Mode Buttons", mapMenu);

@@ -32,6 +32,7 @@ public class Map : MonoBehaviour
 
 	private List<MapPiece> mapPieces = new List<MapPiece>();
 	private List<MapRoadblock> roadblocks = new List<MapRoadblock>();
+	private List<MapChest> timedChests = new List<MapChest>();
 	private float minY;
 	private float maxY;
 
@@ -52,6 +53,7 @@ public class Map : MonoBehaviour
 	[Header("Linked Objects")]
 	public Transform pointContainer;
 	public MapPlayerAvatar playerAvatar;
+	public GameObject timedChestPrefab;
 
 	[Header("Map Pieces")]
 	public List<MapPieceItem> mapPieceItems = new List<MapPieceItem>();
@@ -140,6 +142,7 @@ public class Map : MonoBehaviour
 		foreach (MapRoadblock roadblock in roadblocks)
 			roadblock.InitRoadblock(_levelSetName, _levelMode);
 
+		UpdateTimedChests();
 		UpdateMapObjects();
 		SetDarknessMode(false);
 
@@ -162,6 +165,7 @@ public class Map : MonoBehaviour
 		foreach (MapRoadblock roadblock in roadblocks)
 			roadblock.InitRoadblock(_levelSetName, _levelMode);
 
+		UpdateTimedChests();
 		UpdateMapObjects();
 		SetDarknessMode(true);
 
@@ -206,6 +210,43 @@ public class Map : MonoBehaviour
 
 		UpdatePlayerAvatar(currentLevel);
 		UpdateButtons();
+	}
+
+	// Brings the timed rewards up to the progress and shows a chest for each one running or unlocked in
+	// this level mode, at its level's point; a reward just triggered starts running as its chest shows.
+	// It opens with its level: the chest stands after the level before.
+	private void UpdateTimedChests()
+	{
+		foreach (MapChest chest in timedChests)
+		{
+			chests.Remove(chest);
+			Destroy(chest.gameObject);
+		}
+		timedChests.Clear();
+
+		RewardManager rewardManager = dataManager.rewardManager;
+		rewardManager.UpdateTimedLevelRewards(_levelSetName, _levelMode, dataManager.GetLastFinishedLevel(_levelSetName, _levelMode),
+			dataManager.GetCurrentLevel(_levelSetName, _levelMode), dataManager.GetTotalLevelCount(_levelSetName));
+
+		foreach (TimedRewardStatusData status in rewardManager.timedRewardsStatus)
+		{
+			TimedRewardData reward = rewardManager.FindRawTimedLevelRewardData(_levelSetName, status.id);
+			if (reward == null || reward.levelMode != _levelMode)
+				continue;
+
+			if (status.status == TimedRewardStatusData.TimedRewardStatus.NotSetted)
+				rewardManager.ChangeTimedRewardStatus(status.id, TimedRewardStatusData.TimedRewardStatus.Running, Ixtefen.Utils.GetGMTInSeconds());
+
+			if (status.status == TimedRewardStatusData.TimedRewardStatus.Running || status.status == TimedRewardStatusData.TimedRewardStatus.Unlocked)
+			{
+				MapChest chest = Instantiate(timedChestPrefab).GetComponent<MapChest>();
+				chest.transform.parent = pointContainer;
+				chest.transform.localPosition = GetPoint(reward.level).transform.localPosition + new Vector3(0.8f, 0f, 0f);
+				chest.Init(this, reward.id, reward.level - 1);
+				timedChests.Add(chest);
+				chests.Add(chest);
+			}
+		}
 	}
 
 	// A level is playable when no roadblock before it is still locked (or still to be played).

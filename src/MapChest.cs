@@ -1,7 +1,7 @@
 /*
- * A reward chest on an event map, standing after a level. It is locked until that level is
- * finished, can then be tapped to open the Collect Reward popup for its level reward, and stays
- * open once collected. The map decides when it shows unlocked (it plays the unlock once).
+ * A reward chest on an event map, standing after a level (or a timed reward's chest on a map). It is
+ * locked until that level is finished, can then be tapped to open the Collect Reward popup for its
+ * level reward or timed level reward, and stays open once collected. The map decides when it shows unlocked (it plays the unlock once).
  */
 using UnityEngine;
 
@@ -66,7 +66,7 @@ public class MapChest : Button
 		if (!byTouch || !isUnlocked || isCollected)
 			return;
 
-		RewardData reward = DataManager.Instance.rewardManager.GetLevelReward(rewardId);
+		RewardData reward = DataManager.Instance.rewardManager.GetLevelReward(rewardId) ?? DataManager.Instance.rewardManager.GetTimedLevelReward(rewardId);
 		if (reward == null)
 			return;
 

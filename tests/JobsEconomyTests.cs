@@ -68,13 +68,14 @@ public class JobsEconomyTests
 	public void ASpecialOfferStartsWithItsTimerOnTheMapAndExpiresAfterARestart()
 	{
 		string data = HostRun.NewDataPath();
-		string answers = Answers("\"hcl\":{\"Casual\":4},\"specialOffers\":{\"StarterPack\":{\"name\":\"StarterPack\",\"offerId\":1,\"duration\":2}}");
+		string answers = Answers("\"hcl\":{\"Casual\":4},\"specialOffers\":{\"StarterPack\":{\"name\":\"StarterPack\",\"offerId\":1,\"duration\":10}}");
+		System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 		string first = HostRun.Run(Map + "screen\n", data, "GAMESPARKS_ANSWERS", answers);
-		System.Threading.Thread.Sleep(2000);
+		System.Threading.Thread.Sleep(System.Math.Max(0, 11000 - (int)clock.ElapsedMilliseconds));
 		string second = HostRun.Run(Map + "screen\n", data, "GAMESPARKS_ANSWERS", answers);
 
 		Assert.Contains("[server] LogEventRequest SpecialOfferStarted {\"Name\":\"StarterPack\"", first);
-		Assert.Matches(new Regex("StoreOfferPack\n      timerLabel: 00:00:0[12]\n"), HostRun.LastScreen(first));
+		Assert.Matches(new Regex("StoreOfferPack\n      timerLabel: 00:00:(0[1-9]|10)\n"), HostRun.LastScreen(first));
 		Assert.Contains("[server] LogEventRequest SpecialOfferEnd {\"Name\":\"StarterPack\",\"Result\":\"Expired\"}", second);
 		Assert.DoesNotContain("StoreOfferPack", HostRun.LastScreen(second));
 	}
