@@ -123,6 +123,8 @@ static class Assets
 				attack.gameObject.AddComponent<ParticleDestroyer>();
 				BossSmokeBomb bomb = Make.Add<BossSmokeBomb>("Smoke Bomb");
 				bomb.gameObject.AddComponent<GameSoundPlayer>();
+				bomb.gameObject.AddComponent<ParticleSystem>();
+				bomb.gameObject.AddComponent<ParticleDestroyer>();
 				attack.smokePrefab = Make.Prefab(bomb);
 				smoke.smokeAttackPrefab = Make.Prefab(attack);
 			}

@@ -193,16 +193,7 @@ public class BaseObstacle : MoveableObject
 	public void Kick(Vector3 force, Vector3 torque)
 	{
 		Detach();
-		transform.parent = null;
-		Rigidbody rigid = GetComponent<Rigidbody>();
-		if (rigid == null)
-		{
-			rigid = gameObject.AddComponent<Rigidbody>();
-		}
-		rigid.AddForce(force, ForceMode.Impulse);
-		rigid.AddTorque(torque, ForceMode.Impulse);
-		gameObject.AddComponent<Remover>().model = _shape.shape;
-		enabled = false;
+		KickOff(force, torque, _shape.shape);
 	}
 
 	public void Detach()

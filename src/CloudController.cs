@@ -54,6 +54,7 @@ public class CloudController : MonoBehaviour {
 	#region overriden loop methods
 	private void Start () {
 		cloudSettings = DataManager.Instance.cloudSettings;
+		_boundaryShape = _gameController.boundaryShape;	// the level's shape is made after Init was called
 
 		cam = GameController.cameraPerspective;
 

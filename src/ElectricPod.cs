@@ -97,16 +97,9 @@ public class ElectricPod : MoveableObject
 				}
 			}
 		}
-		electricityTime -= delta;
-		if (electricityTime <= 0f)
+		if (UpdateOnOffTimer(ref electricityOn, ref electricityTime, delta, durationOn, durationOff))
 		{
-			float next = electricityOn ? durationOff : durationOn;
-			if (next > 0f)
-			{
-				electricityOn = !electricityOn;
-				electricityTime += next;
-				ShowElectricity(electricityOn);
-			}
+			ShowElectricity(electricityOn);
 		}
 		UpdateElectricityLine();
 	}
@@ -138,17 +131,7 @@ public class ElectricPod : MoveableObject
 	public void Kick(Vector3 force, Vector3 torque)
 	{
 		Detach();
-		transform.parent = null;
-		Rigidbody rigid = GetComponent<Rigidbody>();
-		if (rigid == null)
-		{
-			rigid = gameObject.AddComponent<Rigidbody>();
-		}
-		rigid.AddForce(force, ForceMode.Impulse);
-		rigid.AddTorque(torque, ForceMode.Impulse);
-		Remover remover = gameObject.AddComponent<Remover>();
-		remover.model = _parts != null && _parts.Length > 0 ? _parts[0] : null;
-		enabled = false;
+		KickOff(force, torque, mainPart);
 	}
 
 	public void Detach()

@@ -67,28 +67,14 @@ public class Flamethrower : MoveableObject
 		{
 			return;
 		}
-		if (path != null)
-		{
-			UpdatePositionByPath(delta, false);
-		}
-		else
-		{
-			UpdateFreeMovementRotation(delta);
-		}
+		UpdatePathOrRotation(delta);
 		if (!flameEnabled)
 		{
 			return;
 		}
-		flameTime -= delta;
-		if (flameTime <= 0f)
+		if (UpdateOnOffTimer(ref flameOn, ref flameTime, delta, durationOn, durationOff))
 		{
-			float next = flameOn ? durationOff : durationOn;
-			if (next > 0f)
-			{
-				flameOn = !flameOn;
-				flameTime += next;
-				ShowFlame(flameOn);
-			}
+			ShowFlame(flameOn);
 		}
 	}
 
@@ -114,12 +100,11 @@ public class Flamethrower : MoveableObject
 		float rad = _angle * Mathf.Deg2Rad;
 		Vector2 start = _position;
 		Vector2 end = start + new Vector2(Mathf.Cos(rad), Mathf.Sin(rad)) * flameSize;
-		Vector2 point;
-		if (Math.SegmentsIntersection(point1, point2, start, end, out point))
+		if (SegmentCrosses(point1, point2, start, end, out collidePoint))
 		{
-			collidePoint = ConvertLocalPointToWorldPoint(point);
 			return true;
 		}
+		Vector2 point;
 		float halfWidth = flameWidth * 0.5f;
 		Vector2 onFlame1 = Math.ClosestPointToPointOnLine(point1, start, end);
 		Vector2 onFlame2 = Math.ClosestPointToPointOnLine(point2, start, end);
@@ -134,17 +119,7 @@ public class Flamethrower : MoveableObject
 	public void Kick(Vector3 force, Vector3 torque)
 	{
 		Detach();
-		transform.parent = null;
-		Rigidbody rigid = GetComponent<Rigidbody>();
-		if (rigid == null)
-		{
-			rigid = gameObject.AddComponent<Rigidbody>();
-		}
-		rigid.AddForce(force, ForceMode.Impulse);
-		rigid.AddTorque(torque, ForceMode.Impulse);
-		Remover remover = gameObject.AddComponent<Remover>();
-		remover.model = _parts != null && _parts.Length > 0 ? _parts[0] : null;
-		enabled = false;
+		KickOff(force, torque, mainPart);
 	}
 
 	public void Detach()

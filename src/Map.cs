@@ -1,10 +1,11 @@
 /*
  * A level map: map pieces stacked upward (loaded only near the screen), level points, roadblocks
  * and chests, scrolled up and down by a finger. SetMap shows the user's progress in a level mode
- * and the level asked for, then plays what was just unlocked: a roadblock opened by stars, then
- * the new current level (EventManager.NewLevelUnlocked), then a chest; after that it may open the
- * Level Start popup of the level asked for. A point behind a locked roadblock stays locked. Map
- * actions (the unlock animations) lock the menus through the static OnMapActionStart and
+ * (with a chest for each timed level reward running or unlocked) and the level asked for, then
+ * plays what was just unlocked: a roadblock opened by stars, then the new current level
+ * (EventManager.NewLevelUnlocked), then a chest; after that it may open the Level Start popup of
+ * the level asked for. A point behind a locked roadblock stays locked. Map actions (the unlock
+ * animations) lock the menus through the static OnMapActionStart and
  * OnMapActionDidFinish events. The receiver set by SetMapReadyCallback hears when the pieces on
  * screen have loaded.
  */

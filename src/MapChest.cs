@@ -1,7 +1,8 @@
 /*
  * A reward chest on an event map, standing after a level (or a timed reward's chest on a map). It is
  * locked until that level is finished, can then be tapped to open the Collect Reward popup for its
- * level reward or timed level reward, and stays open once collected. The map decides when it shows unlocked (it plays the unlock once).
+ * level reward or timed level reward, and stays open once collected. The map decides when it shows
+ * unlocked (it plays the unlock once).
  */
 using UnityEngine;
 

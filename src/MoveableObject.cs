@@ -54,6 +54,8 @@ public class MoveableObject : MonoBehaviour
 		get { return _speedFactor; }
 		set { _speedFactor = value; }
 	}
+	// The model, or null
+	protected GameObject mainPart { get { return _parts != null && _parts.Length > 0 ? _parts[0] : null; } }
 	protected float innerSpeedFactor
 	{
 		get { return _innerSpeedFactor; }
@@ -161,6 +163,40 @@ public class MoveableObject : MonoBehaviour
 		}
 	}
 
+	// Objects fixed on the shape follow their path, or else only turn
+	protected void UpdatePathOrRotation(float delta)
+	{
+		if (path != null)
+		{
+			UpdatePositionByPath(delta, false);
+		}
+		else
+		{
+			UpdateFreeMovementRotation(delta);
+		}
+	}
+
+	/// <summary>
+	/// An on/off timer (flames, electricity): when time runs out, on switches and time runs again
+	/// for the new state's duration (a zero duration never switches). True when on switched.
+	/// </summary>
+	protected static bool UpdateOnOffTimer(ref bool on, ref float time, float delta, float durationOn, float durationOff)
+	{
+		time -= delta;
+		if (time > 0f)
+		{
+			return false;
+		}
+		float next = on ? durationOff : durationOn;
+		if (next <= 0f)
+		{
+			return false;
+		}
+		on = !on;
+		time += next;
+		return true;
+	}
+
 	/// <summary>
 	/// Walks the path by delta seconds at the object's speed: a closed path goes round, an open one
 	/// turns back at its ends. updateTransform places the object at once.
@@ -244,9 +280,9 @@ public class MoveableObject : MonoBehaviour
 	protected virtual void SetAngle(float angle)
 	{
 		_angle = angle;
-		if (_parts != null && _parts.Length > 0 && _parts[0] != null)
+		if (mainPart != null)
 		{
-			_parts[0].transform.localRotation = Quaternion.Euler(0f, 0f, angle);
+			mainPart.transform.localRotation = Quaternion.Euler(0f, 0f, angle);
 		}
 	}
 
@@ -287,11 +323,11 @@ public class MoveableObject : MonoBehaviour
 	/// </summary>
 	public virtual void UpdateSizes()
 	{
-		if (_parts == null || _parts.Length == 0 || _parts[0] == null)
+		if (mainPart == null)
 		{
 			return;
 		}
-		Renderer renderer = _parts[0].GetComponent<Renderer>();
+		Renderer renderer = mainPart.GetComponent<Renderer>();
 		if (renderer != null)
 		{
 			_size = renderer.bounds.size;
@@ -306,19 +342,48 @@ public class MoveableObject : MonoBehaviour
 		return new Vector3(point.x, point.y, _position.z - _size.z * 0.5f);
 	}
 
+	/// <summary>
+	/// Whether segment point1-point2 crosses segment start-end; collidePoint is the crossing at the
+	/// object's depth.
+	/// </summary>
+	protected bool SegmentCrosses(Vector2 point1, Vector2 point2, Vector2 start, Vector2 end, out Vector3 collidePoint)
+	{
+		Vector2 point;
+		if (Math.SegmentsIntersection(point1, point2, start, end, out point))
+		{
+			collidePoint = ConvertLocalPointToWorldPoint(point);
+			return true;
+		}
+		collidePoint = Vector3.zero;
+		return false;
+	}
+
+	// Kicked off the shape: the object stops and flies off (model: the part its Remover watches)
+	protected void KickOff(Vector3 force, Vector3 torque, GameObject model)
+	{
+		Throw(gameObject, force, torque, model);
+		enabled = false;
+	}
+
+	/// <summary>
+	/// Throws obj off its parent with force and torque; a Remover drops it once out of sight.
+	/// </summary>
+	public static void Throw(GameObject obj, Vector3 force, Vector3 torque, GameObject model)
+	{
+		obj.transform.parent = null;
+		Rigidbody rigid = obj.GetComponent<Rigidbody>();
+		if (rigid == null)
+		{
+			rigid = obj.AddComponent<Rigidbody>();
+		}
+		rigid.AddForce(force, ForceMode.Impulse);
+		rigid.AddTorque(torque, ForceMode.Impulse);
+		obj.AddComponent<Remover>().model = model;
+	}
+
 	public void SetSpeedFactor(float value, float time)
 	{
-		if (speedTween != null)
-		{
-			HOTween.Kill(speedTween);
-			speedTween = null;
-		}
-		if (time <= 0f)
-		{
-			_speedFactor = value;
-			return;
-		}
-		speedTween = HOTween.To(this, time, new TweenParms().IntId(Config.tweenIdGame).Prop("speedFactor", value));
+		SetFactor(ref speedTween, ref _speedFactor, "speedFactor", value, time);
 	}
 
 	public void SetInnerSpeedFactor(float value, float time)
@@ -328,16 +393,22 @@ public class MoveableObject : MonoBehaviour
 
 	protected void _SetInnerSpeedFactor(float value, float time)
 	{
-		if (innerSpeedTween != null)
+		SetFactor(ref innerSpeedTween, ref _innerSpeedFactor, "innerSpeedFactor", value, time);
+	}
+
+	// Sets a speed factor at once, or tweens its property there in time (stopping its running tween)
+	private void SetFactor(ref Tweener tween, ref float factor, string property, float value, float time)
+	{
+		if (tween != null)
 		{
-			HOTween.Kill(innerSpeedTween);
-			innerSpeedTween = null;
+			HOTween.Kill(tween);
+			tween = null;
 		}
 		if (time <= 0f)
 		{
-			_innerSpeedFactor = value;
+			factor = value;
 			return;
 		}
-		innerSpeedTween = HOTween.To(this, time, new TweenParms().IntId(Config.tweenIdGame).Prop("innerSpeedFactor", value));
+		tween = HOTween.To(this, time, new TweenParms().IntId(Config.tweenIdGame).Prop(property, value));
 	}
 }

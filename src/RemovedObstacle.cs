@@ -7,15 +7,7 @@ public class RemovedObstacle : MonoBehaviour
 {
 	public void Kick(Vector3 force, Vector3 torque)
 	{
-		transform.parent = null;
-		Rigidbody rigid = GetComponent<Rigidbody>();
-		if (rigid == null)
-		{
-			rigid = gameObject.AddComponent<Rigidbody>();
-		}
-		rigid.AddForce(force, ForceMode.Impulse);
-		rigid.AddTorque(torque, ForceMode.Impulse);
-		gameObject.AddComponent<Remover>();
+		MoveableObject.Throw(gameObject, force, torque, null);
 	}
 
 	private void OnGameReset()

@@ -1,6 +1,5 @@
 using UnityEngine;
 using miraTo;
-using Math = miraTo.Math;
 
 /// <summary>
 /// A turning fan on the shape: bladeCount blades of length size around a pod. A blade kills the
@@ -51,14 +50,7 @@ public class WindBlade : MoveableObject
 		{
 			return;
 		}
-		if (path != null)
-		{
-			UpdatePositionByPath(delta, false);
-		}
-		else
-		{
-			UpdateFreeMovementRotation(delta);
-		}
+		UpdatePathOrRotation(delta);
 	}
 
 	/// <summary>
@@ -72,14 +64,12 @@ public class WindBlade : MoveableObject
 			return false;
 		}
 		Vector2 center = _position;
-		Vector2 point;
 		for (int i = 0; i < bladeCount; i++)
 		{
 			float rad = (_angle + i * 360f / bladeCount) * Mathf.Deg2Rad;
 			Vector2 direction = new Vector2(Mathf.Cos(rad), Mathf.Sin(rad));
-			if (Math.SegmentsIntersection(point1, point2, center + direction * podRadius, center + direction * bladeSize, out point))
+			if (SegmentCrosses(point1, point2, center + direction * podRadius, center + direction * bladeSize, out collidePoint))
 			{
-				collidePoint = ConvertLocalPointToWorldPoint(point);
 				return true;
 			}
 		}
@@ -89,17 +79,7 @@ public class WindBlade : MoveableObject
 	public void Kick(Vector3 force, Vector3 torque)
 	{
 		Detach();
-		transform.parent = null;
-		Rigidbody rigid = GetComponent<Rigidbody>();
-		if (rigid == null)
-		{
-			rigid = gameObject.AddComponent<Rigidbody>();
-		}
-		rigid.AddForce(force, ForceMode.Impulse);
-		rigid.AddTorque(torque, ForceMode.Impulse);
-		Remover remover = gameObject.AddComponent<Remover>();
-		remover.model = _parts != null && _parts.Length > 0 ? _parts[0] : null;
-		enabled = false;
+		KickOff(force, torque, mainPart);
 	}
 
 	public void Detach()

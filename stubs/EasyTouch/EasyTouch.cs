@@ -87,7 +87,7 @@ public class EasyTouch : MonoBehaviour
 	void Raise(Action<Gesture> handler, Touch touch)
 	{
 		if (handler != null)
-			handler(new Gesture { startPosition = startPosition, position = touch.position, deltaPosition = touch.deltaPosition, pickedObject = startPicked });
+			handler(new Gesture { startPosition = startPosition, position = touch.position, deltaPosition = touch.deltaPosition });
 	}
 
 	// The nearest enabled collider of an active object under the screen point, cast through each

@@ -1,4 +1,4 @@
-// Stands in for EasyTouch's Gesture: one touch event's positions and the object it picked.
+// Stands in for EasyTouch's Gesture: one touch event's positions and the object under the finger.
 using UnityEngine;
 
 public class Gesture
@@ -6,8 +6,6 @@ public class Gesture
 	public Vector2 startPosition;
 	public Vector2 position;
 	public Vector2 deltaPosition;
-	// The object picked where the touch began.
-	public GameObject pickedObject;
 
 	// The object under the finger now.
 	public GameObject GetCurrentPickedObject()

@@ -25,12 +25,6 @@ namespace GameSparks.Core
 			return this;
 		}
 
-		public GSRequestData AddNumber(string key, double value)
-		{
-			Set(key, value);
-			return this;
-		}
-
 		public GSRequestData AddBoolean(string key, bool value)
 		{
 			Set(key, value);

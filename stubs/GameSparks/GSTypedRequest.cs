@@ -34,7 +34,13 @@ namespace GameSparks.Core
 
 		public TSelf SetScriptData(GSRequestData scriptData)
 		{
-			request.AddObject("scriptData", scriptData);
+			return Set("scriptData", scriptData);
+		}
+
+		// Each named setter writes one key of the request and returns the request.
+		protected TSelf Set(string key, object value)
+		{
+			request.Set(key, value);
 			return (TSelf)(object)this;
 		}
 

@@ -17,14 +17,12 @@ namespace GameSparks.Api.Requests
 
 		public AuthenticationRequest SetUserName(string value)
 		{
-			request.AddString("userName", value);
-			return this;
+			return Set("userName", value);
 		}
 
 		public AuthenticationRequest SetPassword(string value)
 		{
-			request.AddString("password", value);
-			return this;
+			return Set("password", value);
 		}
 	}
 
@@ -41,20 +39,17 @@ namespace GameSparks.Api.Requests
 
 		public RegistrationRequest SetUserName(string value)
 		{
-			request.AddString("userName", value);
-			return this;
+			return Set("userName", value);
 		}
 
 		public RegistrationRequest SetPassword(string value)
 		{
-			request.AddString("password", value);
-			return this;
+			return Set("password", value);
 		}
 
 		public RegistrationRequest SetDisplayName(string value)
 		{
-			request.AddString("displayName", value);
-			return this;
+			return Set("displayName", value);
 		}
 	}
 
@@ -71,26 +66,22 @@ namespace GameSparks.Api.Requests
 
 		public FacebookConnectRequest SetAccessToken(string value)
 		{
-			request.AddString("accessToken", value);
-			return this;
+			return Set("accessToken", value);
 		}
 
 		public FacebookConnectRequest SetSyncDisplayName(bool value)
 		{
-			request.AddBoolean("syncDisplayName", value);
-			return this;
+			return Set("syncDisplayName", value);
 		}
 
 		public FacebookConnectRequest SetDoNotLinkToCurrentPlayer(bool value)
 		{
-			request.AddBoolean("doNotLinkToCurrentPlayer", value);
-			return this;
+			return Set("doNotLinkToCurrentPlayer", value);
 		}
 
 		public FacebookConnectRequest SetSwitchIfPossible(bool value)
 		{
-			request.AddBoolean("switchIfPossible", value);
-			return this;
+			return Set("switchIfPossible", value);
 		}
 	}
 
@@ -107,20 +98,17 @@ namespace GameSparks.Api.Requests
 
 		public GooglePlayBuyGoodsRequest SetSignedData(string value)
 		{
-			request.AddString("signedData", value);
-			return this;
+			return Set("signedData", value);
 		}
 
 		public GooglePlayBuyGoodsRequest SetSignature(string value)
 		{
-			request.AddString("signature", value);
-			return this;
+			return Set("signature", value);
 		}
 
 		public GooglePlayBuyGoodsRequest SetUniqueTransactionByPlayer(bool value)
 		{
-			request.AddBoolean("uniqueTransactionByPlayer", value);
-			return this;
+			return Set("uniqueTransactionByPlayer", value);
 		}
 	}
 
@@ -137,20 +125,17 @@ namespace GameSparks.Api.Requests
 
 		public IOSBuyGoodsRequest SetReceipt(string value)
 		{
-			request.AddString("receipt", value);
-			return this;
+			return Set("receipt", value);
 		}
 
 		public IOSBuyGoodsRequest SetSandbox(bool value)
 		{
-			request.AddBoolean("sandbox", value);
-			return this;
+			return Set("sandbox", value);
 		}
 
 		public IOSBuyGoodsRequest SetUniqueTransactionByPlayer(bool value)
 		{
-			request.AddBoolean("uniqueTransactionByPlayer", value);
-			return this;
+			return Set("uniqueTransactionByPlayer", value);
 		}
 	}
 
@@ -167,8 +152,7 @@ namespace GameSparks.Api.Requests
 
 		public PushRegistrationRequest SetPushId(string value)
 		{
-			request.AddString("pushId", value);
-			return this;
+			return Set("pushId", value);
 		}
 	}
 
@@ -197,8 +181,7 @@ namespace GameSparks.Api.Requests
 
 		public DismissMessageRequest SetMessageId(string value)
 		{
-			request.AddString("messageId", value);
-			return this;
+			return Set("messageId", value);
 		}
 	}
 
@@ -227,26 +210,22 @@ namespace GameSparks.Api.Requests
 
 		public SocialLeaderboardDataRequest SetLeaderboardShortCode(string value)
 		{
-			request.AddString("leaderboardShortCode", value);
-			return this;
+			return Set("leaderboardShortCode", value);
 		}
 
 		public SocialLeaderboardDataRequest SetSocial(bool value)
 		{
-			request.AddBoolean("social", value);
-			return this;
+			return Set("social", value);
 		}
 
 		public SocialLeaderboardDataRequest SetDontErrorOnNotSocial(bool value)
 		{
-			request.AddBoolean("dontErrorOnNotSocial", value);
-			return this;
+			return Set("dontErrorOnNotSocial", value);
 		}
 
 		public SocialLeaderboardDataRequest SetEntryCount(long value)
 		{
-			request.AddNumber("entryCount", value);
-			return this;
+			return Set("entryCount", value);
 		}
 	}
 }

@@ -23,9 +23,7 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed class RequireComponentAttribute : Attribute
 	{
-		public readonly Type m_Type0;
-		public readonly Type m_Type1;
-		public RequireComponentAttribute(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
+		public RequireComponentAttribute(Type requiredComponent, Type requiredComponent2) { }
 	}
 
 	[AttributeUsage(AttributeTargets.Class)]

@@ -10,16 +10,12 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
 
 		public bool isPlaying => playing;
 
 		public void Play() { playing = clip != null; }
-		public void PlayDelayed(float delay) { Play(); }
-		public void Pause() { playing = false; }
 		public void Stop() { playing = false; }
 
-		public void PlayOneShot(AudioClip clip) { }
 		public void PlayOneShot(AudioClip clip, float volumeScale) { }
 	}
 }

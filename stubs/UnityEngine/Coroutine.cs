@@ -125,7 +125,7 @@ namespace UnityEngine
 		internal static void Stop(MonoBehaviour owner, string methodName)
 		{
 			foreach (Coroutine c in running.ToArray())
-				if (c.owner == owner && (methodName == null || c.methodName == methodName)) Finish(c);
+				if (c.owner == owner && c.methodName == methodName) Finish(c);
 		}
 
 		internal static void StopInactive()

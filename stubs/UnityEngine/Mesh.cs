@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Mesh: real storage of vertices, normals, uvs, colours and submesh triangles, with bounds.
+// Stand-in for UnityEngine.Mesh: real storage of vertices, normals, uvs and submesh triangles, with bounds.
 using System;
 using System.Collections.Generic;
 
@@ -9,7 +9,6 @@ namespace UnityEngine
 		Vector3[] verts = new Vector3[0];
 		Vector3[] norms = new Vector3[0];
 		Vector2[] uvs = new Vector2[0];
-		Color[] cols = new Color[0];
 		List<int[]> subMeshes = new List<int[]> { new int[0] };
 		Bounds meshBounds;
 		// The filter whose own copy this is (MeshFilter.mesh).
@@ -24,7 +23,6 @@ namespace UnityEngine
 			m.verts = (Vector3[])verts.Clone();
 			m.norms = (Vector3[])norms.Clone();
 			m.uvs = (Vector2[])uvs.Clone();
-			m.cols = (Color[])cols.Clone();
 			m.subMeshes = subMeshes.ConvertAll(t => (int[])t.Clone());
 			m.meshBounds = meshBounds;
 			return m;
@@ -46,12 +44,6 @@ namespace UnityEngine
 		{
 			get { return (Vector2[])uvs.Clone(); }
 			set { uvs = value != null ? (Vector2[])value.Clone() : new Vector2[0]; }
-		}
-
-		public Color[] colors
-		{
-			get { return (Color[])cols.Clone(); }
-			set { cols = value != null ? (Color[])value.Clone() : new Color[0]; }
 		}
 
 		// All submeshes' triangles together; setting them makes a single submesh.
@@ -87,13 +79,6 @@ namespace UnityEngine
 			subMeshes[submesh] = triangles != null ? (int[])triangles.Clone() : new int[0];
 		}
 
-		public int[] GetTriangles(int submesh)
-		{
-			if (submesh < 0 || submesh >= subMeshes.Count)
-				throw new IndexOutOfRangeException("Mesh.GetTriangles: submesh " + submesh + " out of range (" + subMeshes.Count + ")");
-			return (int[])subMeshes[submesh].Clone();
-		}
-
 		public Bounds bounds
 		{
 			get { return meshBounds; }
@@ -120,16 +105,6 @@ namespace UnityEngine
 				}
 			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
 			norms = n;
-		}
-
-		public void Clear()
-		{
-			verts = new Vector3[0];
-			norms = new Vector3[0];
-			uvs = new Vector2[0];
-			cols = new Color[0];
-			subMeshes = new List<int[]> { new int[0] };
-			meshBounds = default(Bounds);
 		}
 	}
 }

@@ -25,7 +25,5 @@ namespace UnityEngine
 		}
 
 		public void StopCoroutine(string methodName) { Coroutines.Stop(this, methodName); }
-
-		public void StopAllCoroutines() { Coroutines.Stop(this, null); }
 	}
 }

@@ -1,6 +1,5 @@
-// Stand-in for UnityEngine.ParticleSystem (legacy members): particles are kept as data (position, velocity, size,
-// colour, life), emitted by Emit or by the emission rate while playing, and aged each frame (the engine's loop
-// calls StepAll); nothing is drawn.
+// Stand-in for UnityEngine.ParticleSystem (legacy members): particles are kept as data (position, velocity, life), emitted by Emit
+// or by the emission rate while playing, and aged each frame (the engine's loop calls StepAll); nothing is drawn.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,10 +9,7 @@ namespace UnityEngine
 		public struct Particle
 		{
 			internal Vector3 pos;
-			internal float size;
 			internal float life;
-			internal float startLife;
-			internal Color32 tint;
 
 			public Vector3 velocity { get; set; }
 		}
@@ -30,10 +26,6 @@ namespace UnityEngine
 		public float emissionRate { get; set; } = 10f;
 		public bool enableEmission { get; set; } = true;
 		public float startDelay { get; set; }
-		public float startLifetime { get; set; } = 5f;
-		public float startSpeed { get; set; } = 5f;
-		public float startSize { get; set; } = 1f;
-		public Color startColor { get; set; } = Color.white;
 
 		public int particleCount => particles.Count;
 		public bool isPlaying => playing && !paused;
@@ -63,13 +55,13 @@ namespace UnityEngine
 			{
 				Vector3 dir = Random.insideUnitCircle;
 				dir.z = Random.Range(-1f, 1f);
-				Emit(transform.position, dir.normalized * startSpeed, startSize, startLifetime, startColor);
+				particles.Add(new Particle { pos = transform.position, velocity = dir.normalized * 5f, life = 5f });
 			}
 		}
 
 		public void Emit(Vector3 position, Vector3 velocity, float size, float lifetime, Color32 color)
 		{
-			particles.Add(new Particle { pos = position, velocity = velocity, size = size, life = lifetime, startLife = lifetime, tint = color });
+			particles.Add(new Particle { pos = position, velocity = velocity, life = lifetime });
 		}
 
 		public int GetParticles(Particle[] buffer)

@@ -1,12 +1,8 @@
-// Stand-in for UnityEngine.QualitySettings: remembers the quality level set.
+// Stand-in for UnityEngine.QualitySettings: a level set changes nothing here.
 namespace UnityEngine
 {
 	public static class QualitySettings
 	{
-		static int level;
-
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { level = index; }
-
-		public static int GetQualityLevel() { return level; }
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges) { }
 	}
 }

@@ -32,51 +32,6 @@ namespace UnityEngine
 
 		public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
 
-		// The shortest rotation that turns direction from into direction to.
-		public static Quaternion FromToRotation(Vector3 from, Vector3 to)
-		{
-			Vector3 axis = Vector3.Cross(from, to);
-			float angle = Vector3.Angle(from, to);
-			if (axis.sqrMagnitude < 1e-12f)
-			{
-				if (angle < 90f) return identity;
-				axis = Vector3.Cross(from, Math.Abs(from.normalized.x) < 0.9f ? Vector3.right : Vector3.up);
-			}
-			return AngleAxis(angle, axis);
-		}
-
-		public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
-
-		// The rotation whose forward (z) is forward and whose up (y) leans toward upwards.
-		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
-		{
-			Vector3 z = forward.normalized;
-			if (z.sqrMagnitude == 0f) return identity;
-			Vector3 x = Vector3.Cross(upwards, z);
-			if (x.sqrMagnitude < 1e-12f) return FromToRotation(Vector3.forward, z);
-			x = x.normalized;
-			Vector3 y = Vector3.Cross(z, x);
-			float m00 = x.x, m01 = y.x, m02 = z.x, m10 = x.y, m11 = y.y, m12 = z.y, m20 = x.z, m21 = y.z, m22 = z.z;
-			float trace = m00 + m11 + m22;
-			if (trace > 0f)
-			{
-				float s = 0.5f / (float)Math.Sqrt(trace + 1f);
-				return new Quaternion((m21 - m12) * s, (m02 - m20) * s, (m10 - m01) * s, 0.25f / s);
-			}
-			if (m00 > m11 && m00 > m22)
-			{
-				float s = 2f * (float)Math.Sqrt(1f + m00 - m11 - m22);
-				return new Quaternion(0.25f * s, (m01 + m10) / s, (m02 + m20) / s, (m21 - m12) / s);
-			}
-			if (m11 > m22)
-			{
-				float s = 2f * (float)Math.Sqrt(1f + m11 - m00 - m22);
-				return new Quaternion((m01 + m10) / s, 0.25f * s, (m12 + m21) / s, (m02 - m20) / s);
-			}
-			float t = 2f * (float)Math.Sqrt(1f + m22 - m00 - m11);
-			return new Quaternion((m02 + m20) / t, (m12 + m21) / t, 0.25f * t, (m10 - m01) / t);
-		}
-
 		public static Quaternion Inverse(Quaternion q)
 		{
 			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;

@@ -38,21 +38,6 @@ namespace UnityEngine
 			}
 		}
 
-		public Material[] materials
-		{
-			get
-			{
-				Material[] result = new Material[shared.Length];
-				for (int i = 0; i < result.Length; i++) result[i] = Instance(i);
-				return result;
-			}
-			set
-			{
-				sharedMaterials = value;
-				foreach (Material m in shared) if (m != null) m.owner = this;
-			}
-		}
-
 		Material Instance(int i)
 		{
 			if (shared[i] != null && shared[i].owner != this)
@@ -130,8 +115,6 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
-		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 
 		internal override Bounds? LocalBounds
 		{
@@ -139,8 +122,6 @@ namespace UnityEngine
 			{
 				if (sprite == null) return null;
 				Bounds b = sprite.bounds;
-				if (flipX) b.center = new Vector3(-b.center.x, b.center.y, b.center.z);
-				if (flipY) b.center = new Vector3(b.center.x, -b.center.y, b.center.z);
 				return b;
 			}
 		}

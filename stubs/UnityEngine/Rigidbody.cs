@@ -17,17 +17,13 @@ namespace UnityEngine
 		// Radians per second about the axis.
 		public Vector3 angularVelocity { get; set; }
 		public bool isKinematic { get; set; }
-		public bool useGravity { get; set; } = true;
-		public float mass { get; set; } = 1f;
-		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
 
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
 			velocity += Change(force, mode);
 		}
 
-		// Torque acts with an inertia equal to the mass.
+		// Mass and inertia are 1.
 		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
 		{
 			angularVelocity += Change(torque, mode);
@@ -37,9 +33,8 @@ namespace UnityEngine
 		{
 			switch (mode)
 			{
-				case ForceMode.Force: return v * (Time.fixedDeltaTime / mass);
+				case ForceMode.Force:
 				case ForceMode.Acceleration: return v * Time.fixedDeltaTime;
-				case ForceMode.Impulse: return v / mass;
 				default: return v;
 			}
 		}
@@ -50,9 +45,8 @@ namespace UnityEngine
 			foreach (Rigidbody r in live.ToArray())
 			{
 				if (r.isKinematic || r.gameObject == null || !r.gameObject.activeInHierarchy) continue;
-				if (r.useGravity) r.velocity += gravity * dt;
-				r.velocity *= Mathf.Clamp01(1f - r.drag * dt);
-				r.angularVelocity *= Mathf.Clamp01(1f - r.angularDrag * dt);
+				r.velocity += gravity * dt;
+				r.angularVelocity *= Mathf.Clamp01(1f - 0.05f * dt);
 				Transform t = r.transform;
 				t.position += r.velocity * dt;
 				Vector3 w = r.angularVelocity;

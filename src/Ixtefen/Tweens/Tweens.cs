@@ -19,11 +19,11 @@ namespace Ixtefen.Tweens {
 
         //SINE
         public static float SineEaseIn(float t) {
-            return -Mathf.Cos(t * PI_X2) + 1;
+            return -Mathf.Cos(t * Mathf.PI / 2) + 1;
         }
     
         public static float SineEaseOut(float t) {
-            return Mathf.Sin(t * PI_X2);
+            return Mathf.Sin(t * Mathf.PI / 2);
         }
 
         public static float SineEaseInOut(float t) {
