@@ -82,6 +82,13 @@ static class ScenesMenu
 			block.levelStarLabel = Make.Add<TMPro.TextMeshPro>("levelStarLabel", block.levelStarContainer);
 			block.transform.localPosition = new Vector3(0f, PointY(roadblock.Value) + 0.8f, 0f);
 		}
+		// A chest after each level of the level data's <levelReward>s (LevelRewardN stands after level N).
+		foreach (int level in new[] { 5, 10 })
+		{
+			MapChest chest = Make.Button<MapChest>("Chest", map.pointContainer);
+			chest.Init(map, "LevelReward" + level, level);
+			chest.transform.localPosition = new Vector3(level % 2 == 0 ? 1.8f : -0.2f, PointY(level), 0f);
+		}
 		return map;
 	}
 

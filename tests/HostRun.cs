@@ -14,7 +14,8 @@ public static class HostRun
 		return Path.Combine(Path.GetTempPath(), "host-test-" + Guid.NewGuid().ToString("N"));
 	}
 
-	// The host's output for these commands, with a save folder (a fresh one if none) and other settings.
+	// The host's output for these commands, with a save folder (a fresh one if none), a fixed random seed
+	// and other settings.
 	public static string Run(string input, string dataPath = null, params string[] settings)
 	{
 		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + typeof(Host).Assembly.Location + "\"")
@@ -24,6 +25,7 @@ public static class HostRun
 			UseShellExecute = false,
 		};
 		start.Environment["GAME_DATA_PATH"] = dataPath ?? NewDataPath();
+		start.Environment["GAME_RANDOM_SEED"] = "1";
 		for (int i = 0; i + 1 < settings.Length; i += 2)
 		{
 			start.Environment[settings[i]] = settings[i + 1];

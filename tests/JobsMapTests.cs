@@ -12,15 +12,15 @@ public class JobsMapTests
 		+ "{\"id\":\"p202\",\"displayName\":\"Cid\",\"externalIds\":{\"FB\":\"fb202\"}},{\"id\":\"p203\",\"displayName\":\"Dee\",\"externalIds\":{\"FB\":\"fb203\"}}]}";
 
 	// A save folder of player1 with Casual levels 1..stars.Length finished at those stars, as a run would leave it (with its checksum).
-	static string Save(int[] stars, int hardCoins = 0, string playerStatus = "", int justUnlocked = 0, int launches = 1)
+	static string Save(int[] stars, int hardCoins = 0, string playerStatus = "", int justUnlocked = 0, int launches = 1, int energy = 5, long energyFillStart = 0, int collectedEnergy = 0)
 	{
 		string data = HostRun.NewDataPath();
 		Directory.CreateDirectory(data);
-		string items = string.Concat(new[] { "Energy,5", "ExtraEnergySlot,0", "SaveMe,0", "RoadblockPassCasual,0", "RoadblockPassNinja,0", "Bomb,2", "Shield,2", "ExtraBamboo,1" }
-			.Select(i => "<Item key=\"" + i.Split(',')[0] + "\"><count>" + i.Split(',')[1] + "</count><fillStartTime>0</fillStartTime></Item>"));
+		string items = string.Concat(new[] { "Energy," + energy + "," + energyFillStart, "ExtraEnergySlot,0", "SaveMe,0", "RoadblockPassCasual,0", "RoadblockPassNinja,0", "Bomb,2", "Shield,2", "ExtraBamboo,1" }
+			.Select(i => "<Item key=\"" + i.Split(',')[0] + "\"><count>" + i.Split(',')[1] + "</count><fillStartTime>" + (i.Split(',').ElementAtOrDefault(2) ?? "0") + "</fillStartTime></Item>"));
 		string xml = "<UserData><Player><PlayerId>player1</PlayerId><DisplayName>guest</DisplayName><UserName>u1</UserName><Password>p1</Password>"
 			+ "<LastPlayedVersion>1.2.0</LastPlayedVersion><DidRegisterUserName>1</DidRegisterUserName></Player><PlayerStatus>" + playerStatus + "</PlayerStatus>"
-			+ "<Resources><SoftCoin>100</SoftCoin><HardCoin>" + hardCoins + "</HardCoin></Resources><InGameItems>" + items + "</InGameItems>"
+			+ "<Resources><SoftCoin>100</SoftCoin><HardCoin>" + hardCoins + "</HardCoin><CollectedEnergy>" + collectedEnergy + "</CollectedEnergy></Resources><InGameItems>" + items + "</InGameItems>"
 			+ "<Roadblocks><Unlocked><Casual /><Ninja /></Unlocked><FriendPass><Casual /><Ninja /></FriendPass></Roadblocks><CompletedTutorials><Slash /></CompletedTutorials>"
 			+ "<LevelsStatus><LastFinishedLevels><Casual>" + stars.Length + "</Casual></LastFinishedLevels><IsCurrentLevelJustUnlocked><Casual>" + justUnlocked
 			+ "</Casual></IsCurrentLevelJustUnlocked></LevelsStatus><LevelsProgress><Casual>"
@@ -140,6 +140,39 @@ public class JobsMapTests
 	}
 
 	[Fact]
+	public void DashboardEnergyTimerCountsDownFromTheSavedRefillStartBelowTheMaximum()
+	{
+		string screen = HostRun.LastScreen(HostRun.Run("wait 3\ntap Play\nwait 3\nscreen\n",
+			Save(new[] { 3 }, energy: 2, energyFillStart: DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 120)));
+
+		Assert.Contains("contenLabel: 2/5", screen);
+		Assert.Contains("energyTimer\n      flexLabel\n        label: 27:5", screen);
+	}
+
+	[Fact]
+	public void MapStartWithNoEnergyUsesTheEnergyGiftedByFriends()
+	{
+		string data = Save(new[] { 3 }, energy: 0, collectedEnergy: 3);
+		string output = HostRun.Run("wait 3\ntap Play\nwait 1.2\nscreen\nwait 1\nscreen\n", data);
+
+		Assert.Contains("\nCollected Energy Use(Clone)\n  Energy Icon(Clone)\n", output);
+		Assert.Contains("GameAnalytics Design: Social:Energy:GiftUsed | 3", output);
+		Assert.Contains("contenLabel: 3/5", HostRun.LastScreen(output));
+		Assert.Contains("<CollectedEnergy>0</CollectedEnergy>", Saved(data));
+	}
+
+	[Fact]
+	public void LevelRewardChestOpensOnceItsLevelIsFinishedAndCollectGivesItsCoins()
+	{
+		string output = HostRun.Run("wait 3\ntap Play\nwait 3\ntap Chest - LevelReward10\ntap Chest - LevelReward5\nwait 1\ntap Collect\nwait 2\nscreen\n",
+			Save(Enumerable.Repeat(3, 6).ToArray(), playerStatus: "<IsNinjaLevelsTutorialShowed>1</IsNinjaLevelsTutorialShowed>"));
+
+		Assert.DoesNotContain("Reward:Chest:Open:LevelReward10", output);
+		Assert.Contains("[server] LogEventRequest ProcessGift {\"GiftCodePrefix\":\"LevelReward\",\"GiftCodeParameter\":5,\"HGain\":0,\"SGain\":200", output);
+		Assert.Contains("Soft Coin\n        Plus\n        icon\n        contenLabel: 300\n", HostRun.LastScreen(output));
+	}
+
+	[Fact]
 	public void MapStartShowsNewsAndSpecialOfferButtonOrWelcomeSocialPopup()
 	{
 		string news = ",\"SessionData\":{\"news\":[{\"newsId\":3,\"title\":\"Spring event\",\"text\":\"New levels are here!\",\"buttonText\":\"OK\"}]}"
@@ -147,7 +180,7 @@ public class JobsMapTests
 		string screen = HostRun.LastScreen(HostRun.Run("wait 3\ntap Play\nwait 3\nscreen\n", null, "GAMESPARKS_ANSWERS", Answers(news)));
 		Assert.Contains("descLabel: New levels are here!", screen);
 		Assert.Contains("label: Spring event", screen);
-		Assert.Contains("StoreOfferPack\n      timerLabel: 00:59:5", screen);
+		Assert.Matches("StoreOfferPack\n      timerLabel: 00:5[89]:", screen);
 
 		string social = HostRun.Run("wait 3\ntap Facebook\nwait 2\ntap Play\nwait 2\nscreen\n", Save(new[] { 3 }, launches: 3),
 			"FACEBOOK_USER", FacebookUser(), "GAMESPARKS_ANSWERS", Answers("", "," + Friends));

@@ -3,9 +3,9 @@ namespace UnityEngine
 {
 	public static class Random
 	{
-		static System.Random rng = new System.Random();
-
-		public static void InitState(int seed) { rng = new System.Random(seed); }
+		// The setting GAME_RANDOM_SEED makes a run repeatable; without it each run differs, as on a device.
+		static readonly System.Random rng = int.TryParse(System.Environment.GetEnvironmentVariable("GAME_RANDOM_SEED"), out int seed)
+			? new System.Random(seed) : new System.Random();
 
 		// A float in [0, 1], both ends included.
 		static float value => (float)(rng.Next(0, 16777217) / 16777216.0);
