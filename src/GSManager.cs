@@ -1028,6 +1028,7 @@ public class GSManager : MonoBehaviour, IStoreListener {
             SendVerifyReceiptRequest(receipt, price, uniformId, uniqueTransactionByPlayerForIOS, (response => {
                     ReceiptValidationSuccess(response, purchase);
                     if (!isRetry) {
+                        AnalyticsManager.Transaction(purchase.currencyCode, GetProductWithId(uniformId).metadata.localizedPrice, "IAP", uniformId, "Store", purchase);
                         GSEventManager.IAPValidationSuccess(purchase);
                     }
                 }), (response => {

@@ -127,7 +127,7 @@ public class JobsEconomyTests
 	}
 }
 
-// Job 29's paid purchase: only a test may make one, by handing the store listener a product with a receipt.
+// Job 29's paid purchase (and job 39's business event): only a test may make one, by handing the store listener a product with a receipt.
 [Collection("Engine")]
 public class JobsEconomyTestsInProcess
 {
@@ -187,6 +187,10 @@ public class JobsEconomyTestsInProcess
 			Assert.Contains("[server] GooglePlayBuyGoodsRequest", sent);
 			Assert.Equal(unprocessed, dataManager.userData.UnprocessedPurchaseCount());
 			Assert.Equal(60, dataManager.hardCoin);
+
+			// Job 39: a purchase validated at once is a business event (the stand-in store knows no price).
+			GSManager.Instance.ProcessPurchase(new PurchaseEventArgs(new Product(product.definition, product.metadata, receipt, "transaction-2")));
+			Assert.Contains("GameAnalytics Business: USD | 0 | IAP | com.duellogames.miraTo2.s_coin | Store | receipt | signed", RunSeconds(1f));
 		}
 		finally
 		{

@@ -12,7 +12,8 @@ public class JobsPlayTests
 	const string AllBoosters = "Shield,Bomb,Thunderbolt,PowerSlash,DragonBreath,ExtraSlash,ExtraBamboo";
 
 	// A save folder of player1 with Casual levels 1..finished done at 3 stars, these boosters, bonuses and tutorials
-	// done, these item counts ("Bomb:0"), and its checksum, so that `tap Level N` opens level finished + 1 (or a replay).
+	// done, these item counts ("Bomb:0"; "Shield:0:1700000000" with a fill start time), and its checksum, so that
+	// `tap Level N` opens level finished + 1 (or a replay).
 	static string Save(int finished, string tutorials = "", string items = "", int hardCoins = 0, string bonuses = "")
 	{
 		string data = HostRun.NewDataPath();
@@ -21,7 +22,7 @@ public class JobsPlayTests
 		string xml = "<UserData><Player><PlayerId>player1</PlayerId><DisplayName>guest</DisplayName><UserName>u1</UserName><Password>p1</Password>"
 			+ "<DidRegisterUserName>1</DidRegisterUserName></Player><PlayerStatus><IsNinjaLevelsTutorialShowed>1</IsNinjaLevelsTutorialShowed></PlayerStatus>"
 			+ "<Resources><SoftCoin>0</SoftCoin><HardCoin>" + hardCoins + "</HardCoin></Resources><InGameItems>"
-			+ string.Concat(items.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(i => "<Item key=\"" + i.Split(':')[0] + "\"><count>" + i.Split(':')[1] + "</count><fillStartTime>0</fillStartTime></Item>"))
+			+ string.Concat(items.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(i => "<Item key=\"" + i.Split(':')[0] + "\"><count>" + i.Split(':')[1] + "</count><fillStartTime>" + (i.Split(':').ElementAtOrDefault(2) ?? "0") + "</fillStartTime></Item>"))
 			+ "</InGameItems><UnlockedBoosters>" + Tags(AllBoosters) + "</UnlockedBoosters><UnlockedBonuses>" + Tags(bonuses) + "</UnlockedBonuses>"
 			+ "<Roadblocks><Unlocked><Casual><Roadblock1 /></Casual><Ninja /></Unlocked><FriendPass><Casual /><Ninja /></FriendPass></Roadblocks>"
 			+ "<CompletedTutorials>" + Tags(tutorials) + "</CompletedTutorials><LevelsStatus><LastFinishedLevels><Casual>" + finished + "</Casual></LastFinishedLevels></LevelsStatus>"
@@ -65,6 +66,17 @@ public class JobsPlayTests
 		Assert.Contains("descLabel: Blows away the stars near the blast.", popup);
 		Assert.Contains("priceLabel: 8", popup);
 		Assert.Contains("[server] LogEventRequest BuyBoosterH {\"DataVersion\":\"V1\",\"BName\":\"Bomb\",\"BAmount\":3,\"HCost\":8}", output);
+	}
+
+	// Shield refills one in 60 s of real time (the wall clock, which the host's fast frames outrun): 59 s have passed.
+	[Fact]
+	public void AnEmptyBoosterWithARefillTimerIsRefilledWhenItsTimeIsUp()
+	{
+		string fillStart = (DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 59).ToString();
+		string output = HostRun.Run(Play(5, "wait 90\nscreen\n"), Save(4, "BonusTouch", "Shield:0:" + fillStart));
+
+		string shield = HostRun.LastScreen(output);
+		Assert.Contains("label: 1", shield.Substring(shield.IndexOf("Booster 1", StringComparison.Ordinal), 60));
 	}
 
 	[Fact]
