@@ -1,5 +1,5 @@
 // The start: does Unity's part. Registers the scene builders, starts "Splash", runs frames of 1/60 s
-// and reads the commands `wait S`, `tap NAME`, `swipe X1 Y1 X2 Y2 [S]`, `back`, `screen` and `quit`,
+// and reads the commands `wait S`, `tap NAME`, `swipe X1 Y1 X2 Y2 [S]`, `tilt X [Y Z]`, `back`, `screen` and `quit`,
 // one a line, until the end of input.
 using System;
 using System.Collections.Generic;
@@ -42,6 +42,9 @@ public static class Host
 					break;
 				case "swipe":
 					Swipe(Number(words, 1, 0f), Number(words, 2, 0f), Number(words, 3, 0f), Number(words, 4, 0f), Number(words, 5, 0.2f));
+					break;
+				case "tilt":
+					EngineHost.SetAcceleration(new Vector3(Number(words, 1, 0f), Number(words, 2, 0f), Number(words, 3, 0f)));
 					break;
 				case "back":
 					EngineHost.PressKey(KeyCode.Escape);

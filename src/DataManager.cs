@@ -2418,6 +2418,7 @@ public class DataManager
 			if (recommenedVersion > appVersion && (string.IsNullOrEmpty(PlayerPrefs.GetString(DataManager.lastRecommendedAppVersion)) || new Version(PlayerPrefs.GetString(DataManager.lastRecommendedAppVersion)) < recommenedVersion)) // New version detected + not showed before
 			{
 				_appUpdateRecommended = true;
+				PlayerPrefs.SetString(DataManager.lastRecommendedAppVersion, minWarnVersion);
 				EventManager.AppUpdateRecommended();
 			}
 		}

@@ -438,7 +438,7 @@ public class MeshCreator : MonoBehaviour {
         }
 
         mesh.SetTriangles(topMeshling.subMeshTriangles, 1);
-        mesh.SetTriangles(topSecondSubMeshTriangles, 2);
+        mesh.SetTriangles(topSubMeshTriangles, 2);
         
         int vertCount = mesh.vertices.Length;
 

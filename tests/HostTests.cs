@@ -1,4 +1,7 @@
 using System;
+using System.IO;
+using System.Reflection;
+using System.Runtime.Loader;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -25,5 +28,43 @@ screen
 		string levelComplete = screen.Substring(screen.IndexOf("Popup - Level Complete", StringComparison.Ordinal));
 		Assert.Matches(new Regex(@"\n\s+scoreLabel: [1-9][0-9,]*\n"), levelComplete);
 		Assert.Matches(new Regex(@"\n\s+stars 1\n"), levelComplete);
+	}
+}
+
+// Job 25: the phone's tilt turns the shape and pans the background. The host runs in this process, in a load context
+// of its own (the game's statics apart from the other in-process tests), so that the shape can be looked at.
+[Collection("Engine")]
+public class HostTiltTests
+{
+	class OwnContext : AssemblyLoadContext
+	{
+		protected override Assembly Load(AssemblyName name)
+		{
+			string path = Path.Combine(AppContext.BaseDirectory, name.Name + ".dll");
+			return name.Name is "Host" or "Game" or "Stubs" ? LoadFromAssemblyPath(path) : null;
+		}
+	}
+
+	[Fact]
+	public void TiltingThePhoneTurnsTheShapeAndPansTheBackground()
+	{
+		OwnContext context = new OwnContext();
+		Assembly host = context.LoadFromAssemblyName(new AssemblyName("Host"));
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", HostRun.NewDataPath());
+		try
+		{
+			host.GetType("Host").GetMethod("Run").Invoke(null, new object[] { new StringReader("wait 3\ntap Play\nwait 3\ntap Level 1\nwait 2\ntap Play\nwait 2\ntilt -0.8\nwait 1\n"), new StringWriter() });
+		}
+		finally
+		{
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+		}
+		Assembly game = context.LoadFromAssemblyName(new AssemblyName("Game"));
+		MethodInfo find = context.LoadFromAssemblyName(new AssemblyName("Stubs")).GetType("UnityEngine.Object").GetMethod("FindObjectOfType", new[] { typeof(Type) });
+		dynamic shape = find.Invoke(null, new object[] { game.GetType("BoundaryShape") });
+		dynamic background = find.Invoke(null, new object[] { game.GetType("GameBackground") });
+
+		Assert.Equal(345f, (float)shape.transform.localEulerAngles.y, 1);
+		Assert.True((float)background.transform.position.x > 0f);
 	}
 }

@@ -71,7 +71,7 @@ public class JobsStartTests
 	}
 
 	[Fact]
-	public void HandshakeNamingNewerLevelDataDownloadsAndLoadsItAndAppUpdatesArePrompted()
+	public void HandshakeNamingNewerLevelDataDownloadsAndLoadsItAndAppUpdatesArePromptedARecommendedOneOnce()
 	{
 		string data = HostRun.NewDataPath();
 		string folder = data + "-server";
@@ -85,6 +85,7 @@ public class JobsStartTests
 		Assert.Contains("titleLabel: New update", output);
 		Assert.Contains("label: Cut 30% of the bamboo", HostRun.LastScreen(output));
 		Assert.True(File.Exists(Path.Combine(data, "Data", "LevelData")));
+		Assert.DoesNotContain("titleLabel: New update", HostRun.Run("wait 3\nscreen\n", data, "GAMESPARKS_ANSWERS", answers));
 
 		string forced = HostRun.Run("wait 3\nscreen\n", null, "GAMESPARKS_ANSWERS", Answers(folder + "-forced", ",\"minForceVersion\":\"1.3.0\""));
 		string popup = forced.Substring(forced.IndexOf("Popup - App Update", StringComparison.Ordinal));
