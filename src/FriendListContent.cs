@@ -159,7 +159,7 @@ public class FriendListContent : PopupContent
 		bool shouldUpdateButton = friendCount > 0 && selectedFriendCount == friendItems.Length;
 		selectedFriendCount += item.isChecked ? 1 : -1;
 
-		if (shouldUpdateButton)
+		if (shouldUpdateButton || selectedFriendCount == friendCount)
 			UpdateButtons();
 	}
 

@@ -895,7 +895,7 @@ public class GameController : MonoBehaviour
 			
 			BossBoosterSettings bossBoosterSettings = dataManager.bossBoosterSettings;
 			if(gameMode == GameMode.Boss && _bossBoosterLevel == 0 
-				&& (bossBoosterSettings.maxPromptCount == 0 || bossBoosterHelperPromptCount <= bossBoosterSettings.maxPromptCount)) {
+				&& (bossBoosterSettings.maxPromptCount == 0 || bossBoosterHelperPromptCount < bossBoosterSettings.maxPromptCount)) {
 				if(++bossFightFailCountForHelper >= bossBoosterSettings.bossFightFailCountToShow) {
 					bossFightFailCountForHelper = 0;
 					bossBoosterHelperPromptCount++;
@@ -1995,7 +1995,7 @@ public class GameController : MonoBehaviour
 				slashSoundHelper.OnShapeIntersectionStart();
 			}
 			// Check iron edges, this method decides lastIntersection
-			if(!CheckIronEdgesCollide(curPoint, lastPoint)) {
+			if(!CheckIronEdgesCollide(lastPoint, curPoint)) {
 				lastIntersection = intersections[count - 1];
 			}
 		}

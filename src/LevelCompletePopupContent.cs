@@ -554,7 +554,7 @@ public class LevelCompletePopupContent : PopupContent
 				stars[i].SetActive(true);
 			}
 
-			if (playingStarAnimIndex > 0)
+			if (playingStarAnimIndex >= 0)
 			{
 				soundManager.Play(soundStars[playingStarAnimIndex], 1f);
 			}

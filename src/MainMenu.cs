@@ -168,6 +168,7 @@ public class MainMenu : MonoBehaviour
 		btnPlay.isActive = enabled;
 		btnSettings.isActive = enabled;
 		btnFacebook.isActive = enabled;
+		btnGooglePlay.isActive = enabled;
 	}
 	
 	private void PlayGame()

@@ -51,7 +51,7 @@ public class NewsManager : MonoBehaviour {
 	}
 
 	private void DidShowNews(int newsId) {
-		if (newsItems == null || lastShowedNewsId > newsId) return;
+		if (newsItems == null) return;
 
 		for (int i = 0; i < newsItems.Count; i++) {
 			if (newsItems[i].newsId == newsId) {
@@ -61,7 +61,7 @@ public class NewsManager : MonoBehaviour {
 			}
 		}
 
-		lastShowedNewsId = newsId;
+		if (lastShowedNewsId < newsId) lastShowedNewsId = newsId;
 	}
 
 	private void UpdateNews() {

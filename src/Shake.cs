@@ -98,8 +98,7 @@ public class Shake : MonoBehaviour {
                }
             }
 
-            pos = Random.insideUnitCircle * curMagnitude;
-            pos.z = defaultPos.z;
+            pos = defaultPos + (Vector3)(Random.insideUnitCircle * curMagnitude);
             transform.position = pos;
          }
       }

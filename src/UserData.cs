@@ -269,6 +269,11 @@ public class UserData {
 		_specialOffers = new List<SpecialOfferData>();
 		_segments = new Dictionary<string, string>();
 
+		// The player this one replaces (SwitchPlayer) stops listening.
+		if (aDataManager.userData != null) {
+			EventManager.OnInGameItemChanged -= aDataManager.userData.OnInGameItemChanged;
+			EventManager.OnGameSettingsChanged -= aDataManager.userData.OnGameSettingsChanged;
+		}
 		EventManager.OnInGameItemChanged += OnInGameItemChanged;
 		EventManager.OnGameSettingsChanged += OnGameSettingsChanged;
 

@@ -187,4 +187,26 @@ public class JobsMapTests
 		Assert.Contains("Social:SendEnergy:Open:Game", social);
 		Assert.Contains("labelTitle: Send energy to your friends.", HostRun.LastScreen(social));
 	}
+
+	[Fact]
+	public void EachNewsShowsOnceThoughAnOlderOneFollowsANewerOne()
+	{
+		string news = ",\"SessionData\":{\"news\":[{\"newsId\":3,\"title\":\"Spring event\",\"text\":\"New levels\"},{\"newsId\":2,\"title\":\"Old news\",\"text\":\"Older\"}]}";
+		string output = HostRun.Run("wait 3\ntap Play\nwait 3\ntap Close\nwait 1\ntap Home\nwait 2\ntap Play\nwait 3\ntap Close\nwait 1\ntap Home\nwait 2\ntap Play\nwait 3\n",
+			null, "GAMESPARKS_ANSWERS", Answers(news));
+
+		Assert.Equal(1, output.Split("UI:News:3:Open").Length - 1);
+		Assert.Equal(1, output.Split("UI:News:2:Open").Length - 1);
+	}
+
+	[Fact]
+	public void FriendListSelectButtonFollowsTheFriendsTickedByHand()
+	{
+		string output = HostRun.Run("wait 3\ntap Facebook\nwait 2\ntap Play\nwait 2\ntap SelectAll\ntap checkbox\nscreen\ntap checkbox\nscreen\n",
+			Save(new[] { 3 }, launches: 3), "FACEBOOK_USER", FacebookUser(), "GAMESPARKS_ANSWERS", Answers("", "," + Friends));
+
+		int first = output.IndexOf("> screen", StringComparison.Ordinal);
+		Assert.Contains("label: Select All\n", output.Substring(first, output.LastIndexOf("> screen", StringComparison.Ordinal) - first));
+		Assert.Contains("label: Select None\n", HostRun.LastScreen(output));
+	}
 }
