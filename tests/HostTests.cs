@@ -50,6 +50,7 @@ public class HostTiltTests
 	{
 		OwnContext context = new OwnContext();
 		Assembly host = context.LoadFromAssemblyName(new AssemblyName("Host"));
+		string dataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", HostRun.NewDataPath());
 		try
 		{
@@ -57,7 +58,7 @@ public class HostTiltTests
 		}
 		finally
 		{
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", null);
+			Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
 		}
 		Assembly game = context.LoadFromAssemblyName(new AssemblyName("Game"));
 		MethodInfo find = context.LoadFromAssemblyName(new AssemblyName("Stubs")).GetType("UnityEngine.Object").GetMethod("FindObjectOfType", new[] { typeof(Type) });
