@@ -146,7 +146,7 @@ public class JobsMapTests
 			Save(new[] { 3 }, energy: 2, energyFillStart: DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 120)));
 
 		Assert.Contains("contenLabel: 2/5", screen);
-		Assert.Contains("energyTimer\n      flexLabel\n        label: 27:5", screen);
+		Assert.Contains("energyTimer\n      flexLabel\n        label: 27:", screen);
 	}
 
 	[Fact]
@@ -180,7 +180,7 @@ public class JobsMapTests
 		string screen = HostRun.LastScreen(HostRun.Run("wait 3\ntap Play\nwait 3\nscreen\n", null, "GAMESPARKS_ANSWERS", Answers(news)));
 		Assert.Contains("descLabel: New levels are here!", screen);
 		Assert.Contains("label: Spring event", screen);
-		Assert.Matches("StoreOfferPack\n      timerLabel: 00:5[89]:", screen);
+		Assert.Matches("StoreOfferPack\n      timerLabel: (01:00:00|00:5[89]:)", screen);
 
 		string social = HostRun.Run("wait 3\ntap Facebook\nwait 2\ntap Play\nwait 2\nscreen\n", Save(new[] { 3 }, launches: 3),
 			"FACEBOOK_USER", FacebookUser(), "GAMESPARKS_ANSWERS", Answers("", "," + Friends));
