@@ -1,6 +1,6 @@
 // The start: does Unity's part. Registers the scene builders, starts "Splash", runs frames of 1/60 s
-// and reads the commands `wait S`, `tap NAME`, `swipe X1 Y1 X2 Y2 [S]`, `tilt X [Y Z]`, `back`, `screen` and `quit`,
-// one a line, until the end of input.
+// and reads the commands `wait S`, `tap NAME`, `swipe X1 Y1 X2 Y2 [S]`, `tilt X [Y Z]`, `back`, `pause`, `resume`,
+// `screen` and `quit`, one a line, until the end of input.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -49,6 +49,10 @@ public static class Host
 				case "back":
 					EngineHost.PressKey(KeyCode.Escape);
 					EngineHost.Frame();
+					break;
+				case "pause":
+				case "resume":
+					EngineHost.Pause(words[0] == "pause");
 					break;
 				case "screen":
 					foreach (GameObject root in EngineHost.RootObjects())

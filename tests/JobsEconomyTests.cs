@@ -95,26 +95,30 @@ public class JobsEconomyTests
 	[Fact]
 	public void InboxAcceptsOneRequestByGivingALifeBackAndAllTheRestByTakingTheLife()
 	{
-		string output = HostRun.Run(FacebookMap + "tap Avatar\nwait 2\ntap btnAccept\nwait 2\ntap AcceptAll\nwait 3\n", null, Social());
+		string output = HostRun.Run(FacebookMap + "tap Avatar\nwait 2\nscreen\ntap btnAccept\nwait 2\ntap AcceptAll\nwait 3\n", null, Social());
 
+		Assert.Matches(@"btnAccept\n *label: Accept\n", output);
 		Assert.Contains("[server] DismissMessageRequest {\"messageId\":\"m2\"}", output);
 		Assert.Contains("[server] LogEventRequest SendMessage {\"Type\":\"LifeSent\",\"DataToAttach\":{\"type\":\"LifeSent\"},\"FriendIds\":{\"toList\":[\"player3\"]}}", output);
 		Assert.Contains("[server] DismissMessageRequest {\"messageId\":\"m1\"}", output);
 		Assert.Contains("GameAnalytics Design: Social:Energy:GiftReceived | 1", output);
 	}
 
+	// The answers give each board's entries by its short code; a board with none shows no rows.
 	[Fact]
 	public void LevelStartShowsTheFriendsLeaderboardOfTheLevel()
 	{
-		string board = ",\"SocialLeaderboardDataRequest\":{\"leaderboardShortCode\":\"LevelProgress.LevelNumber.1.Mode.Casual\",\"data\":["
-			+ "{\"userId\":\"player2\",\"userName\":\"Ben Friend\",\"rank\":1,\"externalIds\":{\"FB\":\"fb201\"},\"Score\":5200},"
+		string board = ",\"SocialLeaderboardDataRequest\":{\"LevelProgress.LevelNumber.1.Mode.Casual\":[{\"userId\":\"player4\",\"userName\":\"Dan\",\"Score\":1}],"
+			+ "\"LevelProgress.LevelNumber.2.Mode.Casual\":[{\"userId\":\"player2\",\"userName\":\"Ben Friend\",\"rank\":1,\"externalIds\":{\"FB\":\"fb201\"},\"Score\":5200},"
 			+ "{\"userId\":\"player3\",\"userName\":\"guest\",\"rank\":2,\"Score\":900}]}";
-		string output = HostRun.Run(FacebookMap + "tap Level 1\nwait 3\nscreen\n", null, Social(board));
+		string output = HostRun.Run(FacebookMap + "tap Level 2\nwait 3\nscreen\ntap Close\nwait 1\ntap Level 3\nwait 3\nscreen\n", null, Social(board));
 
-		Assert.Contains("[server] SocialLeaderboardDataRequest {\"leaderboardShortCode\":\"LevelProgress.LevelNumber.1.Mode.Casual\",\"social\":true,\"dontErrorOnNotSocial\":true,\"entryCount\":15}", output);
-		string screen = HostRun.LastScreen(output);
+		Assert.Contains("[server] SocialLeaderboardDataRequest {\"leaderboardShortCode\":\"LevelProgress.LevelNumber.2.Mode.Casual\",\"social\":true,\"dontErrorOnNotSocial\":true,\"entryCount\":15}", output);
+		string screen = output.Substring(output.IndexOf("> screen"), output.IndexOf("> tap Close") - output.IndexOf("> screen"));
 		Assert.Contains("labelNumber: 1\n        labelName: Ben\n        labelScore: 5200\n", screen);
 		Assert.Contains("labelNumber: 2\n        labelName: Cleo\n        labelScore: 900\n", screen);
+		Assert.DoesNotContain("labelNumber", HostRun.LastScreen(output));
+		Assert.DoesNotContain("Exception", output);
 	}
 
 	[Fact]
@@ -123,6 +127,7 @@ public class JobsEconomyTests
 		string output = HostRun.Run(FacebookMap + "tap FriendInvite\nwait 2\nscreen\ntap Invite\nwait 1\n", null, Social());
 
 		Assert.Contains("progressLabel: 2<#ff9572>/</color>3", HostRun.LastScreen(output));
+		Assert.Contains("FB.Mobile.AppInvite https://fb.me/", output);
 		Assert.Contains("GameAnalytics Design: Social:Facebook:AppInvite:FriendInvite", output);
 	}
 }

@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 33, 34 and 38-43 of shared/JOBS.md run from the start (the host), or in-process where the host has no command for them.
+// Jobs 33, 34 and 38-43 of shared/JOBS.md run from the start (the host), or in-process where the host has no command for them (43).
 [Collection("Engine")]
 public class JobsServicesTests
 {
@@ -47,56 +47,41 @@ public class JobsServicesTests
 	}
 
 	// Job 34: a Facebook login links the account, the server's data come in, the profile goes to the server;
-	// the Settings' Facebook button logs out and the main menu offers to connect again.
+	// the login is back at the next start (the friends are loaded, no Connect), and the Settings' Facebook button
+	// logs out for good: the main menu offers to connect again.
 	[Fact]
-	public void FacebookLoginLinksTheAccountSendsTheProfileAndSettingsLogsOut()
+	public void FacebookLoginLinksTheAccountSendsTheProfileStaysAfterARestartAndSettingsLogsOut()
 	{
+		string dataPath = HostRun.NewDataPath();
 		string answers = TempFile("{\"HandShake\": {\"scriptData\": {\"playerId\": \"player1\"}}, "
 			+ "\"FacebookConnectRequest\": {\"scriptData\": {\"playerId\": \"player1\", \"facebookId\": \"10001\", \"softCoins\": 4321}}}");
 		string user = TempFile("{\"id\": \"10001\", \"token\": \"tok-10001\", \"name\": \"Ada Stone\", \"email\": \"ada@example.com\", "
 			+ "\"gender\": \"female\", \"age_range\": {\"min\": 21, \"max\": 30}}");
-		string output = HostRun.Run("wait 3\ntap Facebook\nwait 2\ntap Settings\nwait 1\ntap Facebook\nwait 1\ntap Close\nwait 1\nscreen\n",
-			null, "GAMESPARKS_ANSWERS", answers, "FACEBOOK_USER", user);
+		string output = HostRun.Run("wait 3\ntap Facebook\nwait 2\n", dataPath, "GAMESPARKS_ANSWERS", answers, "FACEBOOK_USER", user);
+		string restart = HostRun.Run("wait 3\nscreen\ntap Settings\nwait 1\ntap Facebook\nwait 1\ntap Close\nwait 1\nscreen\n",
+			dataPath, "GAMESPARKS_ANSWERS", answers, "FACEBOOK_USER", user);
 
 		Assert.Contains("[server] FacebookConnectRequest {\"accessToken\":\"tok-10001\"", output);
 		Assert.Contains("[server] LogEventRequest UpdateMiscData {\"UserInfo\":{\"email\":\"ada@example.com\",\"gender\":\"female\",\"minAge\":21,\"maxAge\":30}}", output);
-		Assert.Contains("Social:Facebook:Disconnect:Settings", output);
-		string screen = HostRun.LastScreen(output);
-		Assert.Matches(@"MainMenu\n(.*\n)*?    Facebook\n.*\n      label: Connect", screen);
+		Assert.Contains("[server] ListGameFriendsRequest", restart);
+		Assert.DoesNotContain("label: Connect", restart.Substring(0, restart.IndexOf("> tap Settings", StringComparison.Ordinal)));
+		Assert.Contains("Social:Facebook:Disconnect:Settings", restart);
+		Assert.Matches(@"MainMenu\n(.*\n)*?    Facebook\n.*\n      label: Connect", HostRun.LastScreen(restart));
+		Assert.False(File.Exists(Path.Combine(dataPath, "FacebookAccessToken.json")));
 	}
 
-	// Job 38: on pause the energy-full and come-back notifications are set; on resume they are cleared.
+	// Job 38: the phone leaving the game in a level sets the energy-full and come-back notifications and opens Pause;
+	// coming back clears them.
 	[Fact]
-	public void PauseSetsTheEnergyAndComeBackNotificationsAndResumeClearsThem()
+	public void PauseSetsTheEnergyAndComeBackNotificationsAndOpensPauseAndResumeClearsThem()
 	{
-		TestWorld.Start();
-		DataManager dataManager = DataManager.Instance;
-		if (GSManager.Instance == null)
-		{
-			new GameObject("GSManager").AddComponent<GSManager>();
-		}
-		EngineHost.Frame();
-		dataManager.isReminderNotificationsEnabled = true;
-		dataManager.ChangeInGameItemCount(dataManager.energyItem, 1);
+		string answers = TempFile("{\"HandShake\": {\"scriptData\": {\"playerId\": \"player1\", \"VGoods\": {\"Energy\": 2}}}}");
+		string output = HostRun.Run("wait 3\ntap Play\nwait 3\ntap Level 1\nwait 2\ntap Play\nwait 3\npause\nscreen\nresume\n", null, "GAMESPARKS_ANSWERS", answers);
 
-		TextWriter console = Console.Out;
-		StringWriter printed = new StringWriter();
-		Console.SetOut(printed);
-		try
-		{
-			EngineHost.Pause(true);
-			Assert.Equal("4500,4501,4502,4503", PlayerPrefs.GetString("NotificationIds").Replace(" ", ""));
-			EngineHost.Pause(false);
-		}
-		finally
-		{
-			Console.SetOut(console);
-		}
-
-		Assert.Matches(@"Notification 4500 scheduled in \d+ s: .* \| Your energy is full", printed.ToString());
-		Assert.Contains("Notification 4503 scheduled", printed.ToString());
-		Assert.EndsWith("All notifications cancelled", printed.ToString().Trim());
-		Assert.Equal("", PlayerPrefs.GetString("NotificationIds"));
+		Assert.Matches(@"Notification 4500 scheduled in \d+ s: .* \| Your energy is full", output);
+		Assert.Contains("Notification 4503 scheduled", output);
+		Assert.Contains("Popup - Pause", HostRun.LastScreen(output));
+		Assert.EndsWith("> resume\nFB.ActivateApp\nAll notifications cancelled", output.Trim());
 	}
 
 	// Job 39: opening and closing the store and changing the language are sent to the server, with their design events.
@@ -112,7 +97,7 @@ public class JobsServicesTests
 		Assert.Contains("[server] LogEventRequest SettingsChange {\"LanguageCode\":\"ar\"}", output);
 	}
 
-	// Job 40: a level completed with three stars counts towards its achievement.
+	// Job 40: a level completed with three stars counts towards its achievement, and reports its progress.
 	[Fact]
 	public void LevelCompletedWithThreeStarsCountsTowardsItsAchievement()
 	{
@@ -121,6 +106,7 @@ public class JobsServicesTests
 
 		Assert.Contains("\"Stars\":3", output);
 		Assert.Contains("\"Achievement_THREE_STARS\":\"1\"", File.ReadAllText(Path.Combine(dataPath, "PlayerPrefs.json")));
+		Assert.Contains("Social.ReportProgress THREE_STARS 10", output);
 	}
 
 	// Job 41: sound and music switched off in Settings are still off after a restart.

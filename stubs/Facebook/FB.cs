@@ -11,9 +11,16 @@ namespace Facebook.Unity
 	// {"id", "token", profile fields ("name", "email", "gender", "age_range": {"min","max"}, ...),
 	//  "picture": url, "friends": [{"id","name","picture"}], "apprequests": [{"id", ...}]}.
 	// With no setting or no file, a login is cancelled.
+	// As the SDK keeps its access token on the device, a login is kept in the save folder (FacebookAccessToken.json)
+	// and is back at the next FB.Init (the user's data from the user file while it holds that id); a log out deletes it.
 	public static class FB
 	{
 		const string UserFileSetting = "FACEBOOK_USER";
+
+		static string TokenPath
+		{
+			get { return Path.Combine(UnityEngine.Application.persistentDataPath, "FacebookAccessToken.json"); }
+		}
 
 		static Dictionary<string, object> user;
 		static int sentRequests;
@@ -25,9 +32,40 @@ namespace Facebook.Unity
 			get { return user != null; }
 		}
 
+		// The platform answers a frame later, through the SDK's own object.
 		public static void Init(InitDelegate onInitComplete, HideUnityDelegate onHideUnity = null)
 		{
+			UnityEngine.GameObject sdk = new UnityEngine.GameObject("UnityFacebookSDKPlugin");
+			UnityEngine.Object.DontDestroyOnLoad(sdk);
+			sdk.AddComponent<SdkObject>().onInitComplete = onInitComplete;
+		}
+
+		class SdkObject : UnityEngine.MonoBehaviour
+		{
+			internal InitDelegate onInitComplete;
+
+			void Update()
+			{
+				Initialised(onInitComplete);
+				Destroy(gameObject);
+			}
+		}
+
+		static void Initialised(InitDelegate onInitComplete)
+		{
 			IsInitialized = true;
+			Dictionary<string, object> saved = File.Exists(TokenPath) ? Json.Deserialize(File.ReadAllText(TokenPath)) as Dictionary<string, object> : null;
+			if (saved != null)
+			{
+				string id = saved.GetValueOrDefault("user_id") as string;
+				string path = Environment.GetEnvironmentVariable(UserFileSetting);
+				user = !string.IsNullOrEmpty(path) && File.Exists(path) ? Json.Deserialize(File.ReadAllText(path)) as Dictionary<string, object> : null;
+				if (user == null || user.GetValueOrDefault("id") as string != id)
+				{
+					user = new Dictionary<string, object> { { "id", id } };
+				}
+				AccessToken.CurrentAccessToken = new AccessToken(id, saved.GetValueOrDefault("access_token") as string);
+			}
 			if (onInitComplete != null)
 			{
 				onInitComplete();
@@ -56,6 +94,7 @@ namespace Facebook.Unity
 					string token = loaded.GetValueOrDefault("token") as string ?? string.Empty;
 					AccessToken.CurrentAccessToken = new AccessToken(id, token);
 					result = Result.Data(new Dictionary<string, object> { { "user_id", id }, { "access_token", token } });
+					File.WriteAllText(TokenPath, result.RawResult);
 				}
 			}
 			if (callback != null)
@@ -68,6 +107,7 @@ namespace Facebook.Unity
 		{
 			user = null;
 			AccessToken.CurrentAccessToken = null;
+			File.Delete(TokenPath);
 		}
 
 		// GET /me?fields=a,b  /me/<list>  /<id>/picture?...;  DELETE /?ids=a,b (app requests)
@@ -205,6 +245,7 @@ namespace Facebook.Unity
 		{
 			public static void AppInvite(Uri appLinkUrl, Uri previewImageUrl = null, FacebookDelegate<IAppInviteResult> callback = null)
 			{
+				UnityEngine.Debug.Log("FB.Mobile.AppInvite " + appLinkUrl + " " + previewImageUrl);
 				if (callback != null)
 				{
 					callback(Result.Data(new Dictionary<string, object> { { "didComplete", true } }));

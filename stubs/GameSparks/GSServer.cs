@@ -1,4 +1,5 @@
-// Stands in for the GameSparks server (not rebuilt): answers each request with what the answers file holds for its event key or class.
+// Stands in for the GameSparks server (not rebuilt): answers each request with what the answers file holds for its event key or class;
+// a leaderboard request, with its short code and the entries the file holds for that board, else none.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -42,6 +43,13 @@ namespace GameSparks.Core
 				{
 					answer = found as Dictionary<string, object>;
 				}
+			}
+			// A leaderboard is answered as the server does: with its short code and the entries the file gives for that
+			// board under the request's class ({"SocialLeaderboardDataRequest": {"<short code>": [entries]}}), else none.
+			string board = request.GetString("leaderboardShortCode");
+			if (board != null)
+			{
+				answer = new Dictionary<string, object> { { "leaderboardShortCode", board }, { "data", answer?.GetValueOrDefault(board) as List<object> ?? new List<object>() } };
 			}
 			if (answer == null)
 			{

@@ -1,4 +1,5 @@
-// Stands in for Unity's game-service sign-in (UnityEngine.Social, UnityEngine.SocialPlatforms): no service is reachable, so sign-in fails.
+// Stands in for Unity's game-service sign-in (UnityEngine.Social, UnityEngine.SocialPlatforms): no service is reachable, so sign-in fails;
+// an achievement report is printed (and fails).
 using System;
 using UnityEngine.SocialPlatforms;
 
@@ -41,6 +42,7 @@ namespace UnityEngine
 		// Progress is only kept for a signed-in user; none is, so the report fails.
 		public static void ReportProgress(string achievementID, double progress, Action<bool> callback)
 		{
+			Debug.Log("Social.ReportProgress " + achievementID + " " + progress);
 			if (callback != null)
 			{
 				callback(false);
