@@ -139,7 +139,7 @@ public static class Host
 	{
 		TextMeshPro tmp = go.GetComponent<TextMeshPro>();
 		if (tmp != null && tmp.enabled)
-			return tmp.text.Replace("\n", "\\n");
+			return (tmp.text ?? "").Replace("\n", "\\n");
 		TextMesh mesh = go.GetComponent<TextMesh>();
 		if (mesh != null)
 			return mesh.text.Replace("\n", "\\n");

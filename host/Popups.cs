@@ -209,6 +209,8 @@ static class Popups
 	{
 		LevelStartPopupContent content = New<LevelStartPopupContent>("btnPlay=Play");
 		Make.Children(content, "stars", 3);
+		foreach (GameObject star in content.stars)
+			star.SetActive(false);
 		Make.Children(content, "starContainers", 3);
 		content.reqItemPrefab = Make.Prefab(Make.Add<LevelStartReqItem>("Req Item"));
 		content.reqTextPrefab = Make.Prefab(Make.Add<TMPro.TextMeshPro>("Req Text"));

@@ -53,6 +53,7 @@ static class ScenesMenu
 		LevelModeButtonController modes = Make.Add<LevelModeButtonController>("Level Mode Buttons", mapMenu);
 		LevelModeButton modeButton = Make.Add<LevelModeButton>("Level Mode Button");
 		Make.Buttons(modeButton, "button=LevelMode");
+		modeButton.lockIcon = Make.Sprite("lockIcon", modeButton).gameObject;
 		modes.levelModeButtonPrefab = Make.Prefab(modeButton);
 		mapMenu.levelModeButtonCtrl = modes;
 
@@ -121,6 +122,9 @@ static class ScenesMenu
 		dashboard.storeButton.transform.SetParent(dashboard.board.transform, false);
 		dashboard.storeButton.useSpecificalMethod = true;
 		dashboard.storeButton.upMethodName = "OnButtonPressed";
+		dashboard.energyTimer = Make.Add<DashboardTimer>("energyTimer", dashboard);
+		dashboard.energyTimer.flexLabel = Make.Add<FlexableLabel>("flexLabel", dashboard.energyTimer);
+		dashboard.energyTimer.board = dashboard.energyTimer.flexLabel.gameObject;
 		return dashboard;
 	}
 

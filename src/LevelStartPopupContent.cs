@@ -139,7 +139,7 @@ public class LevelStartPopupContent : PopupContent
 		// Bambo Percent
 		if (settings.gameMode == GameMode.Standard) {
 			float percent = (1f - settings.GetTargetPercent (dataManager.currentLevelMode)) * 100f;
-			LevelStartReqItem item = AddRequirementItem (reqSpriteBamboo, string.Format (LocalizationManager.GetTermTranslation ("LEVEL_START/X_PERCENT_BAMBOO"), ((int) percent).ToString ()));
+			LevelStartReqItem item = AddRequirementItem (reqSpriteBamboo, string.Format (LocalizationManager.GetTermTranslation ("LEVEL_START/X_PERCENT_BAMBOO"), ((int) Mathf.Round (percent)).ToString ()));
 			items.Add (item);
 		}
 

@@ -5,7 +5,7 @@
  * plays what was just unlocked: a roadblock opened by stars, then the new current level
  * (EventManager.NewLevelUnlocked), then a chest; after that it may open the Level Start popup of
  * the level asked for. A point behind a locked roadblock stays locked. Map actions (the unlock
- * animations) lock the menus through the static OnMapActionStart and
+ * animations, a level mode's change) lock the menus through the static OnMapActionStart and
  * OnMapActionDidFinish events. The receiver set by SetMapReadyCallback hears when the pieces on
  * screen have loaded.
  */
@@ -172,7 +172,7 @@ public class Map : MonoBehaviour
 
 		ScrollToLevel(dataManager.GetCurrentLevel(_levelSetName, _levelMode), true);
 
-		if (!isActionPlaying && HasUnlocksToPlay())
+		if (!isActionPlaying)
 			StartCoroutine("PlayUnlocks", scrollTime);
 	}
 

@@ -3,7 +3,7 @@ using Holoville.HOTween;
 
 /// <summary>
 /// The HUD bar of what is left (the shape, or the boss's life): its fill runs from the bar's left
-/// end over percentage of its width, moving faster for a stronger slice.
+/// end over percentage of its width, moving faster for a stronger slice; full again when the game resets.
 /// </summary>
 public class SliceBar : MonoBehaviour
 {
@@ -45,6 +45,21 @@ public class SliceBar : MonoBehaviour
 			return;
 		}
 		fillTween = HOTween.To(this, Mathf.Lerp(1f, 0.25f, Mathf.Clamp01(power)), new TweenParms().Prop("shownPercentage", _percentage).Ease(EaseType.EaseOutQuad));
+	}
+
+	private void OnGameReset()
+	{
+		SetPercentage(1f, 0f);
+	}
+
+	private void OnEnable()
+	{
+		EventManager.OnGameReset += OnGameReset;
+	}
+
+	private void OnDisable()
+	{
+		EventManager.OnGameReset -= OnGameReset;
 	}
 
 	private void SetFill(float value)

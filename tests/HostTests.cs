@@ -8,7 +8,7 @@ using Xunit;
 public class HostTests
 {
 	// The README's example: the main menu, the map, level 1's Level Start, two cuts along the tutorial's lines.
-	const string Example = @"wait 3
+	public const string Example = @"wait 3
 tap Play
 wait 3
 tap Level 1
@@ -31,10 +31,10 @@ screen
 	}
 }
 
-// Job 25: the phone's tilt turns the shape and pans the background. The host runs in this process, in a load context
-// of its own (the game's statics apart from the other in-process tests), so that the shape can be looked at.
+// Jobs 25 and 16, looked at: the host runs in this process, in a load context of its own (the game's statics apart from
+// the other in-process tests), so that the objects can be looked at after the run.
 [Collection("Engine")]
-public class HostTiltTests
+public class HostInProcessTests
 {
 	class OwnContext : AssemblyLoadContext
 	{
@@ -45,8 +45,8 @@ public class HostTiltTests
 		}
 	}
 
-	[Fact]
-	public void TiltingThePhoneTurnsTheShapeAndPansTheBackground()
+	// Runs the host on this input with a fresh save folder; then finds an object of a game class by its name.
+	static Func<string, dynamic> Run(string input)
 	{
 		OwnContext context = new OwnContext();
 		Assembly host = context.LoadFromAssemblyName(new AssemblyName("Host"));
@@ -54,7 +54,7 @@ public class HostTiltTests
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", HostRun.NewDataPath());
 		try
 		{
-			host.GetType("Host").GetMethod("Run").Invoke(null, new object[] { new StringReader("wait 3\ntap Play\nwait 3\ntap Level 1\nwait 2\ntap Play\nwait 2\ntilt -0.8\nwait 1\n"), new StringWriter() });
+			host.GetType("Host").GetMethod("Run").Invoke(null, new object[] { new StringReader(input), new StringWriter() });
 		}
 		finally
 		{
@@ -62,10 +62,24 @@ public class HostTiltTests
 		}
 		Assembly game = context.LoadFromAssemblyName(new AssemblyName("Game"));
 		MethodInfo find = context.LoadFromAssemblyName(new AssemblyName("Stubs")).GetType("UnityEngine.Object").GetMethod("FindObjectOfType", new[] { typeof(Type) });
-		dynamic shape = find.Invoke(null, new object[] { game.GetType("BoundaryShape") });
-		dynamic background = find.Invoke(null, new object[] { game.GetType("GameBackground") });
+		return type => find.Invoke(null, new object[] { game.GetType(type) });
+	}
 
-		Assert.Equal(345f, (float)shape.transform.localEulerAngles.y, 1);
-		Assert.True((float)background.transform.position.x > 0f);
+	[Fact]
+	public void TiltingThePhoneTurnsTheShapeAndPansTheBackground()
+	{
+		Func<string, dynamic> find = Run("wait 3\ntap Play\nwait 3\ntap Level 1\nwait 2\ntap Play\nwait 2\ntilt -0.8\nwait 1\n");
+
+		Assert.Equal(345f, (float)find("BoundaryShape").transform.localEulerAngles.y, 1);
+		Assert.True((float)find("GameBackground").transform.position.x > 0f);
+	}
+
+	// The README's level 1 won, then Restart: the bamboo bar is full again.
+	[Fact]
+	public void RestartFillsTheBambooBarAgain()
+	{
+		dynamic bar = Run(HostTests.Example.Replace("screen\n", "tap Restart\nwait 2\n"))("BambooBar");
+
+		Assert.Equal((float)bar.size.x, (float)bar.fill.localScale.x, 3);
 	}
 }

@@ -75,6 +75,8 @@ public class JobsMapTests
 			+ "        Level 3\n          label: 3\n          Map Point Current(Clone)\n", map);
 		Assert.Contains("\nMap Point Unlock(Clone)\n", map);
 		Assert.Contains("UI:LevelStart:Casual_Level0003:Open:ByUser", output);
+		string levelStart = output.Substring(output.IndexOf("Popup - Level Start", StringComparison.Ordinal));
+		Assert.DoesNotMatch(@"\n\s+stars \d", levelStart.Substring(0, levelStart.IndexOf("> tap Close", StringComparison.Ordinal)));
 		Assert.Contains("GameAnalytics Design: UI:Map:Home", output);
 		Assert.Contains("\n  MainMenu\n    Play\n", HostRun.LastScreen(output));
 	}
@@ -84,13 +86,15 @@ public class JobsMapTests
 	{
 		string locked = HostRun.LastScreen(HostRun.Run("wait 3\ntap Play\nwait 3\ntap LevelMode\nwait 1\nscreen\n"));
 		Assert.Contains("Reach level 5 to unlock Ninja Mode.", locked);
+		Assert.Contains("LevelMode\n        lockIcon\n", locked);
 
 		string data = Save(new[] { 2, 2, 2, 2, 2 });
-		string output = HostRun.Run("wait 3\ntap Play\nwait 3\ntap Ok\nwait 2\nscreen\ntap LevelMode\nwait 2\n", data);
+		string output = HostRun.Run("wait 3\ntap Play\nwait 3\ntap Ok\nwait 2\nscreen\ntap LevelMode\nwait 2\ntap Store\nwait 1\n", data);
 		Assert.Contains("\nTutorial Ninja Mode(Clone)\n  Tutorial Hand(Clone)\n", output);
 		Assert.Contains("Tutorial:NinjaMode:Start", output);
 		Assert.Contains("Tutorial:NinjaMode:Complete", output);
 		Assert.Contains("UI:Map:Main:LevelMode:Ninja", output);
+		Assert.Contains("StoreOpened {\"Reason\":\"Dashboard\"}", output);
 		Assert.Contains("<IsNinjaLevelsTutorialShowed>1</IsNinjaLevelsTutorialShowed>", Saved(data));
 	}
 
@@ -107,6 +111,9 @@ public class JobsMapTests
 		Assert.Contains("[server] LogEventRequest BuyRoadBlockPassH {\"DataVersion\":\"V1\",\"RoadBlockID\":\"C_Roadblock1\",\"HCost\":20}", output);
 		Assert.Contains("<Unlocked><Casual><Roadblock1 /></Casual>", Saved(data));
 		Assert.Contains("<HardCoin>30</HardCoin>", Saved(data));
+
+		string early = HostRun.Run("wait 3\ntap Play\nwait 3\ntap Roadblock1\nwait 1\ntap AskFriendsOff\nwait 1\nscreen\n");
+		Assert.Contains("descLabel: Reach level 10 to pass this roadblock.", early);
 
 		string poor = HostRun.Run(input, Save(Enumerable.Repeat(1, 10).ToArray(), 5, tutorialShown));
 		Assert.Contains("Purchase:CoinStore:Open:RoadblockPopup", poor);
@@ -137,6 +144,7 @@ public class JobsMapTests
 		Assert.Contains("Hard Coin\n        Plus\n        icon\n        contenLabel: 7\n", output);
 		Assert.Contains("\nPopup - Energy Buy Big\n", output);
 		Assert.Equal(2, output.Split("[server] LogEventRequest StoreOpened {\"Reason\":\"Dashboard\"}").Length - 1);
+		Assert.DoesNotContain("energyTimer", output);
 	}
 
 	[Fact]

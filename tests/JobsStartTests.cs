@@ -77,13 +77,13 @@ public class JobsStartTests
 		string folder = data + "-server";
 		Directory.CreateDirectory(folder);
 		string levels = File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Resources", "Data", "LevelData.xml"))
-			.Replace("<version>1</version>", "<version>2</version>").Replace("<tp>0.5</tp>", "<tp>0.7</tp>");
+			.Replace("<version>1</version>", "<version>2</version>").Replace("<tp>0.5</tp>", "<tp>0.6</tp>");
 		string zip = Zip(Path.Combine(folder, "levels.zip"), "LevelData.xml", levels);
 		string answers = Answers(folder, ",\"minWarnVersion\":\"1.3.0\",\"levelsVersionToUse\":2,\"levelsXmlURL\":\"file://" + zip + "\"");
 
 		string output = HostRun.Run("wait 3\nscreen\ntap Cancel\nwait 0.5\ntap Play\nwait 2\ntap Level 1\nwait 1\nscreen\n", data, "GAMESPARKS_ANSWERS", answers);
 		Assert.Contains("titleLabel: New update", output);
-		Assert.Contains("label: Cut 30% of the bamboo", HostRun.LastScreen(output));
+		Assert.Contains("label: Cut 40% of the bamboo", HostRun.LastScreen(output));
 		Assert.True(File.Exists(Path.Combine(data, "Data", "LevelData")));
 		Assert.DoesNotContain("titleLabel: New update", HostRun.Run("wait 3\nscreen\n", data, "GAMESPARKS_ANSWERS", answers));
 
