@@ -70,6 +70,7 @@ public class AdManager
 	private void Init()
 	{
 		_wasRewardedVideoReady = isRewardedVideoReady;
+		AdNetwork.RewardedVideoAvailabilityChanged += UpdateRewardedVideoStatus;
 		GSEventManager.OnAdsChanged += CacheInterstitials;
 		CacheInterstitials();
 	}
@@ -89,7 +90,6 @@ public class AdManager
 		AdNetwork.ShowRewardedVideo(watchedToEnd =>
 		{
 			RewardedVideoDidFinish(finishCallback, RewardedVideoStatus.Finished, watchedToEnd ? RewardedVideoWatchStatus.Complete : RewardedVideoWatchStatus.Incomplete);
-			UpdateRewardedVideoStatus();
 		});
 	}
 

@@ -35,6 +35,7 @@ public class BossSmoke : Boss {
 		smokeCoreAction = new BossSmokeCoreAction(this, controller, smokeAttackPrefab);
 		smokeCoreAction.smokeDuration = 8f;
 		smokeCoreAction.smokeScale = 1f;
+		smokeCoreAction.OnAttackStart = OnSmokeAttackStart;
 		smokeCoreAction.OnAttackEnd = OnSmokeAttackEnd;
 
 		base.Init(levelBossData, controller, bossLifebar);
@@ -103,6 +104,15 @@ public class BossSmoke : Boss {
 		bossAnimator.StopAttackMode();
 		smokeCoreAction.ThrowSmoke();
 		actionCount++;
+	}
+
+	// The first smoke thrown starts the Smoke Bomb tutorial (Dragon Breath), as clouds start the Cloud tutorial
+	private void OnSmokeAttackStart () {
+		DataManager dataManager = DataManager.Instance;
+		if(!dataManager.IsTutorialCompleted(Tutorial.TUTORIAL_SMOKE_BOMB) && dataManager.IsBoosterUnlocked(BoosterType.DragonBreath)) {
+			gameController.tutorialManager.SetTutorial(Tutorial.TUTORIAL_SMOKE_BOMB);
+			gameController.tutorialManager.StartTutorial();
+		}
 	}
 
 	private void OnSmokeAttackEnd () {

@@ -337,6 +337,7 @@ public class GSManager : MonoBehaviour, IStoreListener {
         if (_userData != userData) {
             _userData = userData;
             _gsAnalyticsData = _userData.gsAnalyticsData;
+            _userData.CheckVersionChanges();
 
             if (IsGSAvailable() && !IsGSAuthenticated()) {
                 UserNameAuthenticate();

@@ -231,8 +231,8 @@ public class UserData {
 	/// Otherwise it empties MainTimer, creates the collections, subscribes to item and settings
 	/// events and tries Load. If loading fails, it builds a guest document with random credentials
 	/// and empty section elements, then saves it. The request queue and analytics data are created
-	/// after this so they get the final _playerId. CheckVersionChanges runs last because it needs
-	/// both the loaded data and dataManager.
+	/// after this so they get the final _playerId. CheckVersionChanges runs later, from GSManager.Init,
+	/// because it needs the data DataManager loads after this and the server manager.
 	/// </summary>
 	public UserData (string playerId, DataManager aDataManager) {
 		if (string.IsNullOrEmpty(playerId)) {
@@ -364,8 +364,6 @@ public class UserData {
 		// IngestServerData later moves them to the server's id.
 		_durableRequestQueue = new UserDurableRequestQueue(_playerId);
 		_gsAnalyticsData = new GSAnalyticsData(_playerId);
-
-		CheckVersionChanges();
 	}
 
     ~UserData()
@@ -382,7 +380,7 @@ public class UserData {
     /// once if any of these four calls changed something. Example: stored 1.2.0 with bundle 1.3.0
     /// runs the repairs; no stored version skips them and just writes 1.3.0.
     /// </summary>
-    private void CheckVersionChanges() {
+    public void CheckVersionChanges() {
         if (_lastPlayedGameVersion == null || new Version(_lastPlayedGameVersion) < new Version(BundleInfo.version)) {
 			if (_lastPlayedGameVersion != null) {
 				bool casualSpecialRoadblockUpdated = dataManager.UpdateRoadblocks(Level.mainLevelSetName, LevelMode.Casual, false);

@@ -24,10 +24,13 @@ screen
 	[Fact]
 	public void PlayingLevelOneFromTheStartShowsLevelCompleteWithScoreAndStars()
 	{
-		string screen = HostRun.LastScreen(HostRun.Run(Example));
+		string output = HostRun.Run(Example);
+		string screen = HostRun.LastScreen(output);
 		string levelComplete = screen.Substring(screen.IndexOf("Popup - Level Complete", StringComparison.Ordinal));
 		Assert.Matches(new Regex(@"\n\s+scoreLabel: [1-9][0-9,]*\n"), levelComplete);
 		Assert.Matches(new Regex(@"\n\s+stars 1\n"), levelComplete);
+		// A fresh player has no pre-boosters in stock: none is used at the start.
+		Assert.DoesNotContain("\"BName\":\"ExtraBamboo\"", output);
 	}
 }
 

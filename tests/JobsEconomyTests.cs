@@ -51,6 +51,17 @@ public class JobsEconomyTests
 		Assert.Contains("    Energy\n      badgeLabel: 4\n", HostRun.LastScreen(output));
 	}
 
+	// refillVideoMaxWatchCount is 3: after the third video the Watch button is off.
+	[Fact]
+	public void EnergyVideosAreWatchedUpToTheirCap()
+	{
+		string output = HostRun.Run(Map + "tap Energy/Plus\nwait 1\ntap Watch\nwait 1\ntap Watch\nwait 1\ntap Watch\nwait 1\nscreen\ntap Watch\nwait 1\n",
+			null, "GAMESPARKS_ANSWERS", Answers("\"hcl\":{\"Casual\":4},\"VGoods\":{\"Energy\":0}"));
+
+		Assert.Equal(3, Regex.Matches(output, @"\[ads\] rewarded video shown").Count);
+		Assert.Matches(new Regex(@"WatchOff\n\s+bgRenderer\n\s+label: SOON\n"), HostRun.LastScreen(output));
+	}
+
 	[Fact]
 	public void SoftCoinsBoughtForABoosterAddThreeToItsStock()
 	{

@@ -12,14 +12,14 @@ public class JobsMapTests
 		+ "{\"id\":\"p202\",\"displayName\":\"Cid\",\"externalIds\":{\"FB\":\"fb202\"}},{\"id\":\"p203\",\"displayName\":\"Dee\",\"externalIds\":{\"FB\":\"fb203\"}}]}";
 
 	// A save folder of player1 with Casual levels 1..stars.Length finished at those stars, as a run would leave it (with its checksum).
-	static string Save(int[] stars, int hardCoins = 0, string playerStatus = "", int justUnlocked = 0, int launches = 1, int energy = 5, long energyFillStart = 0, int collectedEnergy = 0)
+	static string Save(int[] stars, int hardCoins = 0, string playerStatus = "", int justUnlocked = 0, int launches = 1, int energy = 5, long energyFillStart = 0, int collectedEnergy = 0, string version = "1.2.0")
 	{
 		string data = HostRun.NewDataPath();
 		Directory.CreateDirectory(data);
 		string items = string.Concat(new[] { "Energy," + energy + "," + energyFillStart, "ExtraEnergySlot,0", "SaveMe,0", "RoadblockPassCasual,0", "RoadblockPassNinja,0", "Bomb,2", "Shield,2", "ExtraBamboo,1" }
 			.Select(i => "<Item key=\"" + i.Split(',')[0] + "\"><count>" + i.Split(',')[1] + "</count><fillStartTime>" + (i.Split(',').ElementAtOrDefault(2) ?? "0") + "</fillStartTime></Item>"));
 		string xml = "<UserData><Player><PlayerId>player1</PlayerId><DisplayName>guest</DisplayName><UserName>u1</UserName><Password>p1</Password>"
-			+ "<LastPlayedVersion>1.2.0</LastPlayedVersion><DidRegisterUserName>1</DidRegisterUserName></Player><PlayerStatus>" + playerStatus + "</PlayerStatus>"
+			+ "<LastPlayedVersion>" + version + "</LastPlayedVersion><DidRegisterUserName>1</DidRegisterUserName></Player><PlayerStatus>" + playerStatus + "</PlayerStatus>"
 			+ "<Resources><SoftCoin>100</SoftCoin><HardCoin>" + hardCoins + "</HardCoin><CollectedEnergy>" + collectedEnergy + "</CollectedEnergy></Resources><InGameItems>" + items + "</InGameItems>"
 			+ "<Roadblocks><Unlocked><Casual /><Ninja /></Unlocked><FriendPass><Casual /><Ninja /></FriendPass></Roadblocks><CompletedTutorials><Slash /></CompletedTutorials>"
 			+ "<LevelsStatus><LastFinishedLevels><Casual>" + stars.Length + "</Casual></LastFinishedLevels><IsCurrentLevelJustUnlocked><Casual>" + justUnlocked
@@ -111,6 +111,18 @@ public class JobsMapTests
 		string poor = HostRun.Run(input, Save(Enumerable.Repeat(1, 10).ToArray(), 5, tutorialShown));
 		Assert.Contains("Purchase:CoinStore:Open:RoadblockPopup", poor);
 		Assert.DoesNotContain("BuyRoadBlockPassH", poor);
+	}
+
+	// A save of an older version, finished past Roadblock1 (level 10) with too few stars to pass it: the repair unlocks it.
+	[Fact]
+	public void AnOlderSaveFinishedPastARoadblockHasItUnlockedByTheRepairAtStart()
+	{
+		string data = Save(Enumerable.Repeat(1, 11).ToArray(), version: "1.1.9");
+		string output = HostRun.Run("wait 3\ntap Play\nwait 3\n", data);
+
+		Assert.Contains("[server] LogEventRequest UnlockRoadBlock {\"DataVersion\":\"V1\",\"RoadBlockID\":\"C_Roadblock1\",\"UnlockReason\":\"FIXED_BY_LEVEL\"}", output);
+		Assert.Contains("<Unlocked><Casual><Roadblock1 /></Casual>", Saved(data));
+		Assert.Contains("<LastPlayedVersion>1.2.0</LastPlayedVersion>", Saved(data));
 	}
 
 	[Fact]

@@ -11,10 +11,10 @@ public class JobsPlayTests
 {
 	const string AllBoosters = "Shield,Bomb,Thunderbolt,PowerSlash,DragonBreath,ExtraSlash,ExtraBamboo";
 
-	// A save folder of player1 with Casual levels 1..finished done at 3 stars, these boosters, bonuses and tutorials
-	// done, these item counts ("Bomb:0"; "Shield:0:1700000000" with a fill start time), and its checksum, so that
+	// A save folder of player1 with Casual levels 1..finished done at 3 stars, these boosters (all by default), bonuses
+	// and tutorials done, these item counts ("Bomb:0"; "Shield:0:1700000000" with a fill start time), and its checksum, so that
 	// `tap Level N` opens level finished + 1 (or a replay).
-	static string Save(int finished, string tutorials = "", string items = "", int hardCoins = 0, string bonuses = "")
+	static string Save(int finished, string tutorials = "", string items = "", int hardCoins = 0, string bonuses = "", string boosters = AllBoosters)
 	{
 		string data = HostRun.NewDataPath();
 		Directory.CreateDirectory(data);
@@ -23,7 +23,7 @@ public class JobsPlayTests
 			+ "<DidRegisterUserName>1</DidRegisterUserName></Player><PlayerStatus><IsNinjaLevelsTutorialShowed>1</IsNinjaLevelsTutorialShowed></PlayerStatus>"
 			+ "<Resources><SoftCoin>0</SoftCoin><HardCoin>" + hardCoins + "</HardCoin></Resources><InGameItems>"
 			+ string.Concat(items.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(i => "<Item key=\"" + i.Split(':')[0] + "\"><count>" + i.Split(':')[1] + "</count><fillStartTime>" + (i.Split(':').ElementAtOrDefault(2) ?? "0") + "</fillStartTime></Item>"))
-			+ "</InGameItems><UnlockedBoosters>" + Tags(AllBoosters) + "</UnlockedBoosters><UnlockedBonuses>" + Tags(bonuses) + "</UnlockedBonuses>"
+			+ "</InGameItems><UnlockedBoosters>" + Tags(boosters) + "</UnlockedBoosters><UnlockedBonuses>" + Tags(bonuses) + "</UnlockedBonuses>"
 			+ "<Roadblocks><Unlocked><Casual><Roadblock1 /></Casual><Ninja /></Unlocked><FriendPass><Casual /><Ninja /></FriendPass></Roadblocks>"
 			+ "<CompletedTutorials>" + Tags(tutorials) + "</CompletedTutorials><LevelsStatus><LastFinishedLevels><Casual>" + finished + "</Casual></LastFinishedLevels></LevelsStatus>"
 			+ "<LevelsProgress><Casual>" + string.Concat(Enumerable.Repeat("<Level><stars>3</stars><score>1000</score></Level>", finished)) + "</Casual></LevelsProgress></UserData>";
@@ -82,9 +82,11 @@ public class JobsPlayTests
 	[Fact]
 	public void QuickCutsChainAComboAndTheScoreGivesTwoStars()
 	{
-		// Level 1 replayed (combos open at level 3): three strips off the top and one off the left within half a second.
-		string output = HostRun.Run(Play(1, "swipe 60 800 660 800 0.05\nswipe 60 760 660 760 0.05\nswipe 60 720 660 720 0.05\nswipe 240 1000 240 280 0.05\nwait 8\nscreen\n"), Save(4, "Slash"));
+		// Level 1 replayed (combos open at level 3) with an Extra Bamboo in stock, used at the start: three strips off the top
+		// and one off the left within half a second.
+		string output = HostRun.Run(Play(1, "swipe 60 800 660 800 0.05\nswipe 60 760 660 760 0.05\nswipe 60 720 660 720 0.05\nswipe 240 1000 240 280 0.05\nwait 8\nscreen\n"), Save(4, "Slash", "ExtraBamboo:1"));
 
+		Assert.Contains("UseBooster {\"DataVersion\":\"V1\",\"BName\":\"ExtraBamboo\",\"BAmount\":1}", output);
 		Assert.Matches("\"ComboBaseScore\":[1-9][0-9]*,\"ComboExtraSliceScore\":[1-9]", output);
 		Assert.Contains("LevelComplete {\"DataVersion\":\"V1\",\"Mode\":\"Casual\",\"LevelNumber\":1,\"Stars\":2,", output);
 		string levelComplete = HostRun.LastScreen(output).Substring(HostRun.LastScreen(output).IndexOf("Popup - Level Complete", StringComparison.Ordinal));
@@ -125,6 +127,20 @@ public class JobsPlayTests
 		Assert.Contains("GameAnalytics Design: UI:QuitLevel:Level0002:Quit", output);
 		Assert.Contains("MapMenu", HostRun.LastScreen(output));
 		Assert.DoesNotContain("GameBoard", HostRun.LastScreen(output));
+	}
+
+	// Booster tutorials end when their booster is used: Thunderbolt's, on level 4 where it is unlocked, with its
+	// confirm bar's Ok; the Cloud tutorial when clouds come over level 10; the Smoke Bomb one when the boss throws smoke.
+	[Theory]
+	[InlineData("ThunderboltBooster", 4, "Shield,Bomb", "tap Collect\nwait 3\ntap Booster 3\nwait 2\ntap Ok\nwait 1\n")]
+	[InlineData("Cloud", 10, AllBoosters, "wait 10\ntap Booster 5\nwait 1\n")]
+	[InlineData("SmokeBomb", 12, AllBoosters, "wait 11\ntap Booster 5\nwait 1\n")]
+	public void ABoosterTutorialEndsWhenItsBoosterIsUsed(string tutorial, int level, string boosters, string commands)
+	{
+		string output = HostRun.Run(level == 12 ? PlayBoss(level, commands) : Play(level, commands), Save(level - 1, "Slash,BonusTouch", boosters: boosters));
+
+		Assert.Contains("Tutorial:" + tutorial + ":Start", output);
+		Assert.Contains("Tutorial:" + tutorial + ":Complete", output);
 	}
 
 	[Fact]
