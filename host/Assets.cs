@@ -17,8 +17,7 @@ static class Assets
 
 		// Menu
 		TutorialMapNinjaMode ninjaTutorial = Make.Add<TutorialMapNinjaMode>("Tutorial Ninja Mode");
-		ninjaTutorial.handPrefab = Make.Prefab(Make.Add<TutorialHand>("Tutorial Hand"));
-		ninjaTutorial.handPrefab.AddComponent<Animator>();
+		ninjaTutorial.handPrefab = Hand();
 		ninjaTutorial.maskPrefab = Make.Prefab(Make.Add<TutorialMask>("Tutorial Mask"));
 		Add("Tutorial Ninja Mode", Make.Prefab(ninjaTutorial));
 		CollectedEnergyUse energyUse = Make.Add<CollectedEnergyUse>("Collected Energy Use");
@@ -73,7 +72,10 @@ static class Assets
 			Star star = type == StarType.Bamboo ? Make.Add<BambooStar>("Star " + type) : type == StarType.Comet ? Make.Add<Comet>("Star " + type) : Make.Add<PlainStar>("Star " + type);
 			if (star is PlainStar plain)
 				plain.starType = type;
-			star.gameObject.AddComponent<Animation>();
+			// a star changed from another comes in with this clip, a normal star again at its end
+			AnimationClip changeOut = Make.Clip("Change Out", 1f, (1f, "OnChangeOutAnimDidFinish"));
+			star.gameObject.AddComponent<Animation>().AddClip(changeOut, changeOut.name);
+			Make.Set(star, "changeOutAnim", changeOut);
 			Make.Set(star, "_parts", new[] { Make.Sprite("Model", star).gameObject });
 			stars.Add(new AssetManager.StarAsset { type = type, obj = Make.Prefab(star) });
 		}
@@ -93,7 +95,8 @@ static class Assets
 		{
 			Bonus bonus = Make.Add<Bonus>("Bonus " + type);
 			bonus.type = type;
-			bonus.gameObject.AddComponent<Rigidbody>();
+			// heavy enough that the throw's impulse (300-350 up) lifts it about 2 units: it rises and falls on screen
+			bonus.gameObject.AddComponent<Rigidbody>().mass = 50f;
 			bonus.gameObject.AddComponent<BoxCollider>();
 			bonus.model = Make.Sprite("Model", bonus).transform;
 			bonuses.Add(new AssetManager.BonusAsset { type = type, obj = Make.Prefab(bonus) });
@@ -101,17 +104,24 @@ static class Assets
 		Make.Set(assets, "bonuses", bonuses);
 
 		List<AssetManager.BossAsset> bosses = new List<AssetManager.BossAsset>();
+		Sprite[] Named(string name, int count) { Sprite[] named = new Sprite[count]; for (int i = 0; i < count; i++) named[i] = new Sprite { name = name + " " + i }; return named; }
+		AnimationClip Hit(string name) { return Make.Clip(name, 1f, (0f, "OnHitAnimationStart"), (0.1f, "OnChangeHitSprite"), (0.7f, "OnBackHeadSprite"), (1f, "OnHitAnimationDidFinish")); }
+		AnimationClip Idle(string name, float length) { return Make.Clip(name, length, (length, "OnIdleAnimationDidFinish")); }
 		foreach (BossType type in gameSound != null ? Enum.GetValues(typeof(BossType)) : new BossType[0])
 		{
 			Boss boss = type == BossType.Time ? Make.Add<BossTime>("Boss " + type) : type == BossType.Smoke ? Make.Add<BossSmoke>("Boss " + type) : Make.Add<Boss>("Boss " + type);
-			boss.gameObject.AddComponent<Animator>();
+			// the base layer (hits, attacks) and the idle layer (the eyes), each stopped by its reset
+			Make.Animator(boss, new[] { Hit("Hit 1"), Hit("Hit 2"), Hit("Hit Big 1"), Hit("Hit Big 2"), Make.Clip("Attack Start", 0.5f, (0.25f, "OnAttackFaceSprite")),
+					Make.Clip("Attack End", 0.5f, (0.25f, "OnBackHeadSprite"), (0.5f, "OnAttackAnimDidFinish")),
+					Make.Clip("Attack Once", 1.5f, (0.25f, "OnAttackFaceSprite"), (1.25f, "OnBackHeadSprite"), (1.5f, "OnAttackAnimDidFinish")), Make.Clip("Reset Base", 0f) },
+				new[] { Idle("Look", 1f), Idle("Close", 0.3f), Make.Clip("Reset Idle", 0f) });
 			BossAnimator animator = boss.gameObject.AddComponent<BossAnimator>();
 			animator.soundManager = gameSound;
 			// a head and an attack face per boss state (0-3), one body, hit face and sound each
-			animator.heads = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
-			animator.attacks = new[] { new Sprite(), new Sprite(), new Sprite(), new Sprite() };
-			animator.body = new[] { new Sprite() };
-			animator.hits = new[] { new Sprite() };
+			animator.heads = Named("Head", 4);
+			animator.attacks = Named("Attack", 4);
+			animator.body = Named("Body", 1);
+			animator.hits = Named("Hit", 1);
 			animator.soundHits = new[] { new AudioClip() };
 			animator.soundDefeats = new[] { new AudioClip() };
 			if (boss is BossTime)
@@ -132,5 +142,19 @@ static class Assets
 		}
 		Make.Set(assets, "bosses", bosses);
 		return assets;
+	}
+
+	// A tutorial hand: its animator's states (the bools Touch Down, Touch Up, Tap and Point, the triggers End, Tap End
+	// and Point End) send the hand's events; the receiver it may be given is left empty.
+	public static GameObject Hand()
+	{
+		TutorialHand hand = Make.Add<TutorialHand>("Tutorial Hand");
+		AnimationClip End(string name) { return Make.Clip(name, 0.3f, (0.3f, "OnHandAnimDidFinish")); }
+		Make.Animator(hand, new[] { Make.Clip("Touch Down", 0.4f, (0.4f, "OnHandTouchDown")), Make.Clip("Touch Up", 0.4f, (0f, "OnHandTouchUp"), (0.4f, "OnHandAnimDidFinish")),
+			Make.Clip("Tap", 1f), Make.Clip("Point", 1f), End("End"), End("Tap End"), End("Point End") });
+		Make.Prefab(hand);
+		UnityEngine.Object.DestroyImmediate(hand.receiverObject);
+		hand.receiverObject = null;
+		return hand.gameObject;
 	}
 }

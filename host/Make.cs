@@ -1,5 +1,5 @@
 // The scene builders' small helpers: objects with components under a parent, cameras, buttons,
-// sprites, prefabs, and serialized fields the code keeps private.
+// sprites, animation clips and animators, prefabs, and serialized fields the code keeps private.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -53,6 +53,23 @@ static class Make
 		T component = Add<T>(name);
 		Prefab(component);
 		return component;
+	}
+
+	// A clip: art, so only its length and its events, each (time, the function it calls).
+	public static AnimationClip Clip(string name, float length, params (float time, string function)[] events)
+	{
+		AnimationEvent[] list = new AnimationEvent[events.Length];
+		for (int i = 0; i < events.Length; i++)
+			list[i] = new AnimationEvent { time = events[i].time, functionName = events[i].function };
+		return new AnimationClip { name = name, length = length, events = list };
+	}
+
+	// An Animator on the object whose controller has these layers of clips, each played by the trigger or bool of its name.
+	public static Animator Animator(Component owner, params AnimationClip[][] layers)
+	{
+		Animator animator = owner.gameObject.AddComponent<Animator>();
+		animator.runtimeAnimatorController = new RuntimeAnimatorController { layers = layers };
+		return animator;
 	}
 
 	// A BuildCircleMesh with the mesh it builds into.

@@ -178,7 +178,7 @@ static class Popups
 	{
 		content.energyIcon = Make.Sprite("Energy Icon", content).gameObject;
 		content.purchaseAnimPrefab = Make.Prefab(Make.Sprite("Energy Purchase Anim"));
-		content.gameObject.AddComponent<Animator>();
+		Make.Animator(content, new[] { Make.Clip("EnergyPurchased", 1f, (0.5f, "UpdateEnergyCountLabel")), Make.Clip("EnergyCountChanged", 0.5f, (0.25f, "UpdateEnergyCountLabel")) });
 		return Make.Prefab(content);
 	}
 

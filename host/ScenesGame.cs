@@ -48,8 +48,7 @@ static class ScenesGame
 		bonuses.powerUpController = powerUps;
 		bonuses.assetManager = assets;
 		TutorialManager tutorials = Make.Add<TutorialManager>("TutorialManager", controllers);
-		tutorials.handPrefab = Make.Prefab(Make.Add<TutorialHand>("Tutorial Hand"));
-		tutorials.handPrefab.AddComponent<Animator>();
+		tutorials.handPrefab = Assets.Hand();
 		tutorials.maskPrefab = Make.Prefab(Make.Add<TutorialMask>("Tutorial Mask"));
 		bonuses.tutorialManager = tutorials;
 		SlashLineController slashLines = Make.Add<SlashLineController>("SlashLineController", controllers);
@@ -57,7 +56,9 @@ static class ScenesGame
 		game.slashTrail = Make.Add<SlashTrail>("Slash Trail", game.fxContainer);
 		game.slashParticles = Make.Add<ParticleSystem>("Slash Particles", game.fxContainer);
 		Combo combo = Make.Add<Combo>("Combo", game.hudContainer);
-		combo.gameObject.AddComponent<Animator>();
+		// the label shows its count as it appears or changes
+		Make.Animator(combo, new[] { Make.Clip("Appear", 0.5f, (0.1f, "OnChangeCountNumber")), Make.Clip("Change Count", 0.3f, (0.15f, "OnChangeCountNumber")),
+			Make.Clip("Disappear", 0.3f), Make.Clip("Reset", 0f) });
 		StarBar starBar = Make.Add<StarBar>("Star Bar", game.hudContainer);
 		Make.Children(starBar, "stars", 3);
 		// An event level's background: a mesh that shows the level_bg texture of the event's asset bundle.
@@ -77,7 +78,8 @@ static class ScenesGame
 		board.energyButton.transform.localPosition = new Vector3(0f, BoardY, 0f);
 		board.boardBg.transform.localPosition = new Vector3(0f, BoardY, 0f);
 		game.energyButton = board.energyButton;
-		board.energyButton.gameObject.AddComponent<Animator>();
+		// the badge shows the new count during its clip (and a lost energy flies off)
+		Make.Animator(board.energyButton, new[] { Make.Clip("Win", 0.5f, (0.25f, "OnEnergyCountChanged")), Make.Clip("Lose", 0.5f, (0.25f, "OnEnergyLostAndCountChanged")) });
 		board.energyButton.energyBarPrefab = Make.Prefab(Make.CircleMesh("Energy Bar"));
 		board.energyButton.energyLoseCountPrefab = Make.Prefab(Make.Sprite("Energy Lose Count"));
 		board.boosterButtons = new List<BoosterButton>();

@@ -31,10 +31,10 @@ screen
 	}
 }
 
-// Job 25: the phone's tilt turns the shape and pans the background. The host runs in this process, in a load context
-// of its own (the game's statics apart from the other in-process tests), so that the shape can be looked at.
+// Jobs 24 and 25 seen from inside: the host runs in this process, in a load context of its own (the game's statics apart
+// from the other in-process tests), so that the game's objects can be looked at.
 [Collection("Engine")]
-public class HostTiltTests
+public class HostInProcessTests
 {
 	class OwnContext : AssemblyLoadContext
 	{
@@ -45,27 +45,54 @@ public class HostTiltTests
 		}
 	}
 
-	[Fact]
-	public void TiltingThePhoneTurnsTheShapeAndPansTheBackground()
+	readonly OwnContext context = new OwnContext();
+
+	Type Type(string assembly, string name) { return context.LoadFromAssemblyName(new AssemblyName(assembly)).GetType(name); }
+
+	// The commands from the start, with this save folder (a fresh one if none) and the tests' random seed.
+	void Run(string input, string dataPath = null)
 	{
-		OwnContext context = new OwnContext();
-		Assembly host = context.LoadFromAssemblyName(new AssemblyName("Host"));
-		string dataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", HostRun.NewDataPath());
+		string[] names = { "GAME_DATA_PATH", "GAME_RANDOM_SEED" };
+		string[] found = Array.ConvertAll(names, Environment.GetEnvironmentVariable);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath ?? HostRun.NewDataPath());
+		Environment.SetEnvironmentVariable("GAME_RANDOM_SEED", "1");
 		try
 		{
-			host.GetType("Host").GetMethod("Run").Invoke(null, new object[] { new StringReader("wait 3\ntap Play\nwait 3\ntap Level 1\nwait 2\ntap Play\nwait 2\ntilt -0.8\nwait 1\n"), new StringWriter() });
+			Type("Host", "Host").GetMethod("Run").Invoke(null, new object[] { new StringReader(input), new StringWriter() });
 		}
 		finally
 		{
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+			for (int i = 0; i < names.Length; i++)
+				Environment.SetEnvironmentVariable(names[i], found[i]);
 		}
-		Assembly game = context.LoadFromAssemblyName(new AssemblyName("Game"));
-		MethodInfo find = context.LoadFromAssemblyName(new AssemblyName("Stubs")).GetType("UnityEngine.Object").GetMethod("FindObjectOfType", new[] { typeof(Type) });
-		dynamic shape = find.Invoke(null, new object[] { game.GetType("BoundaryShape") });
-		dynamic background = find.Invoke(null, new object[] { game.GetType("GameBackground") });
+	}
+
+	dynamic Find(string type)
+	{
+		return Type("Stubs", "UnityEngine.Object").GetMethod("FindObjectOfType", new[] { typeof(Type) }).Invoke(null, new object[] { Type("Game", type) });
+	}
+
+	[Fact]
+	public void TiltingThePhoneTurnsTheShapeAndPansTheBackground()
+	{
+		Run("wait 3\ntap Play\nwait 3\ntap Level 1\nwait 2\ntap Play\nwait 2\ntilt -0.8\nwait 1\n");
+		dynamic shape = Find("BoundaryShape");
+		dynamic background = Find("GameBackground");
 
 		Assert.Equal(345f, (float)shape.transform.localEulerAngles.y, 1);
 		Assert.True((float)background.transform.position.x > 0f);
+	}
+
+	// Level 12's Smoke boss has thrown its smoke 11 s after the first cut (JobsPlayTests): the attack's clip ends it, so
+	// the next cut shows the boss's hit face, and the hit's clip brings back its idle head.
+	[Fact]
+	public void TheBossShowsItsHitAfterItsAttackAndGoesBackToIdle()
+	{
+		Run(JobsPlayTests.PlayBoss(12, "wait 11\nswipe 480 380 620 520 0.1\nwait 0.2\n"), JobsPlayTests.Save(11, "Slash,BonusTouch,Cloud,SmokeBomb"));
+		dynamic boss = Find("BossAnimator");
+		Assert.Equal("Hit 0", (string)boss.headRenderer.sprite.name);
+
+		Type("Stubs", "UnityEngine.EngineHost").GetMethod("RunSeconds").Invoke(null, new object[] { 1.5f });
+		Assert.Equal("Head 0", (string)boss.headRenderer.sprite.name);
 	}
 }

@@ -51,6 +51,16 @@ public class JobsEconomyTests
 		Assert.Contains("    Energy\n      badgeLabel: 4\n", HostRun.LastScreen(output));
 	}
 
+	// A rewarded video on the Energy Buy Big popup gives an energy, which the popup's count shows (set by its clip).
+	[Fact]
+	public void AWatchedVideoGivesAnEnergyThatTheEnergyPopupCounts()
+	{
+		string output = HostRun.Run(Map + "tap Energy/Plus\nwait 1\ntap Watch\nwait 1\nscreen\n", null, "GAMESPARKS_ANSWERS", Answers("\"hcl\":{\"Casual\":4},\"VGoods\":{\"Energy\":0}"));
+
+		Assert.Contains("[ads] rewarded video shown, watched to its end", output);
+		Assert.Contains("energyCountLabel: 1<#ff9572>/</color>5", HostRun.LastScreen(output));
+	}
+
 	[Fact]
 	public void SoftCoinsBoughtForABoosterAddThreeToItsStock()
 	{

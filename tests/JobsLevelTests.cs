@@ -121,13 +121,13 @@ public class JobsLevelTests
 	}
 
 	// Level 4 after a shield and a cut: the first touch of a star uses the shield, the next offers Save Me;
-	// skipping it fails the level, and the retry costs an energy (5, 4 at the start, 3).
+	// skipping it fails the level, and the retry costs an energy (5, 4 at the start, 3: the board's badge counts it down).
 	[Fact]
 	public void TouchingAStarUsesTheShieldThenOffersSaveMeAndSkippingFailsTheLevelForAnEnergy()
 	{
 		string data = Save();
-		string output = HostRun.Run(Start(4) + "wait 1.2\ntap Booster 1\n" + BottomRightCorner + Sweep() + Sweep() + "wait 1.5\nscreen\nwait 2\ntap Skip\nwait 2\n", data);
-		string screen = HostRun.LastScreen(output);
+		string output = HostRun.Run(Start(4) + "wait 1.2\ntap Booster 1\n" + BottomRightCorner + Sweep() + Sweep() + "wait 1.5\nscreen\nwait 2\ntap Skip\nwait 2\nscreen\n", data);
+		string screen = output.Substring(output.IndexOf("> screen", StringComparison.Ordinal), output.IndexOf("> tap Skip", StringComparison.Ordinal) - output.IndexOf("> screen", StringComparison.Ordinal));
 		Assert.Contains("Popup - Save Me", screen);
 		Assert.Matches(new Regex(@"priceLabel: 9\n\s+textLabel: Save Me\n"), screen);
 		Assert.Contains("label: Watch a video", screen);
@@ -135,6 +135,7 @@ public class JobsLevelTests
 		Assert.Contains("\"Result\":\"reject\"", output);
 		Assert.Contains("Progression: Fail | Casual | Level 0004", output);
 		Assert.Contains("<Item key=\"Energy\"><count>3</count>", Saved(data));
+		Assert.Contains("    Energy\n      badgeLabel: 3\n", HostRun.LastScreen(output));
 	}
 
 	// Level 4's top edge is iron: a cut of the top right corner hits it; after Power Slash the same cut goes through.

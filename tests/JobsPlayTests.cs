@@ -14,7 +14,7 @@ public class JobsPlayTests
 	// A save folder of player1 with Casual levels 1..finished done at 3 stars, these boosters, bonuses and tutorials
 	// done, these item counts ("Bomb:0"; "Shield:0:1700000000" with a fill start time), and its checksum, so that
 	// `tap Level N` opens level finished + 1 (or a replay).
-	static string Save(int finished, string tutorials = "", string items = "", int hardCoins = 0, string bonuses = "")
+	internal static string Save(int finished, string tutorials = "", string items = "", int hardCoins = 0, string bonuses = "")
 	{
 		string data = HostRun.NewDataPath();
 		Directory.CreateDirectory(data);
@@ -40,20 +40,32 @@ public class JobsPlayTests
 	}
 
 	// A boss level: the Level Boss popup's free choice, then 1.2 s until playable, and a cut of the top left corner.
-	static string PlayBoss(int level, string commands)
+	internal static string PlayBoss(int level, string commands)
 	{
 		return "wait 3\ntap Play\nwait 3\ntap Level " + level + "\nwait 2\ntap Play\nwait 0.1\ntap BoosterPurchase0\nwait 1.2\nswipe 100 700 300 900 0.1\n" + commands;
 	}
 
+	// The bomb comes 1 s after the cut, rises to about (360, 985) 0.6 s later and falls: a touch there catches it.
 	[Fact]
-	public void ABombThrownFromACutPieceIsCaughtByATapAndExplodesAStar()
+	public void ABombThrownFromACutPieceRisesOnScreenAndATouchAtItsPlaceCatchesItToExplodeAStar()
 	{
-		string output = HostRun.Run(Play(2, "swipe 60 760 660 760 0.1\nwait 1.2\nscreen\ntap Bonus - Bomb\nwait 1\nscreen\n"), Save(1));
+		string output = HostRun.Run(Play(2, "swipe 60 760 660 760 0.1\nwait 1.6\nscreen\nswipe 360 980 360 980 0.05\nwait 1\nscreen\n"), Save(1, "BonusTouch", "", 0, "Bomb"));
 
 		string thrown = output.Substring(output.IndexOf("> screen", StringComparison.Ordinal));
-		Assert.Contains("Bonus - Bomb", thrown.Substring(0, thrown.IndexOf("> tap", StringComparison.Ordinal)));
-		Assert.DoesNotContain("no active object", output);
+		Assert.Contains("Bonus - Bomb", thrown.Substring(0, thrown.IndexOf("> swipe", StringComparison.Ordinal)));
 		Assert.Single(Regex.Matches(HostRun.LastScreen(output), @"Star \d - Standard"));
+	}
+
+	// Level 8's Bamboo bonus turns a star to bamboo; once in, it is a normal star: two bombs explode both stars.
+	[Fact]
+	public void ABambooStarFromTheBambooBonusCanBeBombed()
+	{
+		string output = HostRun.Run(Play(8, "swipe 60 795 660 795 0.1\nwait 1.2\ntap Bonus - Bamboo\nwait 2\nscreen\ntap Booster 2\nwait 1\ntap Booster 2\nwait 1\nscreen\n"),
+			Save(7, "Slash,BonusTouch,BombBooster", "Bomb:3", 0, "Bomb,Buddha,Shield,Ice,Bamboo"));
+
+		Assert.Matches(@"Star \d - Bamboo", output.Substring(output.IndexOf("> screen", StringComparison.Ordinal)));
+		Assert.Equal(2, Regex.Matches(output, "UseBooster \\{\"DataVersion\":\"V1\",\"BName\":\"Bomb\"").Count);
+		Assert.DoesNotContain("Star ", HostRun.LastScreen(output));
 	}
 
 	[Fact]
@@ -89,6 +101,7 @@ public class JobsPlayTests
 		Assert.Contains("LevelComplete {\"DataVersion\":\"V1\",\"Mode\":\"Casual\",\"LevelNumber\":1,\"Stars\":2,", output);
 		string levelComplete = HostRun.LastScreen(output).Substring(HostRun.LastScreen(output).IndexOf("Popup - Level Complete", StringComparison.Ordinal));
 		Assert.Matches(new Regex(@"starBgs 2\n\s+stars 2\n\s+starBgs 3\n"), levelComplete);
+		Assert.Contains("countLabel: x4\n", HostRun.LastScreen(output));
 	}
 
 	[Fact]
@@ -131,10 +144,14 @@ public class JobsPlayTests
 	public void TheIceBonusTutorialAsksForACutThenForTheIceBonusAndIsSaved()
 	{
 		string data = Save(6, "Slash,BonusTouch", "", 0, "Bomb,Shield,Buddha,Ice");
-		string output = HostRun.Run(Play(7, "wait 0.5\nswipe 60 790 660 790 0.1\nwait 3\ntap Bonus - Ice\nwait 1\n"), data);
+		string output = HostRun.Run(Play(7, "wait 0.5\nswipe 60 790 660 790 0.1\nwait 3\nscreen\ntap Bonus - Ice\nwait 1\nscreen\n"), data);
 
 		Assert.Contains("Tutorial:IceBonus:Action_1_Slash:Complete", output);
 		Assert.Contains("Tutorial:IceBonus:Action_2_Bonus:Complete", output);
 		Assert.Contains("<IceBonus />", File.ReadAllText(Path.Combine(data, "UserData_player1")));
+		// each action's hand goes at the end of its clip: the slash hand before the bonus hand shows, the bonus hand after the tap
+		int screen = output.IndexOf("> screen", StringComparison.Ordinal);
+		Assert.Single(Regex.Matches(output.Substring(screen, output.IndexOf("> tap Bonus", StringComparison.Ordinal) - screen), "Tutorial Hand"));
+		Assert.DoesNotContain("Tutorial Hand", HostRun.LastScreen(output));
 	}
 }

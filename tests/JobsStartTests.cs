@@ -94,9 +94,10 @@ public class JobsStartTests
 	}
 
 	[Fact]
-	public void SpecialEventFromTheServerGetsItsTabTimerMapAndLevels()
+	public void SpecialEventFromTheServerGetsItsTabTimerMapAndLevelsAndASecondStartFindsItsBundleInTheCache()
 	{
-		string folder = HostRun.NewDataPath() + "-server";
+		string data = HostRun.NewDataPath();
+		string folder = data + "-server";
 		Directory.CreateDirectory(folder);
 		const string square = "<shape><p><v>-2,-2</v></p><p><v>-2,2</v></p><p><v>2,2</v></p><p><v>2,-2</v></p></shape><stars><str><t>1</t><pos>0,-1</pos></str></stars>";
 		string bundle = Zip(Path.Combine(folder, "event.zip"), "event_data.xml", "<eventData><levels>"
@@ -107,13 +108,19 @@ public class JobsStartTests
 		string answers = Answers(folder, ",\"specialEvents\":{\"Autumn\":{\"version\":1,\"startDate\":\"2020-01-01 00:00\",\"endDate\":\"2099-01-01 00:00\",\"usesLocalTime\":false,\"minLevel\":0}}",
 			",\"GetEventAssetURLs\":{\"scriptData\":{\"specialEvents\":{\"Autumn\":{\"version\":1,\"url\":\"file://" + bundle + "\"}}}}");
 
-		string output = HostRun.Run("wait 3\ntap Play\nwait 3\ntap LevelMode\nwait 2\ntap Level - 1\nwait 1\nscreen\ntap Play\nwait 2.5\n", null, "GAMESPARKS_ANSWERS", answers);
+		string output = HostRun.Run("wait 3\ntap Play\nwait 3\ntap LevelMode\nwait 2\ntap Level - 1\nwait 1\nscreen\ntap Play\nwait 2.5\n", data, "GAMESPARKS_ANSWERS", answers);
 		string screen = HostRun.LastScreen(output);
 		Assert.Contains("infoLabel: 0/<#bfc3c2>2</color>\n        timerLabel: 26", screen);
 		Assert.Contains("\n    Map Autumn\n      pointContainer\n        Level - 1\n          label: 1\n", screen);
 		Assert.Contains("\n        Level - 2\n          label: 2\n", screen);
 		Assert.Contains("label: Cut 25% of the bamboo", screen);
 		Assert.Contains("[server] LogEventRequest LevelStarted {\"DataVersion\":\"V1\",\"LevelsVersion\":\"V1\",\"Mode\":\"Autumn_Casual\",\"LevelNumber\":1}", output);
+
+		// The cache keeps the bundle in the save folder: the next start asks for no URL, and the event's map opens with the file gone.
+		File.Delete(bundle);
+		string again = HostRun.Run("wait 3\ntap Play\nwait 3\ntap LevelMode\nwait 2\nscreen\n", data, "GAMESPARKS_ANSWERS", answers);
+		Assert.DoesNotContain("GetEventAssetURLs", again);
+		Assert.Contains("\n    Map Autumn\n", HostRun.LastScreen(again));
 	}
 
 	[Fact]

@@ -1,10 +1,13 @@
-// Stand-in for UnityEngine.AssetBundle and Caching (bundles kept by URL and version for the run): a bundle is a zip file whose entries are the assets, named by
-// file name without extension. A text entry gives a TextAsset, an image entry a blank Texture2D of its size (or a
-// Sprite of it), any other entry a blank prefab; a name with no entry gives null.
+// Stand-in for UnityEngine.AssetBundle and Caching (bundles kept by URL and version in the persistent data folder, between
+// runs): a bundle is a zip file whose entries are the assets, named by file name without extension. A text entry gives a
+// TextAsset, an image entry a blank Texture2D of its size (or a Sprite of it), any other entry a blank prefab; a name with
+// no entry gives null.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
+using System.Security.Cryptography;
+using System.Text;
 
 namespace UnityEngine
 {
@@ -89,14 +92,22 @@ namespace UnityEngine
 
 	public static class Caching
 	{
-		static readonly Dictionary<(string, int), byte[]> cached = new Dictionary<(string, int), byte[]>();
-
 		public static bool ready => true;
 
-		public static bool IsVersionCached(string url, int version) { return cached.ContainsKey((url, version)); }
+		public static bool IsVersionCached(string url, int version) { return File.Exists(PathOf(url, version)); }
 
-		internal static byte[] Get(string url, int version) { return cached.TryGetValue((url, version), out byte[] data) ? data : null; }
+		internal static byte[] Get(string url, int version) { return IsVersionCached(url, version) ? File.ReadAllBytes(PathOf(url, version)) : null; }
 
-		internal static void Add(string url, int version, byte[] data) { cached[(url, version)] = data; }
+		internal static void Add(string url, int version, byte[] data)
+		{
+			Directory.CreateDirectory(Path.GetDirectoryName(PathOf(url, version)));
+			File.WriteAllBytes(PathOf(url, version), data);
+		}
+
+		// UnityCache/<a hash of the URL>/<version> in the persistent data folder.
+		static string PathOf(string url, int version)
+		{
+			return Path.Combine(Application.persistentDataPath, "UnityCache", Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(url))), version.ToString());
+		}
 	}
 }

@@ -189,6 +189,8 @@ namespace UnityEngine
 			RunStarts();
 			Send("Update");
 			Coroutines.Resume(false);
+			Animator.StepAll(Time.deltaTime);
+			Animation.StepAll(Time.deltaTime);
 			Send("LateUpdate");
 			ParticleSystem.StepAll(Time.deltaTime);
 			Visibility.Check();

@@ -5,8 +5,8 @@
 //                                  order, then Start before each script's first Update.
 //   Start(firstScene)              builds the first scene; objects made before it wake with it (nothing wakes before Start).
 //   Frame()                        one frame of 1/60 s: touches, Start, FixedUpdate steps (0.02 s of scaled time; Rigidbody.StepAll),
-//                                  Start, Update, coroutines, LateUpdate, OnBecameVisible/Invisible, end-of-frame coroutines,
-//                                  destroys, a requested scene load.
+//                                  Start, Update, coroutines, animation events (Animator/Animation.StepAll), LateUpdate,
+//                                  OnBecameVisible/Invisible, end-of-frame coroutines, destroys, a requested scene load.
 //   RunSeconds(s)                  frames for s seconds (stops early once Application.Quit was called).
 //   TouchBegin/TouchMove/TouchEnd(x, y)  one finger in screen pixels; a begin and an end never land on the same frame.
 //   PressKey(key)                  the key is down for the next frame (Input.GetKeyDown).

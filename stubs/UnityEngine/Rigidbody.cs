@@ -1,5 +1,5 @@
-// Stand-in for UnityEngine.Rigidbody and ForceMode: velocity, forces and gravity integrated each fixed step
-// (the engine's loop calls StepAll); no collisions.
+// Stand-in for UnityEngine.Rigidbody and ForceMode: velocity, forces (divided by the mass) and gravity integrated each
+// fixed step (the engine's loop calls StepAll); no collisions.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -17,13 +17,15 @@ namespace UnityEngine
 		// Radians per second about the axis.
 		public Vector3 angularVelocity { get; set; }
 		public bool isKinematic { get; set; }
+		public float mass { get; set; } = 1f;
 
+		// A force or an impulse moves the body less the heavier it is.
 		public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
 		{
-			velocity += Change(force, mode);
+			velocity += Change(force, mode) / (mode == ForceMode.Force || mode == ForceMode.Impulse ? mass : 1f);
 		}
 
-		// Mass and inertia are 1.
+		// Inertia is 1.
 		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
 		{
 			angularVelocity += Change(torque, mode);
