@@ -34,8 +34,8 @@ screen
 	}
 }
 
-// Jobs 25 and 16, looked at: the host runs in this process, in a load context of its own (the game's statics apart from
-// the other in-process tests), so that the objects can be looked at after the run.
+// Jobs 16, 24 and 25 seen from inside: the host runs in this process, in a load context of its own (the game's statics apart
+// from the other in-process tests), so that the game's objects can be looked at.
 [Collection("Engine")]
 public class HostInProcessTests
 {
@@ -48,41 +48,64 @@ public class HostInProcessTests
 		}
 	}
 
-	// Runs the host on this input with a fresh save folder; then finds an object of a game class by its name.
-	static Func<string, dynamic> Run(string input)
+	readonly OwnContext context = new OwnContext();
+
+	Type Type(string assembly, string name) { return context.LoadFromAssemblyName(new AssemblyName(assembly)).GetType(name); }
+
+	// The commands from the start, with this save folder (a fresh one if none) and the tests' random seed.
+	void Run(string input, string dataPath = null)
 	{
-		OwnContext context = new OwnContext();
-		Assembly host = context.LoadFromAssemblyName(new AssemblyName("Host"));
-		string dataPath = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
-		Environment.SetEnvironmentVariable("GAME_DATA_PATH", HostRun.NewDataPath());
+		string[] names = { "GAME_DATA_PATH", "GAME_RANDOM_SEED" };
+		string[] found = Array.ConvertAll(names, Environment.GetEnvironmentVariable);
+		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath ?? HostRun.NewDataPath());
+		Environment.SetEnvironmentVariable("GAME_RANDOM_SEED", "1");
 		try
 		{
-			host.GetType("Host").GetMethod("Run").Invoke(null, new object[] { new StringReader(input), new StringWriter() });
+			Type("Host", "Host").GetMethod("Run").Invoke(null, new object[] { new StringReader(input), new StringWriter() });
 		}
 		finally
 		{
-			Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath);
+			for (int i = 0; i < names.Length; i++)
+				Environment.SetEnvironmentVariable(names[i], found[i]);
 		}
-		Assembly game = context.LoadFromAssemblyName(new AssemblyName("Game"));
-		MethodInfo find = context.LoadFromAssemblyName(new AssemblyName("Stubs")).GetType("UnityEngine.Object").GetMethod("FindObjectOfType", new[] { typeof(Type) });
-		return type => find.Invoke(null, new object[] { game.GetType(type) });
+	}
+
+	dynamic Find(string type)
+	{
+		return Type("Stubs", "UnityEngine.Object").GetMethod("FindObjectOfType", new[] { typeof(Type) }).Invoke(null, new object[] { Type("Game", type) });
 	}
 
 	[Fact]
 	public void TiltingThePhoneTurnsTheShapeAndPansTheBackground()
 	{
-		Func<string, dynamic> find = Run("wait 3\ntap Play\nwait 3\ntap Level 1\nwait 2\ntap Play\nwait 2\ntilt -0.8\nwait 1\n");
+		Run("wait 3\ntap Play\nwait 3\ntap Level 1\nwait 2\ntap Play\nwait 2\ntilt -0.8\nwait 1\n");
+		dynamic shape = Find("BoundaryShape");
+		dynamic background = Find("GameBackground");
 
-		Assert.Equal(345f, (float)find("BoundaryShape").transform.localEulerAngles.y, 1);
-		Assert.True((float)find("GameBackground").transform.position.x > 0f);
+		Assert.Equal(345f, (float)shape.transform.localEulerAngles.y, 1);
+		Assert.True((float)background.transform.position.x > 0f);
 	}
 
 	// The README's level 1 won, then Restart: the bamboo bar is full again.
 	[Fact]
 	public void RestartFillsTheBambooBarAgain()
 	{
-		dynamic bar = Run(HostTests.Example.Replace("screen\n", "tap Restart\nwait 2\n"))("BambooBar");
+		Run(HostTests.Example.Replace("screen\n", "tap Restart\nwait 2\n"));
+		dynamic bar = Find("BambooBar");
 
 		Assert.Equal((float)bar.size.x, (float)bar.fill.localScale.x, 3);
+	}
+
+	// Level 12's Smoke boss has thrown its smoke 11 s after the first cut (JobsPlayTests): the attack's clip ends it, so
+	// the next cut shows the boss's hit face, and the hit's clip brings back its idle head.
+	[Fact]
+	public void TheBossShowsItsHitAfterItsAttackAndGoesBackToIdle()
+	{
+		Run(JobsPlayTests.PlayBoss(12, "wait 11\nswipe 480 380 620 520 0.1\nwait 0.2\n"), JobsPlayTests.Save(11, "Slash,BonusTouch,Cloud,SmokeBomb"));
+		dynamic boss = Find("BossAnimator");
+		Assert.Equal("Hit 0", (string)boss.headRenderer.sprite.name);
+
+		Type("Stubs", "UnityEngine.EngineHost").GetMethod("RunSeconds").Invoke(null, new object[] { 1.5f });
+		Assert.Equal("Head 0", (string)boss.headRenderer.sprite.name);
 	}
 }

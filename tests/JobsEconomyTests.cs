@@ -51,13 +51,16 @@ public class JobsEconomyTests
 		Assert.Contains("    Energy\n      badgeLabel: 4\n", HostRun.LastScreen(output));
 	}
 
+	// A rewarded video on the Energy Buy Big popup gives an energy, which the popup's count shows (set by its clip);
 	// refillVideoMaxWatchCount is 3: after the third video the Watch button is off.
 	[Fact]
-	public void EnergyVideosAreWatchedUpToTheirCap()
+	public void EnergyVideosGiveAnEnergyThatThePopupCountsUpToTheirCap()
 	{
-		string output = HostRun.Run(Map + "tap Energy/Plus\nwait 1\ntap Watch\nwait 1\ntap Watch\nwait 1\ntap Watch\nwait 1\nscreen\ntap Watch\nwait 1\n",
+		string output = HostRun.Run(Map + "tap Energy/Plus\nwait 1\ntap Watch\nwait 1\nscreen\ntap Watch\nwait 1\ntap Watch\nwait 1\nscreen\ntap Watch\nwait 1\n",
 			null, "GAMESPARKS_ANSWERS", Answers("\"hcl\":{\"Casual\":4},\"VGoods\":{\"Energy\":0}"));
 
+		int first = output.IndexOf("> screen", StringComparison.Ordinal);
+		Assert.Contains("energyCountLabel: 1<#ff9572>/</color>5", output.Substring(first, output.LastIndexOf("> screen", StringComparison.Ordinal) - first));
 		Assert.Equal(3, Regex.Matches(output, @"\[ads\] rewarded video shown").Count);
 		Assert.Matches(new Regex(@"WatchOff\n\s+bgRenderer\n\s+label: SOON\n"), HostRun.LastScreen(output));
 	}
