@@ -22,6 +22,13 @@ namespace Facebook.Unity
 			get { return Path.Combine(UnityEngine.Application.persistentDataPath, "FacebookAccessToken.json"); }
 		}
 
+		// The user file the setting names, or null where there is none.
+		static string UserFilePath()
+		{
+			string path = Environment.GetEnvironmentVariable(UserFileSetting);
+			return !string.IsNullOrEmpty(path) && File.Exists(path) ? path : null;
+		}
+
 		static Dictionary<string, object> user;
 		static int sentRequests;
 
@@ -58,8 +65,8 @@ namespace Facebook.Unity
 			if (saved != null)
 			{
 				string id = saved.GetValueOrDefault("user_id") as string;
-				string path = Environment.GetEnvironmentVariable(UserFileSetting);
-				user = !string.IsNullOrEmpty(path) && File.Exists(path) ? Json.Deserialize(File.ReadAllText(path)) as Dictionary<string, object> : null;
+				string path = UserFilePath();
+				user = path != null ? Json.Deserialize(File.ReadAllText(path)) as Dictionary<string, object> : null;
 				if (user == null || user.GetValueOrDefault("id") as string != id)
 				{
 					user = new Dictionary<string, object> { { "id", id } };
@@ -75,8 +82,8 @@ namespace Facebook.Unity
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
 		{
 			Result result;
-			string path = Environment.GetEnvironmentVariable(UserFileSetting);
-			if (string.IsNullOrEmpty(path) || !File.Exists(path))
+			string path = UserFilePath();
+			if (path == null)
 			{
 				result = Result.Canceled();
 			}
