@@ -59,11 +59,18 @@ public static class AssetBundleManager {
 			DownloadManager.Instance.DownloadAssetBundle(url, version,(onSuccessUrl, onSuccessVersion, asssetBundle)=>{
 				AssetBundleRef abRef = new AssetBundleRef(onSuccessUrl, onSuccessVersion);
 				abRef.assetBundle = asssetBundle;
-				dictAssetBundleRefs.Add(keyName, abRef);
+				if (!dictAssetBundleRefs.ContainsKey(keyName))
+				{
+					dictAssetBundleRefs.Add(keyName, abRef);
+				}
 				onSuccess(url, version);
 			},(onFailUrl, onSuccessVersion)=>{
 				onFail(url, version);
 			});
+		}
+		else
+		{
+			onSuccess(url, version);
 		}
 	}
 	
