@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 using Ixtefen;
 
 
@@ -17,13 +18,13 @@ using Ixtefen;
 						_comboUnlockLevel = int.Parse(node.InnerText);
 						break;
 					case "comboMinSlicePercent":
-						_comboMinSlicePercent = float.Parse(node.InnerText);
+						_comboMinSlicePercent = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 						break;
 					case "comboTimeOutInSeconds":
-						_comboTimeOutInSeconds = float.Parse(node.InnerText);
+						_comboTimeOutInSeconds = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 						break;
 					case "powerComboTimeOutInSeconds":
-						_powerComboTimeOutInSeconds = float.Parse(node.InnerText);
+						_powerComboTimeOutInSeconds = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 						break;
 					case "comboPowerSlashMinSlashCount":
 						_powerComboMinSlashCount = int.Parse(node.InnerText);
@@ -32,7 +33,7 @@ using Ixtefen;
 						_forceUserToPurchase = node.InnerText == "1" ? true : false;
 						break;
 					case "skipButtonAppearTimeInSeconds":
-						_skipButtonAppearTimeInSeconds = float.Parse(node.InnerText);
+						_skipButtonAppearTimeInSeconds = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 						break;
 					case "obstacleSpeed":
 						_defaultObstacleSpeeds = Utils.ConvertToFloatArray(node.InnerText);
@@ -44,7 +45,7 @@ using Ixtefen;
 						_levelCompleteReward = int.Parse(node.InnerText);
 						break;
 					case "userDataMinSyncTime":
-						_userDataMinSyncTime = float.Parse(node.InnerText);
+						_userDataMinSyncTime = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 						break;
 					case "welcomeSocialPopupLaunchesUntilPrompt":
 						_welcomeSocialPopupLaunchesUntilPrompt = int.Parse(node.InnerText);
@@ -68,7 +69,7 @@ using Ixtefen;
 						_priorityBiggestPercentageBonus = node.InnerText == "1" ? true : false;
 						break;
 					case "bonusPriorityPercentageToleration":
-						_bonusPriorityPercentageToleration = float.Parse(node.InnerText);
+						_bonusPriorityPercentageToleration = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 						break;
 					case "bonusMissCountForTouchReminder":
 						_bonusMissCountForTouchReminder = int.Parse(node.InnerText);
