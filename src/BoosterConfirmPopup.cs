@@ -25,6 +25,9 @@ public class BoosterConfirmPopup : MonoBehaviour {
 	
 	private ConfirmPopupStatus _status = ConfirmPopupStatus.Invisible;
 	
+	private Sequence showAnim;
+	private Tweener hideAnim;
+	
 	private Vector3 visiblePos;
 	private Vector3 invisiblePos;
 	
@@ -72,6 +75,7 @@ public class BoosterConfirmPopup : MonoBehaviour {
 	public void Show(BoosterType type) {
 		if (_status == ConfirmPopupStatus.WillVisible || _status == ConfirmPopupStatus.Visible) return;
 		
+		if (hideAnim != null) hideAnim.Kill();
 		_boosterType = type;
 		OnWillVisible();
 		
@@ -84,14 +88,16 @@ public class BoosterConfirmPopup : MonoBehaviour {
 		Sequence anim = new Sequence(new SequenceParms().OnComplete(OnVisible));
 		anim.Append(anim0);
 		anim.Append(anim1);
+		showAnim = anim;
 		anim.Play();
 	}
 	
     public void Hide() {
 		if (_status == ConfirmPopupStatus.WillInvisible || _status == ConfirmPopupStatus.Invisible) return;
 		
+		if (showAnim != null) showAnim.Kill();
 		OnWillInvisible();
-		HOTween.To(popup.transform, 0.3f, new TweenParms().Prop("position", invisiblePos).Ease(EaseType.EaseInBack).OnComplete(OnInvisible));
+		hideAnim = HOTween.To(popup.transform, 0.3f, new TweenParms().Prop("position", invisiblePos).Ease(EaseType.EaseInBack).OnComplete(OnInvisible));
     }
 	
 	public void SetInputEnabled(bool enabled) {

@@ -26,6 +26,11 @@ namespace Holoville.HOTween
 
 		internal bool isComplete { get { return completeFired; } }
 
+		public void Kill()
+		{
+			HOTween.KillTween(this);
+		}
+
 		// Captures what the tween starts from, at its first frame after the delay.
 		internal virtual void Startup() { }
 

@@ -57,11 +57,6 @@ namespace Holoville.HOTween
 			paused = false;
 		}
 
-		public void Kill()
-		{
-			HOTween.KillTween(this);
-		}
-
 		internal void KillItems(object target)
 		{
 			foreach (Item item in items)
