@@ -44,7 +44,7 @@ public class BoosterController : MonoBehaviour {
             System.Xml.XmlNode extraDataXML = dragonBreath.settings.extraDataXML;
             foreach (System.Xml.XmlNode node in extraDataXML.ChildNodes) {
                 if (node.Name == "obstacleFireBreakTime") {
-                    dragonBreathObstacleFireBreakTime = float.Parse(node.InnerText);
+                    dragonBreathObstacleFireBreakTime = float.Parse(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -64,7 +64,7 @@ public class BoosterController : MonoBehaviour {
             System.Xml.XmlNode extraDataXML = extraBamboo.settings.extraDataXML;
             foreach (System.Xml.XmlNode node in extraDataXML.ChildNodes) {
                 if (node.Name == "extraBambooPercent") {
-                    extraBambooPercent = float.Parse(node.InnerText);
+                    extraBambooPercent = float.Parse(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
                 }
             }
         }
@@ -345,7 +345,7 @@ public class BoosterController : MonoBehaviour {
         gameBoard.SetBoosterButtonEnabled(BoosterType.PowerSlash, false);
     }
     public void OnPowerSlashPowerUpDidFinished() {
-        gameBoard.SetBoosterButtonEnabled(BoosterType.PowerSlash, true);
+        gameBoard.SetBoosterButtonEnabled(BoosterType.PowerSlash, gameController.ironObjectCount > 0);
     }
     private void OnShapeSliced(float slicePercentage) {
         CancelThunderbolt();
@@ -405,6 +405,9 @@ public class BoosterController : MonoBehaviour {
 
     private void OnDestroy() {
         UnregisterEvents();
+        EventManager.OnShapeSliced -= OnShapeSliced;
+        EventManager.OnLevelComplete -= CancelThunderbolt;
+        EventManager.OnGameOver -= CancelThunderbolt;
     }
 
     private void UnregisterEvents() {
