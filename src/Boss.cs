@@ -173,7 +173,7 @@ public class Boss : MonoBehaviour
 
 	protected void SetHitPoint(float hitPoint)
     {
-        hitPoint = Mathf.Clamp(hitPoint, 0, 100f);
+        hitPoint = Mathf.Clamp(hitPoint, 0, _totalHitPoint);
         if (hitPoint == _hitPoint) 
 			return;
 
