@@ -213,7 +213,7 @@ public class BossAnimator : MonoBehaviour
 			{
 				int index = hitList.Count - 1;
 				Hit(hitList[index]);
-				hitList.RemoveAt(index);
+				hitList.Clear();
 			}
         }
     }
