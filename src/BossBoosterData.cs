@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml;
 
 public class BossBoosterData
@@ -27,7 +28,7 @@ public class BossBoosterData
                     break;
                     
                 case "power":
-                    _power = float.Parse(childNode.InnerText);
+                    _power = float.Parse(childNode.InnerText, CultureInfo.InvariantCulture);
                     break;
             }
         }
