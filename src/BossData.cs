@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 
 public class BossData
 {
@@ -29,7 +30,7 @@ public class BossData
                 switch (nodeName)
                 {
                     case "hp":
-                        hitPoint = float.Parse(childNode.InnerText);
+                        hitPoint = float.Parse(childNode.InnerText, CultureInfo.InvariantCulture);
                         break;
                         
                     case "actionMin":
@@ -41,7 +42,7 @@ public class BossData
                             
                             for (int i = 0; i < strActionTimeMin.Length; i++)
                             {
-                                actionTimeMin[i] = float.Parse(strActionTimeMin[i]);
+                                actionTimeMin[i] = float.Parse(strActionTimeMin[i], CultureInfo.InvariantCulture);
                             }
                         }
                         
@@ -56,7 +57,7 @@ public class BossData
                             
                             for (int i = 0; i < strActionTimeMax.Length; i++)
                             {
-                                actionTimeMax[i] = float.Parse(strActionTimeMax[i]);
+                                actionTimeMax[i] = float.Parse(strActionTimeMax[i], CultureInfo.InvariantCulture);
                             }
                         }
                         
@@ -71,7 +72,7 @@ public class BossData
                             
                             for (int i = 0; i < strActionOnceRatio.Length; i++)
                             {
-                                actionOnceRatio[i] = float.Parse(strActionOnceRatio[i]);
+                                actionOnceRatio[i] = float.Parse(strActionOnceRatio[i], CultureInfo.InvariantCulture);
                             }
                         }
                         
