@@ -59,7 +59,7 @@ public class BossTime : Boss {
 		foreach(XmlNode node in xml.ChildNodes) {
 			switch(node.Name) {
 			case "comboDelay":
-				comboDelay = float.Parse(node.InnerText);
+				comboDelay = float.Parse(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
 				break;
 			}
 		}
