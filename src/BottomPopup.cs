@@ -42,6 +42,12 @@ public class BottomPopup : MonoBehaviour
     {
         Vector3 endValue = defaultAppearPos;
         endValue.z = transform.localPosition.z;
+        if (!withAnimation)
+        {
+            transform.localPosition = endValue;
+            OnEnterScreen();
+            return;
+        }
         HOTween.To(transform, 0.4f,
             new TweenParms().Prop("localPosition", endValue).Ease(EaseType.EaseOutExpo).OnComplete(OnEnterScreen));
     }
