@@ -128,7 +128,7 @@ public class Cloud : MonoBehaviour {
 		}
 		else {
 			// check if it enters the screen from right side
-			if(!_isEnterScreen && cam.WorldToScreenPoint(transform.position - size2).x > Screen.width)
+			if(!_isEnterScreen && cam.WorldToScreenPoint(transform.position - size2).x < Screen.width)
 				OnEnterScreen();
 			// check if it exits the screen on the left side
 			else if(!_isExitScreen) {
