@@ -111,7 +111,7 @@ public partial class Clouds : MonoBehaviour
 
         List<float> cloudSizes = new List<float>(totalCloudCount - 1);
 
-        for (int i = 0; i < totalCloudCount; i++)
+        for (int i = 1; i < totalCloudCount; i++)
         {
             cloudSizes.Add(UnityEngine.Random.Range(max - (i - 1) * steps, max - i * steps));
         }
@@ -277,7 +277,7 @@ public partial class Clouds : MonoBehaviour
         
         HOTween.Kill(this);
         
-        if (_speedFactor < 0f)
+        if (_speedFactor < 1f)
         {
             SpeedUp(.25f);
         }
