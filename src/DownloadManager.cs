@@ -65,6 +65,7 @@ public class DownloadManager : MonoBehaviour {
         {
             Texture2D texture = new Texture2D(1, 1);
             www.LoadImageIntoTexture(texture);
+            Destroy(texture);
             try
             {
                 File.WriteAllBytes(downloadPath, www.bytes);
@@ -122,7 +123,7 @@ public class DownloadManager : MonoBehaviour {
 		{
 			File.WriteAllBytes(Ixtefen.FileUtils.GetFullPath(path), bytes);	
 		}
-		catch (FieldAccessException)
+		catch (Exception)
 		{
 			return false;
 		}
