@@ -45,7 +45,8 @@ public class EnergyButton : GameBoardButton {
 		InitBars(dataManager.energySettings.inLevelEnergyUnit);
 
 		if (!hasInfiniteEnergy) {
-			SetRemainingFailCount(remainingFailCount, false);
+			remainingFailCount = bars.Length;
+			SetRemainingFailCount(aRemainingFailCount, false);
 			UpdateEnergyCount(false);
 		}
 		else {
@@ -143,14 +144,14 @@ public class EnergyButton : GameBoardButton {
 	}
 
 	private void ShowFailCountUpAnim(int newCount, int oldCount, float delay) {
-		oldCount = Mathf.Clamp(oldCount, 1, bars.Length);
-		newCount = Mathf.Clamp(newCount, 1, bars.Length);
+		oldCount = Mathf.Clamp(oldCount, 0, bars.Length);
+		newCount = Mathf.Clamp(newCount, 0, bars.Length);
 		
 		if (newCount == oldCount) {
 			return;
 		}
 
-		for (int i = oldCount-1; i < newCount; i++) {
+		for (int i = oldCount; i < newCount; i++) {
 
 			TweenParms parms = new TweenParms();
 			parms.Delay(delay + (i * 0.1f));
@@ -185,8 +186,10 @@ public class EnergyButton : GameBoardButton {
 	private void KillAnimations() {
 		animator.Stop();
 
-		foreach (Material mat in barMaterials) {
-			HOTween.Kill(mat);
+		if (barMaterials != null) {
+			foreach (Material mat in barMaterials) {
+				HOTween.Kill(mat);
+			}
 		}
 	}
 	
