@@ -129,7 +129,7 @@ public class EnergyBuyBigPopupContent : EnergyBuyBasePopupContent
 
 	void UpdateAskFriendButton()
 	{
-		if (hasInfiniteEnergy || energyCount == maxAutoFillEnergyCount)
+		if (hasInfiniteEnergy || energyCount >= maxAutoFillEnergyCount)
 		{	// User has Energy or Infinite Energy
 			SetFriendButtonEnabled(false, I2.Loc.LocalizationManager.GetTermTranslation("BUTTON/FULL").ToUpper());
 		}
