@@ -262,6 +262,7 @@ public class FBMessenger
             if (messageType == ISMessages.MessageType.AppInvite || messageType == default(ISMessages.MessageType))
             {
                 // Handled separately through AppInviteButtonPressed
+                MessageSendSequenceComplete(true);
             }
             else if (messageType == ISMessages.MessageType.LifeRequest)
             {
