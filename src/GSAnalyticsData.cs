@@ -159,6 +159,10 @@ public class GSAnalyticsData
         }
 
         stringDictionary[key] = value;
+        while (stringDictionaryNode[key] != null)
+        {
+            stringDictionaryNode.RemoveChild(stringDictionaryNode[key]);
+        }
         AppendValueToParent(stringDictionaryNode, key, value);
 
         if (save)
