@@ -172,6 +172,7 @@ public class ItemBuyPopupIcon : MonoBehaviour
 			else
 			{
 				badge.SetActive(false);
+				coinCountLabel.gameObject.SetActive(false);
 			}
 		}
 		else if (type == IconBadgeType.CoinCount)
@@ -184,6 +185,7 @@ public class ItemBuyPopupIcon : MonoBehaviour
 			}
 			else
 			{
+				badge.SetActive(false);
 				coinCountLabel.gameObject.SetActive(false);
 			}
 		}
