@@ -11,6 +11,7 @@ using TMPro;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using GameSparks.Api;
 using GameSparks.Api.Requests;
 using GameSparks.Api.Responses;
@@ -165,10 +166,10 @@ namespace Ixtefen {
             // Needs at least four comma-separated numbers: fewer parts throw an index exception
             // and unparsable ones a format exception. With max255, "255,128,0,255" becomes (1,
             // 0.502, 0, 1), and empty input returns a Color with all components 0.
-            float r = float.Parse(strs[0]);
-            float g = float.Parse(strs[1]);
-            float b = float.Parse(strs[2]);
-            float a = float.Parse(strs[3]);
+            float r = float.Parse(strs[0], CultureInfo.InvariantCulture);
+            float g = float.Parse(strs[1], CultureInfo.InvariantCulture);
+            float b = float.Parse(strs[2], CultureInfo.InvariantCulture);
+            float a = float.Parse(strs[3], CultureInfo.InvariantCulture);
             if(max255) {
                 r /= 255f;
                 g /= 255f;
@@ -202,8 +203,8 @@ namespace Ixtefen {
 
             //(x,y)
             string[] strs = vector2.Split(new char[]{','});
-            float x = float.Parse(strs[0]);
-            float y = float.Parse(strs[1]);
+            float x = float.Parse(strs[0], CultureInfo.InvariantCulture);
+            float y = float.Parse(strs[1], CultureInfo.InvariantCulture);
             return new Vector2(x, y);
         }
 
@@ -265,7 +266,7 @@ namespace Ixtefen {
 
             float[] arr = new float[strs.Length];
             for(int i = 0; i < strs.Length; ++i) {
-                arr[i] = float.Parse(strs[i]);
+                arr[i] = float.Parse(strs[i], CultureInfo.InvariantCulture);
             }
 
             return arr;
