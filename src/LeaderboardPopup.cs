@@ -13,6 +13,7 @@ public class LeaderboardPopup : BottomPopup
 	private string _levelSetName;
 	private LevelMode _levelMode;
 	private bool isLeaderboardVisible;
+	private bool _autoDownload = true;
 
 	[Header("Linked Objects")]
 	public FacebookButton btnFacebook;
@@ -44,6 +45,7 @@ public class LeaderboardPopup : BottomPopup
 		_levelSetName = dataManager.currentLevelSetName;
 		_levelMode	  = dataManager.currentLevelMode;
 		_level = levelNumber;
+		_autoDownload = autoDownload;
 
 		UpdateContent();
 	}
@@ -72,7 +74,7 @@ public class LeaderboardPopup : BottomPopup
 		scroller.gameObject.SetActive(true);
 		bool isLeaderboardAvailable = SetLeaderboard();
 
-		if (!isLeaderboardAvailable) {
+		if (!isLeaderboardAvailable && _autoDownload) {
 			DownloadLeaderboard();
 		}
 	}
