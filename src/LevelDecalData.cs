@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 using Ixtefen;
 
 [System.Serializable]
@@ -25,7 +26,7 @@ public class LevelDecalData : LevelObjectData
 			switch(childNode.Name) {
 			case "id": id = int.Parse(childNode.InnerText); break;
 			case "s" : scale = Utils.ParseVector2(childNode.InnerText); break;
-			case "r" : rotation = float.Parse(childNode.InnerText); break;
+			case "r" : rotation = float.Parse(childNode.InnerText, CultureInfo.InvariantCulture); break;
 			}
 		}
 	}
@@ -34,8 +35,8 @@ public class LevelDecalData : LevelObjectData
 		string xmlString = "<dcl>";
 		xmlString += "<id>" + id + "</id>";
 		xmlString += GetXMLString(false);
-		xmlString += "<s>" + scale.x + "," + scale.y + "</s>";
-		xmlString += "<r>" + rotation + "</r>";
+		xmlString += "<s>" + scale.x.ToString(CultureInfo.InvariantCulture) + "," + scale.y.ToString(CultureInfo.InvariantCulture) + "</s>";
+		xmlString += "<r>" + rotation.ToString(CultureInfo.InvariantCulture) + "</r>";
 		xmlString += "</dcl>";
 		return xmlString;
 	}
