@@ -5,6 +5,7 @@ using System.Collections.Generic;
 public class LevelEditorShape : MonoBehaviour {
 	protected MeshFilter meshFilter;
 	protected MeshRenderer meshRenderer;
+	private Mesh shapeMesh;
 
 	void Awake() {
 		meshFilter = GetComponent<MeshFilter>();
@@ -60,7 +61,13 @@ public class LevelEditorShape : MonoBehaviour {
 			normals[i] = new Vector3(0, 0, 1);
 		}
 		
-		Mesh mesh = new Mesh();
+		if (shapeMesh == null) {
+			shapeMesh = new Mesh();
+		}
+		else {
+			shapeMesh.Clear();
+		}
+		Mesh mesh = shapeMesh;
 		mesh.vertices = points.ToArray();
 		mesh.triangles = newTriangles;
 		mesh.normals = normals;

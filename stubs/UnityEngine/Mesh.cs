@@ -79,6 +79,16 @@ namespace UnityEngine
 			subMeshes[submesh] = triangles != null ? (int[])triangles.Clone() : new int[0];
 		}
 
+		// Empties the mesh for new data, keeping the object.
+		public void Clear()
+		{
+			verts = new Vector3[0];
+			norms = new Vector3[0];
+			uvs = new Vector2[0];
+			subMeshes = new List<int[]> { new int[0] };
+			meshBounds = new Bounds(Vector3.zero, Vector3.zero);
+		}
+
 		public Bounds bounds
 		{
 			get { return meshBounds; }
