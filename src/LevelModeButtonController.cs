@@ -67,6 +67,7 @@ public class LevelModeButtonController : MonoBehaviour {
 		}
 		
 		_buttons.Remove(button);
+		Destroy(button.gameObject);
 		
 		int index = 0;
 		foreach (var b in _buttons)
