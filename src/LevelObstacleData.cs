@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Xml;
 using System.Collections.Generic;
+using System.Globalization;
 using Ixtefen;
 
 [System.Serializable]
@@ -55,7 +56,7 @@ public class LevelObstacleData : LevelObjectData {
 		foreach (XmlNode node in nodeList) {
 			switch(node.Name) {
 			case "t": type = (ObstacleType)(int.Parse(node.InnerText)); break;
-			case "a": _angle = float.Parse(node.InnerText); break;
+			case "a": _angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
 			case "rt": rotateType = (MoveableRotateType)(int.Parse(node.InnerText)); break;
 			case "ps":
 					string pointsString = node.InnerText;
@@ -63,7 +64,7 @@ public class LevelObstacleData : LevelObjectData {
 						points = new List<Vector3>();
 						string[] coordinates = pointsString.Split(',');
 						for (int i = 0; i < coordinates.Length; i += 2) {
-							Vector3 p = new Vector3(float.Parse(coordinates[i]), float.Parse(coordinates[i+1]), 0);
+							Vector3 p = new Vector3(float.Parse(coordinates[i], CultureInfo.InvariantCulture), float.Parse(coordinates[i+1], CultureInfo.InvariantCulture), 0);
 							points.Add(p);
 						}
 					}
@@ -82,7 +83,7 @@ public class LevelObstacleData : LevelObjectData {
 						string sizes = subNode.InnerText;
 						if (!string.IsNullOrEmpty(sizes)) {
 							string[] ss = sizes.Split(',');
-							shapePresetSize = new Vector3(float.Parse(ss[0]), float.Parse(ss[1]));
+							shapePresetSize = new Vector3(float.Parse(ss[0], CultureInfo.InvariantCulture), float.Parse(ss[1], CultureInfo.InvariantCulture));
 						}
 						break;
 					}
@@ -227,7 +228,7 @@ public class LevelObstacleData : LevelObjectData {
 		
 		xmlString += "<t>" + ((int)type) + "</t>";
 			xmlString += GetXMLString(false);
-		xmlString += "<a>" + angle + "</a>";
+		xmlString += "<a>" + angle.ToString(CultureInfo.InvariantCulture) + "</a>";
 		xmlString += "<rt>" + ((int)rotateType) + "</rt>";
 		xmlString += "<ps>";
 		for (int i = 0; i < points.Count; ++i) {
@@ -235,7 +236,7 @@ public class LevelObstacleData : LevelObjectData {
 				xmlString += ",";
 			}
 			Vector3 p = points[i];
-			xmlString += p.x + "," + p.y;
+			xmlString += p.x.ToString(CultureInfo.InvariantCulture) + "," + p.y.ToString(CultureInfo.InvariantCulture);
 		}
 		xmlString += "</ps>";
 		
@@ -243,7 +244,7 @@ public class LevelObstacleData : LevelObjectData {
 			xmlString += "<pst>";
 				xmlString += "<t>" + (int)shapePresetType + "</t>";
 				if (shapePresetType == ShapePresetType.Stick) {
-					xmlString += "<s>" + shapePresetSize.x + "," + shapePresetSize.y + "</s>";
+					xmlString += "<s>" + shapePresetSize.x.ToString(CultureInfo.InvariantCulture) + "," + shapePresetSize.y.ToString(CultureInfo.InvariantCulture) + "</s>";
 				}
 			xmlString += "</pst>";
 		}
