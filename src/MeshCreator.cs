@@ -279,9 +279,8 @@ public class MeshCreator : MonoBehaviour {
         MeshFilter filter = GetComponent<MeshFilter>();
 
 
-        filter.mesh = null;
-
         Mesh mesh = filter.mesh;
+        mesh.Clear();
 
         List<int> indexTemp = new List<int>();
         for (int i = subVertices.Count - 1; i >= 0; i--) {
@@ -1011,10 +1010,13 @@ public class MeshCreator : MonoBehaviour {
             cp_supperVertices.Add(newSupperVertexOne);
         }
 
-        MCHelper.CircularRemoveRangeAndAdd(subVertices, subLayerInfo.cutStartIndex, subLayerInfo.cutEndIndex, newSubVertexOne, newSubVertexTwo);
+        if (subLayerInfo.cutSuccess)
+            MCHelper.CircularRemoveRangeAndAdd(subVertices, subLayerInfo.cutStartIndex, subLayerInfo.cutEndIndex, newSubVertexOne, newSubVertexTwo);
         MCHelper.CircularRemoveRangeAndAdd(downVertices, lowerLayerInfo.cutStartIndex, lowerLayerInfo.cutEndIndex, newDownVertexOne, newDownVertexTwo);
-        MCHelper.CircularRemoveRangeAndAdd(upperVertices, upperLayerInfo.cutStartIndex, upperLayerInfo.cutEndIndex, newUpVertexOne, newUpVertexTwo);
-        MCHelper.CircularRemoveRangeAndAdd(supperVertices, supperTwoLayerInfo.cutStartIndex, supperTwoLayerInfo.cutEndIndex, newSupperVertexOne, newSupperVertexTwo);
+        if (upperLayerInfo.cutSuccess)
+            MCHelper.CircularRemoveRangeAndAdd(upperVertices, upperLayerInfo.cutStartIndex, upperLayerInfo.cutEndIndex, newUpVertexOne, newUpVertexTwo);
+        if (supperTwoLayerInfo.cutSuccess)
+            MCHelper.CircularRemoveRangeAndAdd(supperVertices, supperTwoLayerInfo.cutStartIndex, supperTwoLayerInfo.cutEndIndex, newSupperVertexOne, newSupperVertexTwo);
 
         MCHelper.Indexify(subVertices);
         MCHelper.Indexify(downVertices);
