@@ -4,6 +4,7 @@ using miraTo;
 using System;
 
 using System.Xml;
+using System.Globalization;
 
 [Serializable]
 public class MeshCreatorSettings
@@ -50,22 +51,22 @@ public class MeshCreatorSettings
 			switch (name)
 			{
 			case "uh" : 
-				upperHeight = float.Parse(node.InnerText);
+				upperHeight = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 				break;
 			case "ui" :
-				upperInset = float.Parse(node.InnerText);
+				upperInset = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 				break;
 			case "bh" :
-				bevelHeight = float.Parse(node.InnerText);
+				bevelHeight = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 				break;
 			case "bi" :
-				bevelInset = float.Parse(node.InnerText);
+				bevelInset = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 				break;
             case "bs":
-                baseHeight = float.Parse(node.InnerText);
+                baseHeight = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                 break;
             case "cb":
-                cornerBevel = float.Parse(node.InnerText);
+                cornerBevel = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                 break;
 			};
 		}
@@ -79,22 +80,22 @@ public class MeshCreatorSettings
 
         string toadd = "<mesh>";
 		if (upperHeight != -1)
-			toadd += "<uh>" + upperHeight + "</uh>";
+			toadd += "<uh>" + upperHeight.ToString(CultureInfo.InvariantCulture) + "</uh>";
 
 		if (upperInset != -1)
-			toadd += "<ui>" + upperInset + "</ui>";
+			toadd += "<ui>" + upperInset.ToString(CultureInfo.InvariantCulture) + "</ui>";
 		
 		if (bevelHeight != -1)
-			toadd += "<bh>" + bevelHeight + "</bh>";
+			toadd += "<bh>" + bevelHeight.ToString(CultureInfo.InvariantCulture) + "</bh>";
 		
 		if (bevelInset != -1)
-			toadd += "<bi>" + bevelInset + "</bi>";
+			toadd += "<bi>" + bevelInset.ToString(CultureInfo.InvariantCulture) + "</bi>";
 
         if (baseHeight != -1)
-            toadd += "<bs>" + baseHeight + "</bs>";
+            toadd += "<bs>" + baseHeight.ToString(CultureInfo.InvariantCulture) + "</bs>";
 
         if (cornerBevel != -1)
-            toadd += "<cb>" + cornerBevel + "</cb>";
+            toadd += "<cb>" + cornerBevel.ToString(CultureInfo.InvariantCulture) + "</cb>";
 
         toadd += "</mesh>";
         return toadd;
