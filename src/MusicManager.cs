@@ -39,6 +39,7 @@ public class MusicManager : MonoBehaviour {
         AudioClip clip = GetMusic(name);
         if (clip == null) return;
 
+        HOTween.Kill(this);
         source.clip = clip;
 
         float targetVolume = volume == -1 ? defaultVolume : volume;
@@ -57,6 +58,7 @@ public class MusicManager : MonoBehaviour {
         else
         {
             SetVolume(0);
+            source.Play();
             HOTween.To(this, fadeInDuration, new TweenParms().Prop("_volume", targetVolume).OnUpdate(UpdateVolume));
         }
     }
