@@ -177,10 +177,13 @@ using Ixtefen;
 			}
 
 			// Random Notification
-			int random = UnityEngine.Random.Range(0, 3);
-			AddLocalNotification(RandomNotificationText(random + 1), DateTime.Now.AddDays(2), 4501);
-			AddLocalNotification(RandomNotificationText(random + 2), DateTime.Now.AddDays(7), 4502);
-			AddLocalNotification(RandomNotificationText(random + 3), DateTime.Now.AddMonths(1), 4503);
+			if (dm.isReminderNotificationsEnabled)
+			{
+				int random = UnityEngine.Random.Range(0, 3);
+				AddLocalNotification(RandomNotificationText(random + 1), DateTime.Now.AddDays(2), 4501);
+				AddLocalNotification(RandomNotificationText(random + 2), DateTime.Now.AddDays(7), 4502);
+				AddLocalNotification(RandomNotificationText(random + 3), DateTime.Now.AddMonths(1), 4503);
+			}
 
 			SaveNotificationIds();
 			
