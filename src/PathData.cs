@@ -1,5 +1,6 @@
 using System;
 using System.Xml;
+using System.Globalization;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -39,14 +40,14 @@ public class PathData
                         
                         for (int i = 0; i < sa.Length; i += 2)
                         {
-                            points.Add(new Vector3(float.Parse(sa[i]), float.Parse(sa[i + 1]), 0f));
+                            points.Add(new Vector3(float.Parse(sa[i], CultureInfo.InvariantCulture), float.Parse(sa[i + 1], CultureInfo.InvariantCulture), 0f));
                         }
                     }
                     
                     break;
                     
                 case "p":
-                    positionOnPath = float.Parse(node.InnerText);
+                    positionOnPath = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
                     break;
                     
                 case "s":
@@ -78,12 +79,12 @@ public class PathData
             }
             
             Vector3 point = points[i];
-            output += point.x + "," + point.y;
+            output += point.x.ToString(CultureInfo.InvariantCulture) + "," + point.y.ToString(CultureInfo.InvariantCulture);
         }
         
         output += "</ps>";
         
-        output += "<p>" + positionOnPath + "</p>";
+        output += "<p>" + positionOnPath.ToString(CultureInfo.InvariantCulture) + "</p>";
         output += "<s>" + (spline ? "1" : "0") + "</s>";
         output += "<r>" + (reverseDir ? "1" : "0") + "</r>";
         output += "<c>" + (closed ? "1" : "0") + "</c>";
