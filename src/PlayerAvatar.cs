@@ -24,6 +24,7 @@ public class PlayerAvatar : MonoBehaviour
     private string _cachePath;
     private int _picWidth;
     private int _picHeight;
+    private Sprite _loadedSprite;
 
     protected virtual void Awake()
     {
@@ -82,10 +83,36 @@ public class PlayerAvatar : MonoBehaviour
 
     protected virtual void OnDownloadCompleted(Sprite sprite, string filename)
     {
-        if (init)
+        if (init && filename == _facebookId)
         {
-            SetProfilePicture(sprite);
+            SetLoadedSprite(sprite);
         }
+        else
+        {
+            DestroySprite(sprite);
+        }
+    }
+
+    private void SetLoadedSprite(Sprite sprite)
+    {
+        SetProfilePicture(sprite);
+        DestroySprite(_loadedSprite);
+        _loadedSprite = sprite;
+    }
+
+    private static void DestroySprite(Sprite sprite)
+    {
+        if (sprite != null)
+        {
+            Destroy(sprite.texture);
+            Destroy(sprite);
+        }
+    }
+
+    private void OnDestroy()
+    {
+        DestroySprite(_loadedSprite);
+        _loadedSprite = null;
     }
 
     protected virtual void OnDownloadFailed(string filename, string error)
@@ -135,6 +162,7 @@ public class PlayerAvatar : MonoBehaviour
             if (result.Error != null)
             {
                 Debug.Log("Download Image Error: " + result.Error);
+                onError(name, result.Error);
                 return;
             }
 
@@ -230,7 +258,11 @@ public class PlayerAvatar : MonoBehaviour
     {
         if (init)
         {
-            SetProfilePicture(sprite);
+            SetLoadedSprite(sprite);
+        }
+        else
+        {
+            DestroySprite(sprite);
         }
 
         if (!IsCacheNew(_cachePath))
@@ -256,7 +288,7 @@ public class PlayerAvatar : MonoBehaviour
             return false;
         }
 
-        return (System.DateTime.Now - File.GetCreationTime(cachePath)).TotalDays <= Config.profilePictureExpireDays;
+        return (System.DateTime.Now - File.GetLastWriteTime(cachePath)).TotalDays <= Config.profilePictureExpireDays;
     }
 
     protected virtual void SetProfilePicture(Sprite sprite)
