@@ -129,6 +129,7 @@ public class Popup : MonoBehaviour
     public PopupController controller;
 
     private Vector3 defaultPopupDisappearPos;
+    private Vector3 defaultPopupScale;
     
     private int _openedPopupCount = 0;
 
@@ -162,6 +163,7 @@ public class Popup : MonoBehaviour
     void Awake()
     {
         backgroundRenderer = background.GetComponent<SpriteRenderer>();
+        defaultPopupScale = popupContainer.localScale;
 
         // adjusting background sprite size
         var bgSize = backgroundRenderer.sprite.bounds.size;
@@ -538,7 +540,7 @@ public class Popup : MonoBehaviour
             content.OnButtonStatusChanged(enable);
         }
 
-        if (type != PopupType.Transparent)
+        if (type != PopupType.Transparent && buttonClose != null)
         {
             buttonClose.isActive = enable;
         }
@@ -713,11 +715,11 @@ public class Popup : MonoBehaviour
         if (_content != null)
         {
             _content.OnExitScreen();
+        }
 
-            if (nextPopupAfterClose != null)
-            {
-                nextPopupAfterClose.Show(false, nextPopupShowsWithAnim);
-            }
+        if (nextPopupAfterClose != null)
+        {
+            nextPopupAfterClose.Show(false, nextPopupShowsWithAnim);
         }
 
         if (_closeReceiverObject != null && _closeCallBackMethodName != null)
@@ -742,6 +744,7 @@ public class Popup : MonoBehaviour
             if (type == PopupType.Transparent || type == PopupType.FullScreen)
             {
                 popupContainer.gameObject.SetActive(false);
+                popupContainer.localScale = defaultPopupScale;
             }
         }
     }
@@ -790,7 +793,10 @@ public class Popup : MonoBehaviour
             if (buttonClose == null ||
                 (buttonClose != null && buttonClose.isActive && _closeButtonVisible)) // tell only visible popups
             {
-                content.OnPhysicalBackButtonPressed();
+                if (_content != null)
+                {
+                    _content.OnPhysicalBackButtonPressed();
+                }
             }
         }
     }
