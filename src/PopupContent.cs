@@ -84,7 +84,7 @@ public class PopupContent : MonoBehaviour
             }
 
             if (dashboard.status == Dashboard.DashboardStatus.Visible ||
-                    dashboard.status == Dashboard.DashboardStatus.WillInvisible)
+                    dashboard.status == Dashboard.DashboardStatus.WillVisible)
             {
                 _dashboardExitStatus = DashboardStatus.Show;
                 dashboard.Hide(true);
