@@ -68,6 +68,7 @@ public class QualityManager
 			//a crappy GPU
 			preset = Device.GetAndoridSDKLevel () > 20 ? QualityPreset.High : QualityPreset.Low;
 		}
+		_batterySaveMode = PlayerPrefs.GetString (batterySaveModeKey) == Utils.ConvertToShortString (true);
 		SetQuality (preset, _batterySaveMode, false);
 	}
 
@@ -105,7 +106,7 @@ public class QualityManager
 	public static void SetBatterySaveMode (bool enabled, bool save = true)
 	{
 		_batterySaveMode = enabled;
-		SetQuality (_selectedQualityPreset, enabled, true);
+		SetQuality (_selectedQualityPreset, enabled, save);
 
 		if (save)
 			PlayerPrefs.SetString (batterySaveModeKey, Utils.ConvertToShortString (enabled));
