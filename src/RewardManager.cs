@@ -42,7 +42,7 @@ public class RewardData
 					int vGoodsCount = components.Length;
 					if (vGoodsCount >= 2) {
 						vGoods = new Dictionary<string, int> (vGoodsCount / 2);
-						for (int i = 0; i < vGoodsCount; i += 2) {
+						for (int i = 0; i + 1 < vGoodsCount; i += 2) {
 							vGoods.Add (components [i], int.Parse (components [i + 1]));
 						}
 					}
@@ -495,7 +495,7 @@ public class RewardManager
 				//Not having parameter
 				prefix = id;
 				parameter = 0;
-			} else if (lastIdx == 0) {
+			} else if (lastIdx < 0) {
 				prefix = null;
 				parameter = 0;
 			} else {
