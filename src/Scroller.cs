@@ -106,7 +106,7 @@ public class Scroller : MonoBehaviour
             // mask width 4 and content 10 give scrollMax -8 and scrollMin -2.
             scrollMax = -_contentSize + _maskSize.x * 0.5f;
             scrollMin = -_maskSize.x * 0.5f;
-            scrollPos = scrollMin + (scrollMax) * startPosition;
+            scrollPos = scrollMin + (scrollMax - scrollMin) * startPosition;
             contentPos.x = scrollPos;
         }
         content.localPosition = contentPos;
@@ -128,7 +128,7 @@ public class Scroller : MonoBehaviour
 			        if (res < scrollMax || res > scrollMin) 
 			        {
 						scrollPos = (res < scrollMax) ? scrollMax : scrollMin;
-						scrollSpeed = Mathf.Min (offScreenMaxSpeed, scrollSpeed);
+						scrollSpeed = Mathf.Clamp (scrollSpeed, -offScreenMaxSpeed, offScreenMaxSpeed);
 						isEnterOffsetZone = true;
 					}
 					else 
@@ -138,7 +138,7 @@ public class Scroller : MonoBehaviour
 						scrollSpeed *= (1.0f - friction);
 					}
                 } 
-                else if (res == offScreenMargin || res == scrollMin + offScreenMargin)
+                else if (res == scrollMax - offScreenMargin || res == scrollMin + offScreenMargin)
 				{
                     scrollSpeed = 0;
                 } 
@@ -376,7 +376,7 @@ public class Scroller : MonoBehaviour
 	{		
 		dragDeltaPos[dragDeltaPosIndex] = pos;
 		
-		if ( ++dragDeltaPosIndex == dragDeltaPosCount - 1) 
+		if ( ++dragDeltaPosIndex == dragDeltaPosCount) 
 		{
 			dragDeltaPosIndex = 0;
 		}
