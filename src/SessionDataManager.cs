@@ -142,7 +142,7 @@ public class SessionDataManager {
             AdLocation location = adLocations[adLocation];
             if (location != null && tracker != null) {
                 long currentSeconds = Utils.GetGMTInSeconds();
-                if (adsDisabledForThisSession || (currentSeconds - lastShownAdSeconds) < location.minSeconds)
+                if (adsDisabledForThisSession || (currentSeconds - lastShownAdSeconds) < (tracker.numShown == 0 ? location.minSecondsFromStart : location.minSeconds))
                     return false;
                 if (location.frequency <= 0)
                     return false;
