@@ -78,6 +78,7 @@ public class SettingsPopupContent : PopupContent
         initialMusicSet = dataManager.isMusicEnabled;
         initialNotificationSet = dataManager.isReminderNotificationsEnabled;
         initialLangCodeSet = I2.Loc.LocalizationManager.CurrentLanguageCode;
+        initialQualityPresetSet = QualityManager.selectedQualityPreset;
 
         labelUserID.gameObject.SetActive(false);
 
@@ -93,7 +94,6 @@ public class SettingsPopupContent : PopupContent
         infoSettings.SetActive(false);
 
         QualityManager.QualityPreset qualityPreset = QualityManager.selectedQualityPreset;
-        initialQualityPresetSet = qualityPreset;
 
         batterySaveButtonContainer.gameObject.SetActive(false);
         restoreButtonContainer.gameObject.SetActive(false);
