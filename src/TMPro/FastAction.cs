@@ -38,10 +38,16 @@ namespace TMPro
 		}
 		public void Call () 
 		{
-			// Next is read after each call, so a callback added during Call is appended and
-			// invoked in the same pass.
-			for (LinkedListNode<System.Action> current = delegates.First; current != null; current = current.Next) 
+			// Next is read after each call while the node is still listed, so a callback added
+			// during Call is appended and invoked in the same pass.
+			LinkedListNode<System.Action> next;
+			for (LinkedListNode<System.Action> current = delegates.First; current != null; current = next) 
+			{
+				next = current.Next;
 				current.Value();
+				if (current.List != null)
+					next = current.Next;
+			}
 		}
 	}
 	
@@ -71,8 +77,14 @@ namespace TMPro
         }
         public void Call (A a) 
         {
-            for (LinkedListNode<System.Action<A>> current = delegates.First; current != null; current = current.Next) 
+            LinkedListNode<System.Action<A>> next;
+            for (LinkedListNode<System.Action<A>> current = delegates.First; current != null; current = next) 
+            {
+                next = current.Next;
                 current.Value(a);
+                if (current.List != null)
+                    next = current.Next;
+            }
         }
     }
 	
@@ -102,8 +114,14 @@ namespace TMPro
 		}
 		public void Call (A a, B b) 
 		{
-			for (LinkedListNode<System.Action<A, B>> current = delegates.First; current != null; current = current.Next) 
+			LinkedListNode<System.Action<A, B>> next;
+			for (LinkedListNode<System.Action<A, B>> current = delegates.First; current != null; current = next) 
+			{
+				next = current.Next;
 				current.Value(a, b);
+				if (current.List != null)
+					next = current.Next;
+			}
 		}
 	}
 	
@@ -134,8 +152,14 @@ namespace TMPro
         }
         public void Call (A a, B b, C c) 
         {
-            for (LinkedListNode<System.Action<A, B, C>> current = delegates.First; current != null; current = current.Next) 
+            LinkedListNode<System.Action<A, B, C>> next;
+            for (LinkedListNode<System.Action<A, B, C>> current = delegates.First; current != null; current = next) 
+            {
+                next = current.Next;
                 current.Value(a, b, c);
+                if (current.List != null)
+                    next = current.Next;
+            }
         }
     }
 }
