@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml;
 using UnityEngine;
 using miraTo;
@@ -228,16 +229,16 @@ public class TutorialData
             if (type == "Slash")
             {
                 var splitedWords = word.Split(',');
-                float tolerance = splitedWords.Length > 4 ? float.Parse(splitedWords[4]) : 0.3f;
+                float tolerance = splitedWords.Length > 4 ? float.Parse(splitedWords[4], CultureInfo.InvariantCulture) : 0.3f;
                 actions[i] = new TutorialSlashAction(
-                    new Vector2(float.Parse(splitedWords[0]), float.Parse(splitedWords[1])),
-                    new Vector2(float.Parse(splitedWords[2]), float.Parse(splitedWords[3])),
+                    new Vector2(float.Parse(splitedWords[0], CultureInfo.InvariantCulture), float.Parse(splitedWords[1], CultureInfo.InvariantCulture)),
+                    new Vector2(float.Parse(splitedWords[2], CultureInfo.InvariantCulture), float.Parse(splitedWords[3], CultureInfo.InvariantCulture)),
                     tolerance,
                     name, assetName);
             }
             else if (type == "Wait")
             {
-                actions[i] = new TutorialWaitAction(float.Parse(word), name, assetName);
+                actions[i] = new TutorialWaitAction(float.Parse(word, CultureInfo.InvariantCulture), name, assetName);
             }
             else if (type == "Bonus")
             {
@@ -248,9 +249,9 @@ public class TutorialData
                 var splitedWords = word.Split(',');
                 bool useArrow = splitedWords.Length > 4 && (splitedWords[4] == "arrow");
                 actions[i] = new TutorialPointAction(
-                    new Vector2(float.Parse(splitedWords[0]), float.Parse(splitedWords[1])),
-                    float.Parse(splitedWords[2]),
-                    float.Parse(splitedWords[3]),
+                    new Vector2(float.Parse(splitedWords[0], CultureInfo.InvariantCulture), float.Parse(splitedWords[1], CultureInfo.InvariantCulture)),
+                    float.Parse(splitedWords[2], CultureInfo.InvariantCulture),
+                    float.Parse(splitedWords[3], CultureInfo.InvariantCulture),
                     useArrow, name, assetName);
             }
             else if (type == "Booster")
