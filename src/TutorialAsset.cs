@@ -109,6 +109,7 @@ public class TutorialAsset : MonoBehaviour
                     else
                         tweenParm.OnComplete (OnAssetVisible);
                 }
+                HOTween.Kill (tweenTarget);
                 HOTween.To (tweenTarget, time, tweenParm);
             }
             else if (i == childCount - 1)
