@@ -220,6 +220,7 @@ public class TutorialHand : MonoBehaviour {
         if (dashline == null) return;
 
         Destroy(dashlineGo);
+        Destroy(dashline.material);
         dashline = null;
         dashlineGo = null;
     }
