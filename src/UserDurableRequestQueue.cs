@@ -106,6 +106,7 @@ public class UserDurableRequestQueue
 		catch (System.Exception exception)
 		{
 			Debug.Log("User Durable Request Queue XML Parse Error: " + exception);
+			xmlDoc = null;
 			return false;
 		}
 		rootNode = xmlDoc.DocumentElement;
