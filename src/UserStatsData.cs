@@ -67,6 +67,7 @@ public class UserStatsData
 		catch (System.Exception exception)
 		{
 			Debug.Log("User Durable Request Queue XML Parse Error: " + exception);
+			xmlDoc = null;
 			return false;
 		}
 		rootNode = xmlDoc.DocumentElement;
