@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 
 public class SaveMeSettings
 {
@@ -16,8 +17,8 @@ public class SaveMeSettings
 			{
 			case "rewardedVideoDailyCap": rewardedVideoDailyCap = int.Parse(node.InnerText); break;
 			case "rewardedVideofailBeforeLevelCap": rewardedVideofailBeforeLevelCap = int.Parse(node.InnerText); break;
-			case "rewardedVideoMinNeededPercentageToShow": rewardedVideoMinNeededPercentageToShow = float.Parse(node.InnerText); break;
-			case "rewardedVideoOfferAppearChance": rewardedVideoOfferAppearChance = float.Parse(node.InnerText); break;
+			case "rewardedVideoMinNeededPercentageToShow": rewardedVideoMinNeededPercentageToShow = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
+			case "rewardedVideoOfferAppearChance": rewardedVideoOfferAppearChance = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
 			}
 		}
 	}
