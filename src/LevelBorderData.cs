@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 
 [System.Serializable]
 public class LevelBorderData {
@@ -21,8 +22,8 @@ public class LevelBorderData {
 		foreach (XmlNode childNode in xmlNodes) {
 			switch (childNode.Name) {
 			case "id": id = int.Parse(childNode.InnerText); break;
-			case "a" : alpha = float.Parse(childNode.InnerText); break;
-			case "s" : size = float.Parse(childNode.InnerText); break;
+			case "a" : alpha = float.Parse(childNode.InnerText, CultureInfo.InvariantCulture); break;
+			case "s" : size = float.Parse(childNode.InnerText, CultureInfo.InvariantCulture); break;
 			}
 		}
 	}
@@ -33,8 +34,8 @@ public class LevelBorderData {
 		}
 		string xmlString = "<brd>";
 		xmlString += "<id>" + id + "</id>";
-		xmlString += "<a>" + alpha + "</a>";
-		xmlString += "<s>" + size + "</s>";
+		xmlString += "<a>" + alpha.ToString(CultureInfo.InvariantCulture) + "</a>";
+		xmlString += "<s>" + size.ToString(CultureInfo.InvariantCulture) + "</s>";
 		xmlString += "</brd>";
 		return xmlString;
 	}
