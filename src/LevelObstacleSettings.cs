@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 [System.Serializable]
 public class LevelObstacleSettings {
@@ -22,8 +23,8 @@ public class LevelObstacleSettings {
 		foreach (XmlNode childNode in xmlNodes) {
 			switch (childNode.Name) {
 			case "fe": fireModeEnabled = childNode.InnerText == "1"; break;
-			case "fi": fireModeInterval = float.Parse(childNode.InnerText); break;
-			case "fd": fireModeDelay = float.Parse(childNode.InnerText); break;
+			case "fi": fireModeInterval = float.Parse(childNode.InnerText, CultureInfo.InvariantCulture); break;
+			case "fd": fireModeDelay = float.Parse(childNode.InnerText, CultureInfo.InvariantCulture); break;
 			case "fo": fireModeOn = childNode.InnerText == "1"; break;
 			}
 		}
@@ -33,8 +34,8 @@ public class LevelObstacleSettings {
 		string xmlString = "<set>";
 		xmlString += "<fe>" + (fireModeEnabled ? "1" : "0") + "</fe>";
 		if (fireModeEnabled) {
-			xmlString += "<fi>" + fireModeInterval + "</fi>";
-			xmlString += "<fd>" + fireModeDelay + "</fd>";
+			xmlString += "<fi>" + fireModeInterval.ToString(CultureInfo.InvariantCulture) + "</fi>";
+			xmlString += "<fd>" + fireModeDelay.ToString(CultureInfo.InvariantCulture) + "</fd>";
 			xmlString += "<fo>" + (fireModeOn ? "1" : "0") + "</fo>";
 		}
 		xmlString += "</set>";
