@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 // One <level>: <sid>set id</sid> <settings/> <shape/> <stars><str/>...</stars> <stars_n> (Ninja mode, else the Casual stars)
 // <ob/> obstacles, <ep/> electric pods, <ft/> flamethrowers, <wb/> wind blades, <bonus>BonusType,percentage</bonus>, <boss/>.
@@ -33,7 +34,7 @@ public class LevelData {
 			case "wb": windBlades.Add(new LevelWindBladeData(node.ChildNodes)); break;
 			case "bonus":
 				string[] values = node.InnerText.Split(',');
-				bonuses.Add(new LevelBonusData((BonusType)(int.Parse(values[0])), float.Parse(values[1])));
+				bonuses.Add(new LevelBonusData((BonusType)(int.Parse(values[0])), float.Parse(values[1], CultureInfo.InvariantCulture)));
 				break;
 			case "boss": boss = new LevelBossData(node.ChildNodes); break;
 			}
