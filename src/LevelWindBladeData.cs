@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 // <wb><s>size</s><a>angle</a><bc>blade count</bc><rt>MoveableRotateType</rt> + the base tags</wb>
 [System.Serializable]
@@ -12,8 +13,8 @@ public class LevelWindBladeData : LevelObjectData {
 	public LevelWindBladeData(XmlNodeList nodeList) : base(nodeList) {
 		foreach (XmlNode node in nodeList) {
 			switch (node.Name) {
-			case "s": size = float.Parse(node.InnerText); break;
-			case "a": angle = float.Parse(node.InnerText); break;
+			case "s": size = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
+			case "a": angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
 			case "bc": bladeCount = int.Parse(node.InnerText); break;
 			case "rt": rotateType = (MoveableRotateType)(int.Parse(node.InnerText)); break;
 			}
