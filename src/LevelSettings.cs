@@ -1,4 +1,5 @@
 using System.Xml;
+using System.Globalization;
 
 // <settings>: <gm>GameMode</gm> <tp>target percent</tp> <tp_n>in Ninja mode</tp_n> <sc>target slash count</sc>
 // <mss>min star</mss> <tss>three star score</tss> <sdm>score difficulty modifier</sdm> <cl>clouds (1)</cl>
@@ -31,19 +32,19 @@ public class LevelSettings {
 			string text = node.InnerText;
 			switch (node.Name) {
 			case "gm": gameMode = (GameMode)(int.Parse(text)); break;
-			case "tp": targetPercents[0] = float.Parse(text); break;
-			case "tp_n": targetPercents[1] = float.Parse(text); break;
+			case "tp": targetPercents[0] = float.Parse(text, CultureInfo.InvariantCulture); break;
+			case "tp_n": targetPercents[1] = float.Parse(text, CultureInfo.InvariantCulture); break;
 			case "sc": targetSlashCount = int.Parse(text); break;
 			case "mss": minScoreStar = int.Parse(text); break;
 			case "tss": threeStarScore = int.Parse(text); break;
-			case "sdm": scoreDifficultyModifier = float.Parse(text); break;
+			case "sdm": scoreDifficultyModifier = float.Parse(text, CultureInfo.InvariantCulture); break;
 			case "cl": cloudEnabled = text == "1"; break;
-			case "ios": ironObstacleSpeed = float.Parse(text); break;
-			case "iors": ironObstacleRotationSpeed = float.Parse(text); break;
-			case "fios": flatIronObstacleSpeed = float.Parse(text); break;
-			case "fiors": flatIronObstacleRotationSpeed = float.Parse(text); break;
-			case "wos": woodObstacleSpeed = float.Parse(text); break;
-			case "wors": woodObstacleRotationSpeed = float.Parse(text); break;
+			case "ios": ironObstacleSpeed = float.Parse(text, CultureInfo.InvariantCulture); break;
+			case "iors": ironObstacleRotationSpeed = float.Parse(text, CultureInfo.InvariantCulture); break;
+			case "fios": flatIronObstacleSpeed = float.Parse(text, CultureInfo.InvariantCulture); break;
+			case "fiors": flatIronObstacleRotationSpeed = float.Parse(text, CultureInfo.InvariantCulture); break;
+			case "wos": woodObstacleSpeed = float.Parse(text, CultureInfo.InvariantCulture); break;
+			case "wors": woodObstacleRotationSpeed = float.Parse(text, CultureInfo.InvariantCulture); break;
 			}
 		}
 	}
