@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 // <str><t>StarType</t><at>StarAngleType</at><a>angle</a><as>angle start</as> + the base tags</str>
 [System.Serializable]
@@ -15,8 +16,8 @@ public class LevelStarData : LevelObjectData {
 			switch (node.Name) {
 			case "t": type = (StarType)(int.Parse(node.InnerText)); break;
 			case "at": angleType = (StarAngleType)(int.Parse(node.InnerText)); break;
-			case "a": angle = float.Parse(node.InnerText); break;
-			case "as": angleStart = float.Parse(node.InnerText); break;
+			case "a": angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
+			case "as": angleStart = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
 			}
 		}
 	}
