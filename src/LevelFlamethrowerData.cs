@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 // <ft><s>flame size</s><a>angle</a><rt>MoveableRotateType</rt><fo>on (1)</fo><fd>delay</fd><fdn>duration on</fdn><fdf>duration off</fdf> + the base tags</ft>
 [System.Serializable]
@@ -15,13 +16,13 @@ public class LevelFlamethrowerData : LevelObjectData {
 	public LevelFlamethrowerData(XmlNodeList nodeList) : base(nodeList) {
 		foreach (XmlNode node in nodeList) {
 			switch (node.Name) {
-			case "s": size = float.Parse(node.InnerText); break;
-			case "a": angle = float.Parse(node.InnerText); break;
+			case "s": size = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
+			case "a": angle = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
 			case "rt": rotateType = (MoveableRotateType)(int.Parse(node.InnerText)); break;
 			case "fo": flameOn = node.InnerText == "1"; break;
-			case "fd": flameDelay = float.Parse(node.InnerText); break;
-			case "fdn": flameDurationOn = float.Parse(node.InnerText); break;
-			case "fdf": flameDurationOff = float.Parse(node.InnerText); break;
+			case "fd": flameDelay = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
+			case "fdn": flameDurationOn = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
+			case "fdf": flameDurationOff = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
 			}
 		}
 	}
