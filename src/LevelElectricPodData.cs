@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 
 // <ep><id/><c>color</c><cid>connected pod id</cid><eo>on (1)</eo><ed>delay</ed><edn>duration on</edn><edf>duration off</edf> + the base tags</ep>
 [System.Serializable]
@@ -21,9 +22,9 @@ public class LevelElectricPodData : LevelObjectData {
 			case "c": color = int.Parse(node.InnerText); break;
 			case "cid": connectId = int.Parse(node.InnerText); break;
 			case "eo": electricityOn = node.InnerText == "1"; break;
-			case "ed": electricityDelay = float.Parse(node.InnerText); break;
-			case "edn": electricityDurationOn = float.Parse(node.InnerText); break;
-			case "edf": electricityDurationOff = float.Parse(node.InnerText); break;
+			case "ed": electricityDelay = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
+			case "edn": electricityDurationOn = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
+			case "edf": electricityDurationOff = float.Parse(node.InnerText, CultureInfo.InvariantCulture); break;
 			}
 		}
 	}
