@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Xml;
+using System.Globalization;
 using UnityEngine;
 using Ixtefen;
 
@@ -107,7 +108,7 @@ public class SpecialEventData
 			point.type = attributes["type"].Value == "Chest" ? MapPointType.Chest : MapPointType.LevelPoint;
 			point.level = int.Parse(attributes["level"].Value);
 			point.id = attributes["id"] != null ? attributes["id"].Value : null;
-			point.position = new Vector3(float.Parse(attributes["x"].Value), float.Parse(attributes["y"].Value), 0f);
+			point.position = new Vector3(float.Parse(attributes["x"].Value, CultureInfo.InvariantCulture), float.Parse(attributes["y"].Value, CultureInfo.InvariantCulture), 0f);
 			mapPoints.Add(point);
 		}
 
