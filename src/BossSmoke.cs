@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 
 /// <summary>
 /// The Smoke boss: when its action time runs out it goes into attack mode and, once its attack
@@ -53,10 +54,10 @@ public class BossSmoke : Boss {
 		foreach(XmlNode node in xml.ChildNodes) {
 			switch(node.Name) {
 			case "smokeDuration":
-				smokeCoreAction.smokeDuration = float.Parse(node.InnerText);
+				smokeCoreAction.smokeDuration = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 				break;
 			case "smokeScale":
-				smokeCoreAction.smokeScale = float.Parse(node.InnerText);
+				smokeCoreAction.smokeScale = float.Parse(node.InnerText, CultureInfo.InvariantCulture);
 				break;
 			}
 		}
