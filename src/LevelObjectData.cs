@@ -1,5 +1,6 @@
 using UnityEngine;
 using System.Xml;
+using System.Globalization;
 using Ixtefen;
 
 // Base of the objects placed in a level. Its own tags: <n> name, <pos> x,y, <path>, <ub> unbinded (1).
@@ -64,7 +65,7 @@ public class LevelObjectData {
 		if (withName && !string.IsNullOrEmpty(_name)) {
 			xmlString += "<n>" + _name + "</n>";
 		}
-		xmlString += "<pos>" + _position.x + "," + _position.y + "</pos>";
+		xmlString += "<pos>" + _position.x.ToString(CultureInfo.InvariantCulture) + "," + _position.y.ToString(CultureInfo.InvariantCulture) + "</pos>";
 		if (_pathData != null && _pathData.points.Count > 0) {
 			xmlString += _pathData.GetXMLString();
 		}
