@@ -1,4 +1,5 @@
 using UnityEngine;
+using System.Globalization;
 
 [System.Serializable]
 public class LevelBonusData {
@@ -14,7 +15,7 @@ public class LevelBonusData {
 
 	public string GetXMLString() {
 		string xmlString = "";
-		xmlString += (int)type + "," + percentage;
+		xmlString += (int)type + "," + percentage.ToString(CultureInfo.InvariantCulture);
 		return xmlString;
 	}
 
