@@ -1,3 +1,5 @@
+using System.Globalization;
+using System.Xml;
 using Xunit;
 
 // The level data and game settings that ship in src/Resources/Data, loaded the way the game loads them.
@@ -44,5 +46,25 @@ public class DataTests
 		Assert.NotNull(dataManager.GetCoinPack("com.duellogames.miraTo2.m_coin"));
 		Assert.Equal(1, dataManager.energySettings.LevelStartEnergyCost(Level.mainLevelSetName, 4));
 		Assert.NotNull(dataManager.GetBoss(BossType.Time));
+	}
+
+	[Fact]
+	public void LevelDataReadsDotDecimalsUnderACommaCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			XmlDocument doc = new XmlDocument();
+			doc.LoadXml("<level><settings><tp>0.45</tp></settings><shape><p><v>-2.5,2</v></p></shape></level>");
+			LevelData level = new LevelData(doc.DocumentElement.ChildNodes);
+
+			Assert.Equal(0.45f, level.settings.GetTargetPercent(LevelMode.Casual));
+			Assert.Equal(-2.5f, level.shape.points[0].point.x);
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 }
