@@ -34,7 +34,7 @@ screen
 	}
 }
 
-// Jobs 16, 24 and 25 seen from inside: the host runs in this process, in a load context of its own (the game's statics apart
+// Jobs 16, 18, 24 and 25 seen from inside: the host runs in this process, in a load context of its own (the game's statics apart
 // from the other in-process tests), so that the game's objects can be looked at.
 [Collection("Engine")]
 public class HostInProcessTests
@@ -52,13 +52,15 @@ public class HostInProcessTests
 
 	Type Type(string assembly, string name) { return context.LoadFromAssemblyName(new AssemblyName(assembly)).GetType(name); }
 
-	// The commands from the start, with this save folder (a fresh one if none) and the tests' random seed.
-	void Run(string input, string dataPath = null)
+	// The commands from the start, with this save folder (a fresh one if none), server answers file (the default if
+	// none) and the tests' random seed.
+	void Run(string input, string dataPath = null, string answers = null)
 	{
-		string[] names = { "GAME_DATA_PATH", "GAME_RANDOM_SEED" };
+		string[] names = { "GAME_DATA_PATH", "GAME_RANDOM_SEED", "GAMESPARKS_ANSWERS" };
 		string[] found = Array.ConvertAll(names, Environment.GetEnvironmentVariable);
 		Environment.SetEnvironmentVariable("GAME_DATA_PATH", dataPath ?? HostRun.NewDataPath());
 		Environment.SetEnvironmentVariable("GAME_RANDOM_SEED", "1");
+		Environment.SetEnvironmentVariable("GAMESPARKS_ANSWERS", answers);
 		try
 		{
 			Type("Host", "Host").GetMethod("Run").Invoke(null, new object[] { new StringReader(input), new StringWriter() });
@@ -94,6 +96,23 @@ public class HostInProcessTests
 		dynamic bar = Find("BambooBar");
 
 		Assert.Equal((float)bar.size.x, (float)bar.fill.localScale.x, 3);
+	}
+
+	// Level 2 failed with no energy empties the energy button's bar and opens Energy Buy; after the refill, the next
+	// failed level takes an energy and fills the bar again.
+	[Fact]
+	public void AFailedLevelAfterAnEnergyRefillFillsTheEnergyBarAgain()
+	{
+		string answers = Path.Combine(Path.GetTempPath(), "answers-" + Guid.NewGuid().ToString("N") + ".json");
+		File.WriteAllText(answers, "{\"HandShake\":{\"scriptData\":{\"playerId\":\"player1\",\"hardCoins\":15,\"hcl\":{\"Casual\":1},"
+			+ "\"level_progress\":{\"Casual\":{\"x1\":{\"ST\":3,\"SC\":40000}}},\"BoostersUnlocked\":{\"Shield\":true},\"VGoods\":{\"Energy\":0}}},"
+			+ "\"BuyEnergyRefillH\":{\"scriptData\":{\"playerId\":\"player1\",\"hardCoins\":5}}}");
+		string fail = "wait 1.7\nswipe 60 540 660 540\nwait 4\n";
+		Run("wait 3\ntap Play\nwait 3\ntap Level 2\nwait 2\ntap Play\n" + fail + "tap EnergyPurchase\nwait 4\n" + fail, null, answers);
+		dynamic button = Find("EnergyButton");
+
+		Assert.Equal("4", (string)button.badgeLabel.text);
+		Assert.True((bool)button.barContainer.GetChild(0).gameObject.activeSelf);
 	}
 
 	// Level 12's Smoke boss has thrown its smoke 11 s after the first cut (JobsPlayTests): the attack's clip ends it, so

@@ -121,6 +121,15 @@ public class JobsServicesTests
 		Assert.Matches(@"\n *Music\n.*\n *label: Off\n", screen);
 	}
 
+	// Job 41: a quality changed before a visit to the Info panel is still logged when Settings closes.
+	[Fact]
+	public void QualityChangedBeforeTheInfoPanelIsLoggedWhenSettingsCloses()
+	{
+		string output = HostRun.Run("wait 3\ntap Settings\nwait 1\ntap Quality\ntap Info\ntap Back\ntap Close\nwait 1\n");
+
+		Assert.Contains("GameAnalytics Design: UI:Settings:Quality:Low", output);
+	}
+
 	// Job 42: a handshake naming a newer required version opens the App Update popup; Update opens the store page.
 	[Fact]
 	public void RequiredAppUpdateOpensItsPopupAndUpdateOpensTheStorePage()
