@@ -14,6 +14,7 @@ public class BuildCircleMesh : MonoBehaviour
 
 	private MeshFilter meshFilter;
 	private MeshBuilder builder = new MeshBuilder();
+	private Mesh mesh;
 	private float builtStartAngle = float.NaN;
 	private float builtEndAngle = float.NaN;
 
@@ -46,7 +47,10 @@ public class BuildCircleMesh : MonoBehaviour
 			MeshTools.BuildQuad(builder, Point(a1, innerRadius), Point(a1, radius), Point(a2, radius), Point(a2, innerRadius),
 				new Vector2(t1, 0f), new Vector2(t1, 1f), new Vector2(t2, 1f), new Vector2(t2, 0f));
 		}
-		meshFilter.mesh = builder.CreateMesh();
+		if (mesh != null)
+			Destroy(mesh);
+		mesh = builder.CreateMesh();
+		meshFilter.mesh = mesh;
 	}
 
 	private static Vector3 Point(float angle, float distance)
