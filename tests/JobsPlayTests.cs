@@ -129,6 +129,15 @@ public class JobsPlayTests
 		Assert.DoesNotContain("Clouds(Clone)", HostRun.LastScreen(output));
 	}
 
+	// By 10 s the clouds have slowed to a third over the shape; blown away, they speed up again and are gone in 2.2 s.
+	[Fact]
+	public void CloudsSlowedOverTheShapeSpeedUpWhenBlownAway()
+	{
+		string output = HostRun.Run(Play(9, "wait 10\ntap Booster 5\nwait 2.2\nscreen\n"), Save(8, "Slash,BonusTouch,FireObstacleWind,Cloud"));
+
+		Assert.DoesNotContain("Clouds(Clone)", HostRun.LastScreen(output));
+	}
+
 	[Fact]
 	public void PauseAndTheBackKeyPauseTheLevelAndQuitGoesBackToTheMap()
 	{
