@@ -67,4 +67,16 @@ public class DataTests
 			CultureInfo.CurrentCulture = culture;
 		}
 	}
+
+	[Fact]
+	public void RewardWhoseGoodsEndInACommaLoadsItsGoods()
+	{
+		XmlDocument doc = new XmlDocument();
+		doc.LoadXml("<reward id=\"LevelReward5\"><softCoin>200</softCoin><vGoods>Energy,2,</vGoods></reward>");
+
+		RewardData reward = new RewardData("LevelReward5", doc.DocumentElement.ChildNodes);
+
+		Assert.Equal(200, reward.softCoin);
+		Assert.Equal(2, reward.vGoods["Energy"]);
+	}
 }

@@ -84,6 +84,16 @@ public class JobsServicesTests
 		Assert.EndsWith("> resume\nFB.ActivateApp\nAll notifications cancelled", output.Trim());
 	}
 
+	// Job 38: with the notifications switched off in Settings, leaving the game sets no come-back reminders.
+	[Fact]
+	public void NotificationsSwitchedOffSetNoComeBackReminders()
+	{
+		string output = HostRun.Run("wait 3\ntap Settings\nwait 1\ntap Info\nwait 1\ntap Notifications\ntap Close\nwait 1\npause\n");
+
+		Assert.Contains("UI:Settings:Notifications:Off", output);
+		Assert.DoesNotContain("Notification 450", output);
+	}
+
 	// Job 39: opening and closing the store and changing the language are sent to the server, with their design events.
 	[Fact]
 	public void StoreOpenAndCloseAndALanguageChangeAreSentToTheServer()

@@ -85,6 +85,20 @@ public class ServicesTests
 		}
 	}
 
+	[Fact]
+	public void RequestAddedToAQueueFileThatDoesNotParseIsQueuedAndSaved()
+	{
+		LoadedDataManager();
+		string playerId = "queue-" + Guid.NewGuid().ToString("N");
+		UserDataIO.SaveFile("<Queue><r>", "UserReqQueue_" + playerId);
+		UserDurableRequestQueue queue = new UserDurableRequestQueue(playerId);
+
+		queue.Add(new ISRequests.BKLogEventRequest((IDictionary<string, object>)GSJson.From("{\"eventKey\":\"SettingsChange\"}")));
+
+		Assert.Equal(1, queue.Count());
+		Assert.Equal(1, new UserDurableRequestQueue(playerId).Count());
+	}
+
 	static void IngestHandshake(UserData userData, string playerId, string serverData)
 	{
 		string json = "{\"@class\":\".LogEventResponse\",\"scriptData\":{\"playerId\":\"" + playerId + "\"," + serverData + "}}";
