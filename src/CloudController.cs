@@ -82,8 +82,8 @@ public class CloudController : MonoBehaviour {
 	#region private methods
 	private void AddClouds () {
 		GameObject prefab = _gameController.assetManager.GetGameObject("Clouds");
-		GameObject cornfields = (GameObject)GameController.Instantiate(prefab);
-		_clouds = cornfields.GetComponent<Clouds>();
+		GameObject cloudsObject = (GameObject)GameController.Instantiate(prefab);
+		_clouds = cloudsObject.GetComponent<Clouds>();
 		_clouds.Init(_gameController, this, cloudSettings);
 
 		if(isTutorialModeEnabled)
