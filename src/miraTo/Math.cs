@@ -859,9 +859,9 @@ namespace miraTo
 	    			indexes.Add(i+1);
 	    	}
 
-	    	Triangulator Utils = new Triangulator(points, indexes, new Vector3(0, 0, -1));			
+	    	Triangulator triangulator = new Triangulator(points, indexes, new Vector3(0, 0, -1));			
 			int[] borders, polys;
-			Utils.Fill(out borders, out triangles, out polys); 
+			triangulator.Fill(out borders, out triangles, out polys); 
 			vertices = points.ToArray();
 	    }
 	    
