@@ -409,7 +409,7 @@ public class UserData {
 	/// returns false.
 	/// </summary>
 	private bool FixUnlockedRoadblocksByLastFinishedLevel(string levelSetName, LevelMode levelMode) {
-		bool flag = false;
+		bool changed = false;
 
 		RoadblockData[] roadblocks = dataManager.GetRoadblockData(levelSetName);
 
@@ -423,13 +423,13 @@ public class UserData {
 					bool state = dataManager.RoadblockUnlocked(levelMode, from, "FIXED_BY_LEVEL", false);
 
 					if (state) {
-						flag = true;
+						changed = true;
 					}
 				}
 			}
 		}
 
-		return flag;
+		return changed;
 	}
 
 	/// <summary>
@@ -466,14 +466,14 @@ public class UserData {
 	}
 
 	/// <summary>
-	/// Merges every non-null section of serverData with save false, using flag to track whether
+	/// Merges every non-null section of serverData with save false, using changed to track whether
 	/// anything changed and isChangedLevelStatus to track which level sets need their roadblocks
 	/// refreshed. Order matters. Roadblocks and the server's highest completed levels are applied
 	/// first. Offers are checked against vGoods only once both are known. The per-set roadblock
 	/// update and level events come near the end, followed by one Save and UserDataChanged.
 	/// </summary>
 	private void SetServerData(ServerData serverData) {
-		bool flag = false;
+		bool changed = false;
 
 		// Maps level-set id to the highest level completed on the server. It is used twice: first
 		// to unlock roadblocks below that level, later to raise _lastFinishedLevel.
@@ -484,39 +484,39 @@ public class UserData {
 		Array levelModes = null;
 
 		// Only non-empty server values overwrite the profile fields. The setters skip values that
-		// are already equal, but flag is set either way.
+		// are already equal, but changed is set either way.
 		if (!String.IsNullOrEmpty(serverData.playerId)) {
 			SetPlayerId(serverData.playerId, false);
-			flag = true;
+			changed = true;
 		}
 
 		if (!String.IsNullOrEmpty(serverData.userName)) {
 			SetUserName(serverData.userName, false);
-			flag = true;
+			changed = true;
 		}
 
 		if (!String.IsNullOrEmpty(serverData.password)) {
 			SetPassword(serverData.password, false);
-			flag = true;
+			changed = true;
 		}
 
 		// SetFacebookId and SetDisplayName are called with save true, so each of them writes the
 		// file at once as well as at the end.
 		if (!String.IsNullOrEmpty(serverData.facebookId)) {
 			SetFacebookId(serverData.facebookId, true);
-			flag = true;
+			changed = true;
 		}
 
 		if (!String.IsNullOrEmpty(serverData.displayName)) {
 			SetDisplayName(serverData.displayName, true);
-			flag = true;
+			changed = true;
 		}
 
 		// isTestUser, hardCoins, softCoins and didSpendMoney are nullable on ServerData; null
 		// means the server sent nothing and the local value stays.
 		if (serverData.isTestUser != null) {
 			SetTestUser((bool)serverData.isTestUser, false);
-			flag = true;
+			changed = true;
 		}
 
 		// The coin value is unboxed as long and then narrowed to int. The change event is raised
@@ -525,19 +525,19 @@ public class UserData {
 			SetHardCoin((int)((long)serverData.hardCoins), false);
 
 			EventManager.HardCoinCountChanged();
-			flag = true;
+			changed = true;
 		}
 
 		if (serverData.softCoins != null) {
 			SetSoftCoin((int)((long)serverData.softCoins), false);
 
 			EventManager.SoftCoinCountChanged();
-			flag = true;
+			changed = true;
 		}
 
 		if (serverData.didSpendMoney != null) {
 			SetDidSpendMoney((bool)serverData.didSpendMoney, false);
-			flag = true;
+			changed = true;
 		}
 
 		List<string> boostersUnlocked = serverData.boostersUnlocked;
@@ -562,7 +562,7 @@ public class UserData {
 				}
 			}
 
-			flag = true;
+			changed = true;
 		}
 
 		List<string> bonusesUnlocked = serverData.bonusesUnlocked;
@@ -575,7 +575,7 @@ public class UserData {
 				}
 			}
 
-			flag = true;
+			changed = true;
 		}
 
 		// Server roadblock names carry a mode prefix from Roadblock.GetRoadblockPrefix. Any name
@@ -618,7 +618,7 @@ public class UserData {
 				index++;
 			}
 
-			flag = true;
+			changed = true;
 		}
 
 		// For each mode's main set, when the server's highest completed level is above the local
@@ -678,7 +678,7 @@ public class UserData {
 				}
 			}
 			
-			flag = true;
+			changed = true;
 		}
 
 		// Only raises _lastFinishedLevel: a server value at or below the local one is skipped, so
@@ -707,7 +707,7 @@ public class UserData {
 				
 				SetLastFinishedLevel(key, num, false);
 				isChangedLevelStatus[key] = true;
-				flag = true;
+				changed = true;
 			}
 		}
 
@@ -727,7 +727,7 @@ public class UserData {
 
 				UpdateLevelStatus(key, progress, false);
 				isChangedLevelStatus[key] = true;
-				flag = true;
+				changed = true;
 			}
 		}
 
@@ -758,7 +758,7 @@ public class UserData {
 
 			if (isChanged) {
 				EventManager.UserRewardsChanged();
-				flag = true;
+				changed = true;
 			}
 		}
 
@@ -800,7 +800,7 @@ public class UserData {
 			}
 
 			if (isChanged) {
-				flag = true;
+				changed = true;
 			}
 
 		}
@@ -811,7 +811,7 @@ public class UserData {
 			bool isChanged = UpdateTimedRewardStatus(false);
 			
 			if (isChanged) {
-				flag = true;
+				changed = true;
 			}
 		}
 
@@ -824,7 +824,7 @@ public class UserData {
 			if (isChanged) {
 				EventManager.SpecialEventsUserDataUpdated();
 				
-				flag = true;
+				changed = true;
 			}
 		}
 
@@ -898,7 +898,7 @@ public class UserData {
 
 		// When offers or vGoods changed, each offer whose id matches a vGood with a positive count
 		// is marked Bought. Owning the good and having its offer still open then cannot both hold.
-		// Events fire for the offers and for the changed vGood keys, and flag is set even if this
+		// Events fire for the offers and for the changed vGood keys, and changed is set even if this
 		// pass changed nothing more.
 		if (isSpecialOfferChangedFromServer || (vGoodsChanges != null && vGoodsChanges.Count > 0)) {
 			if (_vGoods != null && _vGoods.Count > 0 && _specialOffers != null && _specialOffers.Count > 0) {
@@ -925,7 +925,7 @@ public class UserData {
 				EventManager.VGoodsChanged(vGoodsChanges.ToArray());
 			}
 
-			flag = true;
+			changed = true;
 		}
 
 		// Segments are replaced as a whole only when IsSegmentDataChanged finds a difference; that
@@ -936,7 +936,7 @@ public class UserData {
 			if (isSegmentsChanged) {
 				EventManager.UserSegmentChanged();
 
-				flag = true;
+				changed = true;
 			}
 		}
 
@@ -963,11 +963,11 @@ public class UserData {
 			EventManager.AnyOfUserLevelStatusChanged();
 		}
 
-		if (flag) {
+		if (changed) {
 			Save();
 		}
 
-		if (flag) {
+		if (changed) {
 			EventManager.UserDataChanged(this);
 		}
 	}
@@ -1012,7 +1012,7 @@ public class UserData {
 	/// are touched. The caller saves when true comes back.
 	/// </summary>
 	private bool UpdateTimedRewardStatus(bool save = true) {
-		bool flag = false;
+		bool changed = false;
 
 		RewardManager rewardManager = dataManager.rewardManager;
 
@@ -1024,20 +1024,20 @@ public class UserData {
 				if (statusData != null) {
 					if (statusData.status != TimedRewardStatusData.TimedRewardStatus.Collected) {
 						rewardManager.ChangeTimedRewardStatus(rewardId, TimedRewardStatusData.TimedRewardStatus.Collected, false);
-						flag = true;
+						changed = true;
 					}
 				} else {
 					rewardManager.AddTimedRewardStatus(rewardId, TimedRewardStatusData.TimedRewardStatus.Collected, 0, false);
-					flag = true;
+					changed = true;
 				}
 			}
 		}
 
-		if (flag && save) {
+		if (changed && save) {
 			Save();
 		}
 
-		return flag;
+		return changed;
 	}
 
 	/// <summary>
@@ -2493,7 +2493,7 @@ public class UserData {
 			return false;
 		}
 
-		bool flag = false;
+		bool changed = false;
 		XmlNode node = null;
 		int levelModeIndex = (int) levelMode;
 
@@ -2516,23 +2516,23 @@ public class UserData {
 					}
 				}
 
-				flag = true;
+				changed = true;
 			}
 		} else {
 			friendIds = new List<string>(1);
 			friendIds.Add(friendFacebookId);
 			_tmpRoadblockFriendPasses.Add(roadblockId, friendIds);
 			
-			flag = true;
+			changed = true;
 		}
 
-		if (flag) {
+		if (changed) {
 			if (node == null) {
 				node = xmlDoc.CreateNode(XmlNodeType.Element, roadblockId, string.Empty);
 				roadblockFriendPassNode[levelModeIndex].AppendChild(node);
 			}
 
-			// friendIds has at least one entry here, because both branches that set flag added
+			// friendIds has at least one entry here, because both branches that set changed added
 			// one. Example: ids a and b give the text "a,b".
 			string friendIdsInLine = friendIds[0];
 			
@@ -2547,7 +2547,7 @@ public class UserData {
 			}
 		}
 
-		return flag;
+		return changed;
 	}
 
 	/// <summary>
