@@ -3580,15 +3580,15 @@ public class UserData {
 				case "LevelNumberForFailCountBeforeFinishLevel":
                     _levelNumberForFailCountBeforeFinishLevel = new Dictionary<string, int>();
 
-                    foreach (XmlNode collectedCoinNode in item.ChildNodes) {
-                        string levelSetId = collectedCoinNode.Name;
+                    foreach (XmlNode levelNode in item.ChildNodes) {
+                        string levelSetId = levelNode.Name;
 
                         if (!string.IsNullOrEmpty(levelSetId)) {
                             int num = 0;
                             
-                            if (!int.TryParse(collectedCoinNode.InnerText, out num)) {
+                            if (!int.TryParse(levelNode.InnerText, out num)) {
                                 num = 0;
-                                Debug.LogWarning("INT-PARSE-ERROR - levelNumberForFailCountBeforeFinishLevel = '" + collectedCoinNode.InnerText + "'");
+                                Debug.LogWarning("INT-PARSE-ERROR - levelNumberForFailCountBeforeFinishLevel = '" + levelNode.InnerText + "'");
                             }
                             
                             _levelNumberForFailCountBeforeFinishLevel[levelSetId] = num;
