@@ -135,10 +135,10 @@ public class AssetManager : MonoBehaviour
 
 	public void CacheGameObject(string name)
 	{
-		GameObject gameObject = FindGameObject(name);
-		if (gameObject != null)
+		GameObject prefab = FindGameObject(name);
+		if (prefab != null)
 		{
-			CacheGameObject(gameObject);
+			CacheGameObject(prefab);
 		}
 		else
 		{
@@ -146,9 +146,9 @@ public class AssetManager : MonoBehaviour
 		}
 	}
 
-	void CacheGameObject(GameObject gameObject)
+	void CacheGameObject(GameObject prefab)
 	{
-		GameObject go = Instantiate(gameObject) as GameObject;
+		GameObject go = Instantiate(prefab) as GameObject;
 		Destroy(go);
 	}
 
