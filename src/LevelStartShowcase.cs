@@ -41,9 +41,9 @@ public class LevelStartShowcase : MonoBehaviour
 			List<LevelObstacleData> obstacles = levelData.obstacles;
 
 			if (obstacles != null) {
-				int num = obstacles.Count;
+				int count = obstacles.Count;
 
-				for (int i = 0; i < num; i++) {
+				for (int i = 0; i < count; i++) {
 					LevelObstacleData obstacleData = obstacles [i];
 
 					if (!obstacleData.unbinded) {
