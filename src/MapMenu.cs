@@ -396,13 +396,13 @@ public class MapMenu : MonoBehaviour
 	{
 		bool isGameStarts = (reason == ShowReason.PlayerStartsGame);
 		
-		float halfOrthoScreenWidtheight = Device.orthoScreenWidth * 0.5f;
+		float halfOrthoScreenWidth = Device.orthoScreenWidth * 0.5f;
 		
-		float uiMarginOffset = halfOrthoScreenWidtheight - miraTo.Config.uiContentMargin;
+		float uiMarginOffset = halfOrthoScreenWidth - miraTo.Config.uiContentMargin;
 		
 		// level mode buttons
 		Vector3 buttonPos  = levelModeButtonCtrl.transform.position;
-		buttonPos.x = halfOrthoScreenWidtheight;
+		buttonPos.x = halfOrthoScreenWidth;
 		levelModeButtonCtrl.transform.position = buttonPos;
 		
 		// setting & invite
@@ -675,7 +675,7 @@ public class MapMenu : MonoBehaviour
 	{
 		if (btnSpecialOffer.gameObject.activeSelf == false)
 		{
-			float halfOrthoScreenWidtheight = Device.orthoScreenWidth * 0.5f;
+			float halfOrthoScreenWidth = Device.orthoScreenWidth * 0.5f;
 			float halfOrthoScreenHeight = Device.orthoScreenHeight * 0.5f;
 			
 			Transform btnTransform = btnSpecialOffer.transform;
@@ -683,7 +683,7 @@ public class MapMenu : MonoBehaviour
 			bool isAnimationJump = (UnityEngine.Random.Range(0.0f, 10.0f) <= 3.0f);
 			if(isAnimationJump == true)
 			{
-				Vector3 startPos = new Vector3(-halfOrthoScreenWidtheight + miraTo.Config.uiContentMargin + 0.65f, halfOrthoScreenHeight + 0.50f, 0.0f);
+				Vector3 startPos = new Vector3(-halfOrthoScreenWidth + miraTo.Config.uiContentMargin + 0.65f, halfOrthoScreenHeight + 0.50f, 0.0f);
 				startPos.y += 2.0f;
 				btnTransform.localPosition = startPos;
 
@@ -709,9 +709,9 @@ public class MapMenu : MonoBehaviour
 			}
 			else
 			{
-				Vector3 pos = new Vector3(-halfOrthoScreenWidtheight + miraTo.Config.uiContentMargin + 0.65f, halfOrthoScreenHeight - 1.62f, 0.0f);
+				Vector3 pos = new Vector3(-halfOrthoScreenWidth + miraTo.Config.uiContentMargin + 0.65f, halfOrthoScreenHeight - 1.62f, 0.0f);
 				
-				Vector3 startPos = new Vector3(-halfOrthoScreenWidtheight - 0.65f, halfOrthoScreenHeight - 1.62f, 0.0f);
+				Vector3 startPos = new Vector3(-halfOrthoScreenWidth - 0.65f, halfOrthoScreenHeight - 1.62f, 0.0f);
 				btnTransform.localPosition = startPos;
 				HOTween.To(btnTransform, 0.20f, new TweenParms().Prop("localPosition", pos));
 			}
