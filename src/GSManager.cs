@@ -68,7 +68,7 @@ public class GSManager : MonoBehaviour, IStoreListener {
                         break;
                 }
 
-                if ((int)errorType == (int)GSErrorType.None) {
+                if (errorType == GSErrorType.None) {
                     return errorString;
                 }
 
@@ -541,7 +541,7 @@ public class GSManager : MonoBehaviour, IStoreListener {
 
     void OnFacebookLoginResult(IResult fbResult) {
         if (FB.IsLoggedIn) {
-            GameSparks.Api.Requests.FacebookConnectRequest fbRequest = (GameSparks.Api.Requests.FacebookConnectRequest)new GameSparks.Api.Requests.FacebookConnectRequest().SetAccessToken(AccessToken.CurrentAccessToken.TokenString);
+            GameSparks.Api.Requests.FacebookConnectRequest fbRequest = new GameSparks.Api.Requests.FacebookConnectRequest().SetAccessToken(AccessToken.CurrentAccessToken.TokenString);
 
             Dictionary<string, object> data = new Dictionary<string, object>(1);
             data["userName"] = Utils.RandomUserName();
@@ -1425,7 +1425,7 @@ public class GSManager : MonoBehaviour, IStoreListener {
     }
 
     int QuantizeScoreV3(int score) {
-        return (int)((float)score / 100.0f);
+        return (int)(score / 100.0f);
     }
 
     public void LevelCompleteScoreV3Test(string levelSetName, int levelNumber, LevelMode levelMode, NewScoreKeeper.NewScore newScore, int suggestedStars = -1) {
