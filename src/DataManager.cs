@@ -2691,14 +2691,14 @@ public class DataManager
 	public long gameLaunchCount
 	{
 		get {
-			return (long) _gameLaunchCount;
+			return _gameLaunchCount;
 		}
 	}
 
 	public long gameInstallTime
 	{
 		get {
-			return (long) _gameInstallTime;
+			return _gameInstallTime;
 		}
 	}
 	#endregion Analytics Getters
