@@ -120,7 +120,7 @@ namespace Ixtefen {
             text.ForceMeshUpdate();
             
             foreach(TMP_LineInfo lineInfo in text.textInfo.lineInfo) {
-                float x = (float)lineInfo.lineLength;
+                float x = lineInfo.lineLength;
                 if(x > maxX) {
                     maxX = x;
                 }
