@@ -168,8 +168,8 @@ public class Popup : MonoBehaviour
         // adjusting background sprite size
         var bgSize = backgroundRenderer.sprite.bounds.size;
         float widthOffset = 25.0f * Config.pixelToPointRatio; // some offset because of background overlapping issue 
-        float wScale = (Device.orthoScreenWidth + widthOffset) / (float)bgSize.x;
-        float hScale = (Device.orthoScreenHeight + widthOffset) / (float)bgSize.y;
+        float wScale = (Device.orthoScreenWidth + widthOffset) / bgSize.x;
+        float hScale = (Device.orthoScreenHeight + widthOffset) / bgSize.y;
 
         if (type != PopupType.FullScreen)
         {
