@@ -110,7 +110,7 @@ public class NewScoreKeeper {
 		}
 		
 		starScores[0] =  baseScore;
-		starScores[2] =  (int)baseScore * 2;
+		starScores[2] =  baseScore * 2;
 		starScores[1] = (int) (starScores[2] * 0.9f);
 
 		if (minStars == 1){
