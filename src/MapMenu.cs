@@ -377,7 +377,7 @@ public class MapMenu : MonoBehaviour
 			long nowInSec = Ixtefen.Utils.GetGMTInSeconds();
 			
 			return (nowInSec - dataManager.welcomeSocialPopupLastShowTime) >=
-				   (long)basicSettings.welcomeSocialPopupSecondsBetweenPrompts;
+				   basicSettings.welcomeSocialPopupSecondsBetweenPrompts;
 		}
 		
 		return false;
