@@ -611,7 +611,7 @@ public class GameController : MonoBehaviour
 		
 		// Particle
 		if(!string.IsNullOrEmpty(setDatas.ambianceParticleName)) {
-			GameObject particleObj = Resources.Load<GameObject>("Particles/" + setDatas.ambianceParticleName) as GameObject;
+			GameObject particleObj = Resources.Load<GameObject>("Particles/" + setDatas.ambianceParticleName);
 			if(!particleObj)
 				Debug.LogError("Ambiance particle not found!: Filename: " + setDatas.ambianceParticleName);
 			GameObject particleItem = Instantiate(particleObj) as GameObject;
