@@ -82,7 +82,7 @@ public class CollectedEnergyUse : MonoBehaviour
     
     void OnEnergyAnimStart(TweenEvent data)
     {
-        GameObject energyIcon = (GameObject)((object[])data.parms)[0];
+        GameObject energyIcon = (GameObject)data.parms[0];
         energyIcon.SetActive(true);
     }
     
@@ -105,7 +105,7 @@ public class CollectedEnergyUse : MonoBehaviour
             PlayEndAnim();
         }
         
-        GameObject energyIcon = (GameObject)((object[])data.parms)[0];
+        GameObject energyIcon = (GameObject)data.parms[0];
         Destroy(energyIcon);
     }
     

@@ -139,7 +139,7 @@ public class EnergyButton : GameBoardButton {
 	}
 
 	private void OnFailCountDownAnimDidFinish(TweenEvent e) {
-		GameObject go = (GameObject)((object[])e.parms)[0];
+		GameObject go = (GameObject)e.parms[0];
 		go.SetActive(false);
 	}
 
@@ -162,10 +162,10 @@ public class EnergyButton : GameBoardButton {
 	}
 
 	private void OnFailCountUpAnimStart(TweenEvent e) {
-		GameObject go = (GameObject)((object[])e.parms)[0];
+		GameObject go = (GameObject)e.parms[0];
 		go.SetActive(true);
 
-		Material mat = (Material)((object[])e.parms)[1];
+		Material mat = (Material)e.parms[1];
 		Color c = barColor;
 		c.a = 0f;
 		mat.color = c;

@@ -2671,7 +2671,7 @@ public class GameController : MonoBehaviour
 	
 	private void OnLevelRefreshAnimationDidFinish(TweenEvent data)
 	{
-		GameObject animObj = (GameObject)(((object[])data.parms)[0]);
+		GameObject animObj = (GameObject)(data.parms[0]);
 		Destroy(animObj);
 		// Restart level
 		ReStartGame();

@@ -328,12 +328,12 @@ public class LevelCompletePopupContent : PopupContent
 
 	private void OnScoreStarRotationAnimUpdate(TweenEvent data)
 	{
-		((Transform)((object[])data.parms)[0]).localRotation = Quaternion.Euler(0, 0, starAnimRotation);
+		((Transform)data.parms[0]).localRotation = Quaternion.Euler(0, 0, starAnimRotation);
 	}
 
 	private void OnScoreStarAnimDidFinish(TweenEvent data)
 	{
-		int index = (int)((object[])data.parms)[0];
+		int index = (int)data.parms[0];
 		starParticles[index].gameObject.SetActive(true);
 		starParticles[index].Emit(qualityLevel == QualityManager.QualityLevel.High ? 150 : 50);
 		stars[index].transform.parent = starBgs[index].transform;

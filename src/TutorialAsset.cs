@@ -135,7 +135,7 @@ public class TutorialAsset : MonoBehaviour
 
     private void OnAssetInvisible(TweenEvent e)
     {
-        OnAssetInvisible((bool)((object[])e.parms)[0]);
+        OnAssetInvisible((bool)e.parms[0]);
     }
 
     private void OnAssetInvisible(bool silence)

@@ -416,7 +416,7 @@ public class TutorialManager : MonoBehaviour
         // shown.
         if (_watchingBonus == null) return;
         // Parameter 0 is the action passed to OnComplete in OnBonusThrowed.
-        TutorialBonusAction action = (TutorialBonusAction)((object[])e.parms)[0];
+        TutorialBonusAction action = (TutorialBonusAction)e.parms[0];
 
         // The bonus lives in the perspective camera's world, while the hand and mask are drawn
         // through the orthographic camera, so the point is converted via screen space.
