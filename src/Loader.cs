@@ -19,7 +19,7 @@ public class Loader : MonoBehaviour
 		Resources.UnloadUnusedAssets();
 		
 		loaderLabel.text = LocalizationManager.GetTermTranslation("GENERAL/LOADING");
-		imageRenderer.sprite = ((int)DataManager.Instance.currentLevelMode == 0) ? spriteMaster : spriteNinja;
+		imageRenderer.sprite = (DataManager.Instance.currentLevelMode == LevelMode.Casual) ? spriteMaster : spriteNinja;
 		
 		loaderAnimation.Show(0f);
 		GSManager.Instance.OnLoadingScene();
