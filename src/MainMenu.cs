@@ -78,14 +78,14 @@ public class MainMenu : MonoBehaviour
 			plantsOnRock.localScale = new Vector3(factor, factor, 1f);
 		}
 		
-		float macsWidth = Mathf.Max(halfWidth + 0.4f, 3.8f);
+		float plantX = Mathf.Max(halfWidth + 0.4f, 3.8f);
 		
 		moveTo = frontfPlantLeft.position;
-		moveTo.x = -macsWidth;
+		moveTo.x = -plantX;
 		frontfPlantLeft.position = moveTo;
 		
 		moveTo = frontfPlantRight.position;
-		moveTo.x = macsWidth;
+		moveTo.x = plantX;
 		frontfPlantRight.position = moveTo;
 		
 		SetQuality(QualityManager.qualitySettings);
