@@ -348,13 +348,11 @@ namespace Ixtefen {
         
         //[REQUEST]
         public static string RandomUserName() {
-            string gid = SafeGUID();
-            return gid;
+            return SafeGUID();
         }
         
         public static string RandomPassword() {
-            string gid = SafeGUID();
-            return gid;
+            return SafeGUID();
         }
 
         public static void SetPriceString(PurchasableItem item, TextMeshPro label) {
