@@ -103,10 +103,8 @@ public class HostInProcessTests
 	[Fact]
 	public void AFailedLevelAfterAnEnergyRefillFillsTheEnergyBarAgain()
 	{
-		string answers = Path.Combine(Path.GetTempPath(), "answers-" + Guid.NewGuid().ToString("N") + ".json");
-		File.WriteAllText(answers, "{\"HandShake\":{\"scriptData\":{\"playerId\":\"player1\",\"hardCoins\":15,\"hcl\":{\"Casual\":1},"
-			+ "\"level_progress\":{\"Casual\":{\"x1\":{\"ST\":3,\"SC\":40000}}},\"BoostersUnlocked\":{\"Shield\":true},\"VGoods\":{\"Energy\":0}}},"
-			+ "\"BuyEnergyRefillH\":{\"scriptData\":{\"playerId\":\"player1\",\"hardCoins\":5}}}");
+		string answers = JobsEconomyTests.Answers("\"hardCoins\":15,\"hcl\":{\"Casual\":1},\"level_progress\":{\"Casual\":{\"x1\":{\"ST\":3,\"SC\":40000}}},"
+			+ "\"BoostersUnlocked\":{\"Shield\":true},\"VGoods\":{\"Energy\":0}", ",\"BuyEnergyRefillH\":{\"scriptData\":{\"playerId\":\"player1\",\"hardCoins\":5}}");
 		string fail = "wait 1.7\nswipe 60 540 660 540\nwait 4\n";
 		Run("wait 3\ntap Play\nwait 3\ntap Level 2\nwait 2\ntap Play\n" + fail + "tap EnergyPurchase\nwait 4\n" + fail, null, answers);
 		dynamic button = Find("EnergyButton");

@@ -14,7 +14,7 @@ public class JobsEconomyTests
 	const string FacebookMap = "wait 3\ntap Facebook\nwait 4\ntap Play\nwait 3\n";
 
 	// A server answers file: the registration, the handshake's script data and more answers.
-	static string Answers(string handshake, string more = "")
+	internal static string Answers(string handshake, string more = "")
 	{
 		string path = Path.Combine(Path.GetTempPath(), "answers-" + Guid.NewGuid().ToString("N") + ".json");
 		File.WriteAllText(path, "{\"RegistrationRequest\":{\"userId\":\"player1\"},\"AuthenticationRequest\":{\"userId\":\"player1\"},"
