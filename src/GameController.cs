@@ -1798,6 +1798,7 @@ public class GameController : MonoBehaviour
 		
 		_bossBoosterLevel = boosterLevel;
 		_bossBoosterPower = dataManager.bossBoosters[boosterLevel].power;
+		_scoreKeeper._targetPercentage = 1f - _levelData.boss.GetBossHp(_levelMode) / _bossBoosterPower;
 	}
 	
 	#region Bonus Power Ups

@@ -95,6 +95,21 @@ public class JobsLevelTests
 		Assert.Contains("<SoftCoin>1500</SoftCoin>", Saved(data));
 	}
 
+	// Level 12's Smoke boss (hp 70) fought with Booster 2 (power 200): four corner cuts of about 9% each beat it, and the win
+	// earns stars and coins. Dragon Breath ends the first smoke's tutorial.
+	[Fact]
+	public void ABossBeatenWithABoughtBoosterEarnsStarsAndCoins()
+	{
+		string answers = JobsEconomyTests.Answers("\"softCoins\":3000,\"hcl\":{\"Casual\":11},"
+			+ "\"BoostersUnlocked\":{\"Shield\":true,\"Bomb\":true,\"Thunderbolt\":true,\"PowerSlash\":true,\"DragonBreath\":true}");
+		string output = HostRun.Run("wait 3\ntap Play\nwait 3\ntap Level 12\nwait 2\ntap Play\nwait 0.1\ntap BoosterPurchase2\nwait 1.2\n"
+			+ "swipe 100 645 355 900 0.1\nwait 2\nswipe 365 380 620 635 0.1\nwait 2\ntap Booster 5\nwait 2\n"
+			+ "swipe 100 635 355 380 0.1\nwait 2\nswipe 365 900 620 645 0.1\nwait 8\n", null, "GAMESPARKS_ANSWERS", answers);
+
+		Assert.Contains("\"HelpLevel\":\"BossBooster2\"", output);
+		Assert.Matches(new Regex(@"LevelComplete \{[^}]*""LevelNumber"":12,""Stars"":[1-3],""Score"":[0-9]+,""SGain"":[1-9]"), output);
+	}
+
 	// Level 2: two stars near (-1, -1) and (1, -1). The first cut, made as soon as the level is playable,
 	// passes between them; the cut along y = 1.5 takes the star-free strip off; the slow corner cut times out.
 	[Fact]
