@@ -358,7 +358,7 @@ public class DataManager
 	{
 		if (_currentPlayerId != _userData.playerId)
 		{
-			ChangeCurrentPlayerId(userData.playerId);
+			SwitchPlayerId(userData.playerId);
 		}
 	}
 	

@@ -70,6 +70,21 @@ public class JobsServicesTests
 		Assert.False(File.Exists(Path.Combine(dataPath, "FacebookAccessToken.json")));
 	}
 
+	// Jobs 34 and 41: a Facebook login that the server answers with another player switches to it; the contact mail
+	// lists both players used on the device.
+	[Fact]
+	public void AFacebookLoginToAnotherPlayerKeepsBothPlayersInTheContactMail()
+	{
+		string answers = TempFile("{\"HandShake\": {\"scriptData\": {\"playerId\": \"player1\"}}, "
+			+ "\"FacebookConnectRequest\": {\"scriptData\": {\"playerId\": \"player2\", \"facebookId\": \"10001\"}}}");
+		string user = TempFile("{\"id\": \"10001\", \"token\": \"tok-10001\", \"name\": \"Ada Stone\"}");
+		string output = HostRun.Run("wait 3\ntap Facebook\nwait 3\ntap Settings\nwait 1\ntap Info\nwait 1\ntap Contact\n", null,
+			"GAMESPARKS_ANSWERS", answers, "FACEBOOK_USER", user);
+
+		Assert.Contains("Inquiry [player2]", output);
+		Assert.Contains("<br>player1,player2<br>", output);
+	}
+
 	// Job 38: the phone leaving the game in a level sets the energy-full and come-back notifications and opens Pause;
 	// coming back clears them.
 	[Fact]
