@@ -1283,7 +1283,7 @@ public class DataManager
 				(!isLevelData && this._lastDownloadedGameSettingsVersion > BundleInfo.builtInGameSettingsVersion))
 			{
 				// Decrypt + Load data
-				string data = FileUtils.LoadEncryptedFile("Data/" + filename, UserDData.GP22());
+				string data = FileUtils.LoadEncryptedFile("Data/" + filename, UserDData.GP21());
 				if (data != null)
 				{
 					dataDoc = CreateXMLDocument(data);
